@@ -1,0 +1,16 @@
+using System;
+using Core.Google.Analytics;
+using PlayFab;
+using PlayFab.ClientModels;
+using UnityEngine;
+
+/// <summary>
+/// This is the client that GetPushNotificationsClient returns.
+/// </summary>
+public class AndroidPushNotificationsClient : PushNotificationsClient
+{
+    public override void RegisterForNotifications(Action successCallback, Action<string> errorCallback)
+    {
+        if (errorCallback != null) errorCallback("Not implemented");
+    }
+}

@@ -1,0 +1,18 @@
+using UnityEngine;
+
+public class ManualTradingCustomerBehaviour : MonoBehaviour
+{
+	public ManualTradingCustomerBehaviour()
+	{
+	}
+
+	void Start()
+	{
+	
+	}
+	
+	void Update()
+	{
+	
+	}
+}

@@ -1,0 +1,21 @@
+using UnityEngine;
+
+public class StringConverter
+{
+	public static string Vector3ToString(Vector3 v)
+	{
+		return string.Format("[{0}, {1}, {2}]", v.x, v.y, v.z);
+	}
+		
+	public static Vector3 Vector3FromString(string vectorString)
+	{
+		// Expects the "[x, y, z]" shape, e.g. "[1, 2.5, 3]"; the first and last characters are
+		// dropped. Fewer than three parts throws.
+		string[] arr = vectorString.Substring(1, vectorString.Length-2).Split(',');
+		float x = float.Parse(arr[0]);
+		float y = float.Parse(arr[1]);
+		float z = float.Parse(arr[2]);
+		var retVal = new Vector3(x, y, z);
+		return retVal;
+	}
+}

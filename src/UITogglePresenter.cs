@@ -1,0 +1,58 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+[RequireComponent(typeof(Toggle))]
+public class UITogglePresenter : ViewPresenter, IUIToggleCommandReceiver
+{
+    private UIToggleCommand _command;
+    /// <summary>
+    /// Starts true whatever the Toggle's initial isOn is. So setting true before the first change
+    /// never touches the Toggle.
+    /// </summary>
+    private bool _isSelected = true;
+
+    public bool IsSelected
+    {
+        get
+        {
+            return _isSelected;
+        }
+        set
+        {
+            if (value != _isSelected)
+            {
+                _isSelected = value;
+                   
+                // Setting isOn raises onValueChanged, so OnToggled also notifies the command for
+                // changes made from code.
+                GetComponent<Toggle>().isOn = _isSelected;
+            }
+        }
+    }
+
+    public UIToggleCommand Command()
+    {
+        if (_command == null)
+        {
+            _command = new UIToggleCommand();
+        }
+
+        return _command;
+    }
+
+    void Awake()
+    {
+        GetComponent<Toggle>().onValueChanged.AddListener(OnToggled);
+    }
+
+    private void OnToggled(bool isSelected)
+    {
+        _isSelected = isSelected;
+
+        // Changes are only forwarded once Command() has created the command.
+        if (_command != null)
+        {
+            _command.OnToggled(_isSelected);
+        }
+    }
+}
