@@ -1,5 +1,3 @@
-using Assets.Scripts;
-using Assets.Scripts.Tools.StringExtentions;
 using System;
 using System.Collections;
 using System.Collections.Generic;

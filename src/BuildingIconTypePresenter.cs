@@ -1,4 +1,4 @@
-using GameConstants.BuildingConstants;
+using static GameConstants.BuildingConstants;
 using UnityEngine;
 using UnityEngine.UI;
 

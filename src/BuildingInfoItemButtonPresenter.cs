@@ -1,5 +1,5 @@
 using System;
-using GameConstants.BuildingConstants;
+using static GameConstants.BuildingConstants;
 using InputSystem;
 using InventorySystem;
 using InventorySystem.Models;

@@ -1,6 +1,6 @@
 using System;
 using System.Collections;
-using GameConstants.BuildingConstants;
+using static GameConstants.BuildingConstants;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -6,7 +6,7 @@ using System.Linq;
 using BuildingAlerts;
 using Controllers;
 using Core.Audio;
-using GameConstants.BuildingAlerts;
+using static GameConstants.BuildingAlerts;
 using GameRolesBehaviourSystem;
 using InventorySystem.Models;
 using IoCService;

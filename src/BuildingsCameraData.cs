@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using GameConstants.BuildingConstants;
+using static GameConstants.BuildingConstants;
 
 public class BuildingsCameraData
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel.Extensions;
 using Behaviour;
 using InventorySystem.Models;
-using GameConstants = GameConstants;
 
 /// <summary>
 /// Sets a buyable item's price and saves the previous price under ItemContextKey. A later run with

@@ -1,7 +1,6 @@
 using UnityEngine;
 using Behaviour;
 using PlantsModels;
-using GameConstants = GameConstants;
 
 /// <summary>
 /// Sets a strain's seed price and saves the previous price under StrainPriceKey, which is also read

@@ -3,7 +3,6 @@ using InventorySystem.Models;
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using DG.Tweening;
 
 /// <summary>
 /// Equipment slot for one HumanAssignment. It accepts items dropped from an IItemContainer, lets

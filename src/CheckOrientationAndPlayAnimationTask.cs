@@ -1,6 +1,6 @@
 using System;
 using CoreEditor;
-using GameConstants.Human;
+using static GameConstants.Human;
 using GameRolesBehaviourSystem;
 using UnityEngine;
 using Debug = UnityEngine.Debug;

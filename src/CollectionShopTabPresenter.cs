@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using GameConstants.UI.CollectionWindow;
+using static GameConstants.UI.CollectionWindow;
 using UnityEngine;
 
 /// <summary>

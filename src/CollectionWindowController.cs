@@ -1,5 +1,5 @@
 using System;
-using GameConstants.UI.CollectionWindow;
+using static GameConstants.UI.CollectionWindow;
 
 public class CollectionWindowController : BaseWindowController
 {

@@ -1,7 +1,5 @@
 using System;
-using Assets.Scripts.AlertsSystem;
-using Assets.Scripts.DependecyInjection;
-using Assets.Scripts.Game.PlantsModels;
+using PlantsModels;
 using UnityEngine;
 
 public class Demand : IDemand

@@ -1,4 +1,4 @@
-using Assets.Scripts.Game.PlantsModels;
+using PlantsModels;
 using UnityEngine;
 public class DemandContext : IDemandContext
 {

@@ -3,7 +3,6 @@ using Core.Timer;
 using Core.Utils;
 
 #if UNITY_EDITOR
-using Core.Messaging.MessageDefinitions;
 #endif
 
 

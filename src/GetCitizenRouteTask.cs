@@ -1,7 +1,7 @@
 using System;
 using CoreEditor;
 using GameRolesBehaviourSystem;
-using Game;
+using static Game;
 using PathfindingSystem;
 using UnityEngine;
 using Utilities.Extension;

@@ -21,7 +21,6 @@ using GameModel.SaveData.States;
 using NotificationScripts;
 using PlantsModels;
 using UnityEngine;
-using Logger = GameController.Logger;
 
 public class GrowHouseBehaviourController : IAlertEventsProvider, IBuildingBehaviour,
     IBuildingBehaviourController, IDeInitializable, IPlanterOwner, IStateOwner<BuildingBehaviourState>,

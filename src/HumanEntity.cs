@@ -9,7 +9,6 @@ using InventorySystem;
 using InventorySystem.Models;
 using PurchaseSystem;
 using UnityEngine;
-using Logger = Utils.Logger;
 
 public partial class HumanEntity : IDeInitializable, IPausable, IPositionable, IDemandUser, IHuman,
 	ISelectable<IHuman>, IPricePurchasable, IController<HumanState, HumanType, CelebrityData>, IStateOwner<HumanState>

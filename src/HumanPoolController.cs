@@ -7,7 +7,6 @@ using Celebrities;
 using DependecyInjection;
 using PeopleEditor;
 using UnityEngine;
-using Logger = Utils.Logger;
 
 public partial class HumanPoolController : IDeInitializable, IPausable
 	, IDemandUsersController, IHumanPoolController, IController<UserHumansState, HumansStaticData, HumanGeneratorStaticData, CelebritiesData>

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.Generic.Extensions;
 using UnityEngine;
-using EZObjectPools;
 using PathfindingSystem;
 using Toolbox.Debugging;
 using System.Linq;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Collections.Generic.Extensions;
 using System.Linq;
 using Data;
-using I2.Loc;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -7,8 +7,8 @@ using Core.Messaging;
 using InventorySystem.Models;
 
 using GameConstants;
-using GameConstants.BuildingConstants;
-using GameConstants.Items;
+using static GameConstants.BuildingConstants;
+using static GameConstants.Items;
 
 using UnityEngine;
 using UnityEngine.UI;

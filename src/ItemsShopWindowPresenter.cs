@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using GameConstants;
-using Game.Models;
 using NotificationScripts;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel.Extensions;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;

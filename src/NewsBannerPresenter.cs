@@ -1,5 +1,5 @@
 using Banners;
-using Game;
+using static Game;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using Analytics.Collections;
 using ClipScripts;
 using Spine.Unity;
-using Subtegral.DialogueSystem.Runtime;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DependecyInjection;
-using EnhancedUI.EnhancedScroller;
 using Core.Messaging;
 using System.Collections.ObjectModel;
 using System.Collections.ObjectModel.Extensions;

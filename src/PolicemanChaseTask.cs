@@ -1,8 +1,8 @@
 using System;
 using CoreEditor;
-using GameConstants.Human;
+using static GameConstants.Human;
 using GameRolesBehaviourSystem;
-using Game;
+using static Game;
 using PathfindingSystem;
 using UnityEngine;
 

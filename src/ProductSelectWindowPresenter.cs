@@ -1,13 +1,11 @@
 using Core.Messaging;
 using System.Collections.Generic.Extensions;
-using Game.UserInteractor;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using PlantsModels;
-using Game;
+using static Game;
 using UI;
-using Game.Windows;
 using NotificationScripts;
 using System.Collections;
 

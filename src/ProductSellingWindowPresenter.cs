@@ -1,12 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Generic.Extensions;
-using Game;
+using static Game;
 using PlantsModels;
 using UnityEngine;
 using UnityEngine.UI;
-using Game.UserInteractor;
-using Game.Windows;
 using System.Collections;
 using NotificationScripts;
 

@@ -2,7 +2,7 @@ using System;
 using Behaviour.Tasks;
 using CoreEditor;
 using GameRolesBehaviourSystem;
-using Game;
+using static Game;
 using PathfindingSystem;
 using UnityEngine;
 

@@ -8,7 +8,6 @@ using System.Linq;
 using DependecyInjection;
 using GameRolesBehaviourSystem;
 using HumanItems;
-using Lean;
 using UI;
 using UnityEngine;
 using UnityEngine.UI;

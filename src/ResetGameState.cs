@@ -5,7 +5,7 @@ public class ResetGameState : State
 {
     public ResetGameState(StateMachine machine) : base(machine)
     {
-
+        _name = StateName.ResetGame.ToString();
     }
 
     public override void Start()

@@ -1,4 +1,3 @@
-using strange.extensions.mediation.impl;
 using UnityEngine;
 
 // view for progress bar that gives some time to prepare and sale weed

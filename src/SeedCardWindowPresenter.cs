@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using strange.extensions.mediation.impl;
 using UnityEngine;
 using UnityEngine.UI;
 

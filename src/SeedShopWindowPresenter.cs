@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Generic.Extensions;
-using strange.extensions.mediation.impl;
 using UnityEngine;
 
 public class SeedShopWindowPresenter : UIDataViewPresenter

@@ -1,7 +1,7 @@
 using Behaviour.Tasks;
 using CoreEditor;
 using GameRolesBehaviourSystem;
-using Game;
+using static Game;
 using PathfindingSystem;
 using UnityEngine;
 

@@ -1,6 +1,6 @@
 using CoreEditor;
 using GameRolesBehaviourSystem;
-using Game;
+using static Game;
 using UnityEngine;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using Zenject;
 using UnityEngine.UI;
 using DependecyInjection;
 using GameRolesBehaviourSystem;

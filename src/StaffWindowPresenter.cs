@@ -1,13 +1,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.ObjectModel.Extensions;
 using System.Collections.Specialized;
 using System.Linq;
 using System.ComponentModel;
 using DependecyInjection;
 using UnityEngine;
 using UnityEngine.UI;
-using Zenject;
 
 /// <summary>
 /// Crew list window. Without a building presenter it is a plain list with Find buttons. With one, a

@@ -1,7 +1,6 @@
 using System;
 using Behaviour;
 using CoreEditor;
-using GameConstants = GameConstants;
 
 /// <summary>
 /// Runs until the current window has WindowType. Null windows are ignored, and the binding is

@@ -4,12 +4,10 @@ using System.Collections.ObjectModel;
 using System.Collections.ObjectModel.Extensions;
 using System.Collections.Specialized;
 using System.Linq;
-using System.Linq.Extensions;
 using Core.Audio;
 using DependecyInjection;
 using Extensions;
-using GameConstants.BuildingAlerts;
-using Logger;
+using static GameConstants.BuildingAlerts;
 using UnityEngine;
 using BuildingConstants = GameConstants.BuildingConstants;
 
@@ -435,7 +433,7 @@ public class WarehouseBehaviourController : IAlertEventsProvider, IWarehouseBeha
             else
             {
                 // A slot without a conveyor is logged and skipped rather than thrown.
-                Logger.Log.Error.Log(this, Building.DisplayName + ": No conveyor for group " + group);
+                Logger.Error.Log(this, Building.DisplayName + ": No conveyor for group " + group);
             }
         }
     }

@@ -190,7 +190,7 @@ public class WarehouseLinkingWindowPresenter : ViewPresenter
 
 		var buildingList = new List<IBuildingController>();
 
-		var typ = _linkingWindowType == LinkingBuildingType.Warehouses ? GameConstants.BuildingConstants.BuildingType.Warehouse : GameConstants.BuildingConstants.BuildingType.Sellhouse;
+		var typ = _linkingWindowType == LinkingBuildingType.Warehouses ? GameConstants.BuildingConstants.BuildingType.Warehouse : GameConstants.BuildingConstants.BuildingType.Sell;
 
 		foreach (var building in all) 
 		{

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Core.Properties;
 using System;
 using PathfindingSystem;
 

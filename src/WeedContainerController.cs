@@ -1,7 +1,7 @@
 using System;
-using Assets.Scripts.AlertsSystem;
-using Assets.Scripts.DependecyInjection;
-using Assets.Scripts.Game.PlantsModels;
+using static GameConstants.BuildingAlerts;
+using DependecyInjection;
+using PlantsModels;
 using DeliverySystem;
 using UnityEngine;
 

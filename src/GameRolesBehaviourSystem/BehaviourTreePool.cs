@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Behaviour;
 using Core.Data;
-using Core.Serialization.Serialization;
+using static Core.Serialization.Serialization;
 using UnityEngine;
 
 namespace GameRolesBehaviourSystem

@@ -4,7 +4,6 @@ using System.Linq;
 using GameConstants;
 using Global;
 using Core.Messaging;
-using Logger = Global.Logger;
 
 namespace PlantsModels
 {

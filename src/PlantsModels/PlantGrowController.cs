@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using GameConstants;
 using Global;
 using UnityEngine;
-using Logger = Global.Logger;
 
 namespace PlantsModels
 {
@@ -137,7 +136,7 @@ namespace PlantsModels
                 if (_growingState == GrowingState.HasGrown)
                 {
                     _remainingTime.Set(new TimeSpan(0, 0, 0), false);
-                    SetState(Plant.GrowthStates.Ripe);
+                    SetState(GameConstants.Plant.GrowthStates.Ripe);
                 }
             }
         }
@@ -206,7 +205,7 @@ namespace PlantsModels
         private void StopGrow()
         {
             StopTimer();
-            _state.Set(Plant.GrowthStates.Ripe, false);
+            _state.Set(GameConstants.Plant.GrowthStates.Ripe, false);
             _growProgress.Set(0f, false);
             _growingState = GrowingState.HasGrown;
             _growCompleted.Set(true, false);

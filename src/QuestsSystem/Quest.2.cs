@@ -1,5 +1,4 @@
 using System;
-using Core.Properties;
 using DependecyInjection;
 using RewardSystem;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel.Extensions;
 using Core.Entities;
 using Core.Messaging;
-using Core.Properties;
 using DependecyInjection;
 using Toolbox.MiscTools;
 using UnityEngine;

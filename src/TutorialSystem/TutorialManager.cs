@@ -12,7 +12,6 @@ using TutorialSystem.PersistantTasks;
 using UI;
 using UI.Pointer;
 using UnityEngine;
-using ILogger = Core.ILogger;
 
 namespace TutorialSystem
 {

@@ -4,7 +4,6 @@ using CurrencySystem;
 using System.Collections.Generic.Extensions;
 using Toolbox;
 using Toolbox.MiscTools;
-using Logger = Core.Logger;
 using Input = UnityEngine.Input;
 using System.Collections.Generic;
 using Core;

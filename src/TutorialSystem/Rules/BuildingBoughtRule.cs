@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 using Core.Messaging;
-using GameConstants.BuildingConstants;
+using static GameConstants.BuildingConstants;
 
 namespace TutorialSystem.Rules
 {

@@ -3,7 +3,6 @@ using System.Linq;
 using Behaviour;
 using CoreEditor;
 using UnityEngine;
-using GameConstants = GameConstants;
 
 namespace TutorialSystem.Tasks
 {

@@ -1,7 +1,6 @@
 using System;
 using PlayFab.Json;
 using UnityEngine;
-using UnityEngine.Assertions;
 using System.Collections.Generic;
 
 namespace JsonDotNet2.Extras.CustomConverters

@@ -1,0 +1,7 @@
+namespace Core.Messaging
+{
+    public interface IHandleMessage<T>
+    {
+        void Handle(object sender, T message);
+    }
+}

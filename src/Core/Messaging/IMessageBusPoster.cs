@@ -1,0 +1,7 @@
+namespace Core.Messaging
+{
+    public interface IMessageBusPoster
+    {
+        void Post<T>(object sender, T message);
+    }
+}

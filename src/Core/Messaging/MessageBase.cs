@@ -1,0 +1,6 @@
+namespace Core.Messaging
+{
+    public abstract class MessageBase
+    {
+    }
+}

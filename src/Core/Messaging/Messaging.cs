@@ -1,0 +1,7 @@
+namespace Core.Messaging
+{
+    public static class Messaging
+    {
+        public static readonly MessageBus GlobalMessageBus = new MessageBus();
+    }
+}

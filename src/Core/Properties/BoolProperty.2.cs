@@ -1,0 +1,6 @@
+public class BoolProperty<TOwner> : Property<bool, TOwner>
+{
+    public BoolProperty(TOwner owner) : base(owner)
+    {
+    }
+}

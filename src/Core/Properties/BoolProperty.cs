@@ -1,0 +1,10 @@
+public class BoolProperty : Property<bool>
+{
+    public BoolProperty()
+    {
+    }
+
+    public BoolProperty(bool value) : base(value)
+    {
+    }
+}

@@ -1,0 +1,7 @@
+public class FloatProperty : Property<float>
+{
+    public void Reset()
+    {
+        Set(0f);
+    }
+}

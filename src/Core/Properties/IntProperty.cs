@@ -1,0 +1,10 @@
+public class IntProperty : Property<int>
+{
+    public IntProperty()
+    {
+    }
+
+    public IntProperty(int value) : base(value)
+    {
+    }
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class Vector3Property : Property<Vector3>
+{
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Core.Serialization
+{
+    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
+    public class SerializeIgnoreAttribute : Attribute
+    {
+    }
+}

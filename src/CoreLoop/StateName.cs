@@ -1,0 +1,9 @@
+namespace CoreLoop
+{
+    public enum StateName
+    {
+        Init,
+        InGame,
+        ResetGame
+    }
+}

@@ -1,0 +1,10 @@
+namespace GameConstants
+{
+    public static class DragAndDrop
+    {
+        public enum DnDLayer
+        {
+            All
+        }
+    }
+}

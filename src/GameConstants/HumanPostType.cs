@@ -1,0 +1,7 @@
+namespace GameConstants
+{
+    public static class HumanPostType
+    {
+        public const HumanCharacteristic.Post none = HumanCharacteristic.Post.None;
+    }
+}

@@ -1,0 +1,10 @@
+namespace GameConstants
+{
+    public static class Network
+    {
+        /// <summary>
+        /// Seconds.
+        /// </summary>
+        public const float RequestTimeout = 10f;
+    }
+}

@@ -1,0 +1,13 @@
+namespace GameConstants
+{
+    public static class Purchase
+    {
+        public enum PurchaseFailedReason
+        {
+            None,
+            StoreNotLoaded,
+            ItemNotFound,
+            InsuficientSoftCurrency
+        }
+    }
+}

@@ -1,0 +1,4 @@
+public interface IControllable
+{
+    object Controller { get; }
+}

@@ -1,0 +1,8 @@
+public interface IDataOwner
+{
+}
+
+public interface IDataOwner<T>
+{
+    T GetData();
+}

@@ -1,0 +1,4 @@
+public interface IDeInitializable
+{
+    void DeInit();
+}

@@ -1,0 +1,4 @@
+public interface IHasIdentifier
+{
+    string Id { get; }
+}

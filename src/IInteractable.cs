@@ -1,0 +1,4 @@
+public interface IInteractable : IHasIdentifier
+{
+    Property<bool, IInteractable> IsInteractive { get; }
+}

@@ -1,0 +1,5 @@
+public interface IPausable
+{
+    void Pause();
+    void Resume();
+}

@@ -1,0 +1,4 @@
+public interface IPositionable
+{
+    Vector3Property Position { get; }
+}

@@ -1,0 +1,4 @@
+public interface IRemovableObject
+{
+    void Remove();
+}

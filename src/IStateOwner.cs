@@ -1,0 +1,4 @@
+public interface IStateOwner<TState>
+{
+    TState GetState();
+}

@@ -1,0 +1,4 @@
+public interface IUIDataOwner
+{
+    UIData GetDataForUI(WindowType type);
+}

@@ -1,0 +1,4 @@
+public interface IVisibility : IHasIdentifier
+{
+    bool IsVisible { get; set; }
+}

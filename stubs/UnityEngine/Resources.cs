@@ -1,0 +1,152 @@
+// Stand-in for the Unity engine: Resources (text files from the output folder, placeholders for the rest), TextAsset, AssetBundle.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+
+namespace UnityEngine
+{
+    public sealed class Resources
+    {
+        private static readonly string[] Extensions = { ".json", ".txt", ".bytes" };
+        private static readonly Dictionary<string, Object> _loaded = new Dictionary<string, Object>();
+        private static Dictionary<string, Type> _scriptableTypes;
+
+        public static Object Load(string path)
+        {
+            return Load(path, typeof(Object));
+        }
+
+        public static T Load<T>(string path) where T : Object
+        {
+            return Load(path, typeof(T)) as T;
+        }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            string key = systemTypeInstance.FullName + ":" + path;
+            if (_loaded.TryGetValue(key, out Object cached) && cached)
+            {
+                return cached;
+            }
+            Object asset = LoadAsset(path, systemTypeInstance);
+            if ((object)asset != null)
+            {
+                _loaded[key] = asset;
+            }
+            return asset;
+        }
+
+        public static void UnloadAsset(Object assetToUnload)
+        {
+            foreach (string key in _loaded.Where(p => ReferenceEquals(p.Value, assetToUnload)).Select(p => p.Key).ToList())
+            {
+                _loaded.Remove(key);
+            }
+        }
+
+        internal static void Reset()
+        {
+            _loaded.Clear();
+        }
+
+        private static Object LoadAsset(string path, Type type)
+        {
+            string name = path.Substring(path.LastIndexOf('/') + 1);
+            if (type.IsAssignableFrom(typeof(TextAsset)))
+            {
+                string basePath = Path.Combine(AppContext.BaseDirectory, "Resources", path);
+                string file = Extensions.Select(e => basePath + e).FirstOrDefault(File.Exists);
+                if (file != null)
+                {
+                    return new TextAsset(File.ReadAllBytes(file)) { name = name };
+                }
+                if (type == typeof(TextAsset))
+                {
+                    return null;
+                }
+            }
+            if (type == typeof(Object))
+            {
+                type = ScriptableType(name) ?? typeof(GameObject);
+            }
+            if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type))
+            {
+                return null;
+            }
+            if (type == typeof(GameObject))
+            {
+                return new GameObject(name, false);
+            }
+            if (typeof(Component).IsAssignableFrom(type))
+            {
+                return new GameObject(name, false).AddComponent(type);
+            }
+            Object placeholder = typeof(ScriptableObject).IsAssignableFrom(type)
+                ? ScriptableObject.CreateInstance(type)
+                : (Object)EngineLoop.Construct(type);
+            if ((object)placeholder != null)
+            {
+                placeholder.name = name;
+            }
+            return placeholder;
+        }
+
+        /// <summary>A load without a type of a data object: the ScriptableObject type that the path's last part names.</summary>
+        private static Type ScriptableType(string name)
+        {
+            if (_scriptableTypes == null)
+            {
+                _scriptableTypes = new Dictionary<string, Type>();
+                foreach (System.Reflection.Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
+                {
+                    if (assembly != typeof(Object).Assembly && assembly.GetReferencedAssemblies().All(a => a.Name != "Stubs"))
+                    {
+                        continue;
+                    }
+                    foreach (Type t in assembly.GetTypes())
+                    {
+                        if (typeof(ScriptableObject).IsAssignableFrom(t) && !t.IsAbstract && !t.ContainsGenericParameters)
+                        {
+                            _scriptableTypes.TryAdd(t.Name, t);
+                        }
+                    }
+                }
+            }
+            return _scriptableTypes.TryGetValue(name, out Type found) ? found : null;
+        }
+    }
+
+    public class TextAsset : Object
+    {
+        private readonly byte[] _bytes;
+
+        internal TextAsset(byte[] bytes)
+        {
+            _bytes = bytes;
+        }
+
+        public byte[] bytes => _bytes;
+
+        public string text => new UTF8Encoding(false).GetString(_bytes).TrimStart('\uFEFF');
+    }
+
+    /// <summary>No bundles can be read here: loading one fails.</summary>
+    public class AssetBundle : Object
+    {
+        public static AssetBundle LoadFromMemory(byte[] binary)
+        {
+            return null;
+        }
+
+        public Object LoadAsset(string name)
+        {
+            return null;
+        }
+
+        public void Unload(bool unloadAllLoadedObjects)
+        {
+        }
+    }
+}
