@@ -80,7 +80,7 @@ public abstract class BaseBannerPresenter : ViewPresenter, Banners.IBannerPresen
         // A timeout of 0.5 seconds or less turns auto-hide off.
         if (ShowTimeout > 0.5f && _isAutoHideEnabled)
         {
-            _coroutine.StartRoutine(AutoHide());
+            _coroutine.StartRoutine(AutoHide(), null);
         }
     }
 

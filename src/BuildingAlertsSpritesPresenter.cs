@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BuildingAlerts;
 using InputSystem;
 using UnityEngine;
 
@@ -179,7 +178,7 @@ public class BuildingAlertsSpritesPresenter: MonoBehaviour, IHasIdentifier, IInt
 
         foreach (var alertPresenter in _alertPresenters.Values)
         {
-            if (activeAlert.AlertType == alertPresenter.AlertType)
+            if (activeAlert != null && activeAlert.AlertType == alertPresenter.AlertType)
                 alertPresenter.Show(shouldPlaySound);
             else
                 alertPresenter.Hide();

@@ -1,5 +1,4 @@
 using System;
-using Corporations;
 using UnityEngine;
 using UnityEngine.UI;
 

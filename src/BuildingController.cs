@@ -3,7 +3,6 @@ using Content.Building;
 using Core.Messaging;
 using DependecyInjection;
 using DeliverySystem;
-using Extensions;
 using InventorySystem;
 using InventorySystem.Models;
 using PurchaseSystem;
@@ -13,7 +12,39 @@ using System.Linq;
 using System.Collections.Specialized;
 using UnityEngine;
 
-public interface IBuildingController : IController<BuildingState, BuildingType, BuildingsStatsData>, IStateOwner<BuildingState>, IPausable, IDeInitializable, ILockableObject<int> { }
+public interface IBuildingController : IController<BuildingState, BuildingType, BuildingsStatsData>, IStateOwner<BuildingState>, IPausable, IDeInitializable, ILockableObject<int>, IPricePurchasable, ISelectable
+{
+    string Id { get; }
+    IBuildingBehaviourController Behaviour { get; }
+    bool HasDefaultBehavior { get; }
+    string DisplayName { get; }
+    string Corporation { get; }
+    int InitialPrice { get; }
+    int ActualUpdatePrice { get; set; }
+    int UpgradePrice { get; }
+    float Footfall { get; }
+    float Suspicion { get; }
+    IReadOnlyProperty<bool, IBuildingController> IsBought { get; }
+    IReadOnlyProperty<int> CellsCount { get; }
+    IReadOnlyProperty<int> Level { get; }
+    BuildingType Type { get; }
+    IReadOnlyBuffs Buffs { get; }
+    IReadonlySlotCollection<AppliedItem> Items { get; }
+    IReadonlySlotCollection<IEmployee> Staff { get; }
+    IntProperty UnlockLevel { get; }
+    Property<GameConstants.BuildingConstants.BuildingLook> Look { get; }
+    bool IsLockedByType { get; set; }
+    BuildingsStatsData GetStatsData();
+    bool IsCanUpgrade();
+    void Upgrade();
+    void SetPrice(int price);
+    bool AddEmployee(IEmployee employee, int slot = -1);
+    void RemoveEmployee(IEmployee employee);
+    bool ContainsEmployee(IEmployee employee);
+    bool ContainsEmployee(IHuman human);
+    void AddItem(AppliedItem item, int slot);
+    void RemoveItem(AppliedItem item);
+}
 
 public class BuildingController : IBuildingController, ISelectable
 {
@@ -558,8 +589,8 @@ public class BuildingController : IBuildingController, ISelectable
         growSupeedBuff += sumIntelegence * GameConstants.BuildingConstants.GrowBonusPerStaffIntelligence;
         foreach (var item in Items.EnumerateValues())
         {
-            item.Type.Buffs.TryAffectValue(GameConstants.BuffTypes.Item_SaleBonus, ref saleBonus);
-            item.Type.Buffs.TryAffectValue(GameConstants.BuffTypes.Item_GrowSpeedBuff, ref growSupeedBuff);
+            item.Type.Buffs.TryAffectValue(GameConstants.BuffTypes.Item_SaleBonus, ref saleBonus, false);
+            item.Type.Buffs.TryAffectValue(GameConstants.BuffTypes.Item_GrowSpeedBuff, ref growSupeedBuff, false);
         }
 
         _buffs[GameConstants.BuffTypes.Item_SaleBonus] = saleBonus;

@@ -9,4 +9,14 @@ static public class BuildingExtensions
     {
         return building.Look.Value == GameConstants.BuildingConstants.BuildingLook.Inside;
     }
+
+    /// <summary>
+    /// The building's view in the city. Null when there is no city view.
+    /// </summary>
+    public static BuildingPresenter GetPresenter(this IBuildingController building)
+    {
+        return ViewController.Exists && ViewController.Instance.CityPresenter != null
+            ? ViewController.Instance.CityPresenter.GetBuildingForID(building.Id)
+            : null;
+    }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Content.Building;
 using DeliverySystem;
 using Object = UnityEngine.Object;
 

@@ -1,4 +1,5 @@
 using System;
+using Content.Building;
 
 /// <summary>
 /// Derives building stats from zone, type and size modifiers.

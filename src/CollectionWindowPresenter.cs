@@ -86,7 +86,7 @@ public class CollectionWindowPresenter : UIDataViewPresenter, IHasIdentifier, II
 		base.Show();
 		// Camera zoom is disabled and banners are blocked while the window is shown. Hide must
 		// undo both.
-		Game.Controller.Camera.TrySetEnableZoom(enable: false);
+		Game.Controller.Camera.TrySetEnableZoom(isEnable: false);
 		MonoSingleton<ViewController>.Instance.IsBannersBlocked.Set(value: true, broadcast: false);
 	}
 
@@ -95,7 +95,7 @@ public class CollectionWindowPresenter : UIDataViewPresenter, IHasIdentifier, II
 		// The dead-drop canvas is closed before base.Hide, so it never stays open after the window
 		// is gone.
 		_deadDropCanvas.Close();
-		Game.Controller.Camera.TrySetEnableZoom(enable: true);
+		Game.Controller.Camera.TrySetEnableZoom(isEnable: true);
 		MonoSingleton<ViewController>.Instance.IsBannersBlocked.Set(value: false, broadcast: false);
 		base.Hide();
 	}

@@ -5,6 +5,7 @@ using System.Linq;
 using QueueSlot = LiveQueueController<ConveyorContainer>.QueueToken;
 using System.Collections.ObjectModel.Extensions;
 using DeliverySystem;
+using static ConveyorEvent;
 using DependecyInjection;
 using System.Collections.Generic.Extensions;
 
@@ -187,6 +188,11 @@ public class ConveyorController : IAlertEventsProvider, IDeInitializable, IPosit
 		}
 	}
 	
+	public ConveyorPresenter GetPresenter()
+	{
+		return ConveyorPresenter.Find(this);
+	}
+
 	public override string ToString()
 	{
 		string warehouseId = Warehouse == null ? "<none>" : Warehouse.Building.Id + "|#" + _warehouseId;
@@ -612,7 +618,7 @@ public class ConveyorController : IAlertEventsProvider, IDeInitializable, IPosit
 
 	//--------------------------------------------------
 	ConveyorContainer _deliverCandidate;
-	Property<DeliverySystem.IEmployee> _assignedStaff = new Property<DeliverySystem.IEmployee>();
+	Property<IEmployee> _assignedStaff = new Property<IEmployee>();
 	
 	readonly Vector3Property _position = new Vector3Property();
 	readonly BoolProperty _canReceiveHarvest = new BoolProperty();

@@ -1,5 +1,4 @@
 using System;
-using TweenHelper;
 using UnityEngine;
 
 /// <summary>

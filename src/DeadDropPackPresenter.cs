@@ -100,7 +100,7 @@ public class DeadDropPackPresenter : ViewPresenter
 
     private void OnFinishProductRequestCallback(PurchaseSystem.PurchaseResult result)
     {
-        if (result.State == PurchaseSystem.TransactionState.Successful)
+        if (result.State == PurchaseSystem.PurchaseStates.Success)
         {
             // The bought message is posted before the suitcases are added to the user.
             Messaging.GlobalMessageBus.Post(this, new DeadDropBoughtMessage(_ddData.ItemsCount));

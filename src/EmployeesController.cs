@@ -7,7 +7,6 @@ using DependecyInjection;
 using GameRolesBehaviourSystem;
 using Core.Messaging;
 using UnityEngine;
-using ViewHelpers;
 
 public class EmployeesController : IDeInitializable, IEmployeesController, IController<UserEmployeesState, EmployeesData>, IStateOwner<UserEmployeesState> {
     private EmployeesData _employeesData;

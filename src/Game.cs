@@ -5,6 +5,7 @@ using Toolbox.Debugging;
 using Core.Data;
 using UnityEngine;
 using Notifications;
+using TycoonBuilder;
 
 public static class Game
 {

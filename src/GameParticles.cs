@@ -6,7 +6,7 @@ public class GameParticles
     /// The prefab is loaded from "Particles". It is positioned before parenting, and SetParent
     /// keeps the world position. The prefab needs a ParticleSystem in its children.
     /// </summary>
-    public static void PlayParticleAnimation(string particleFileName, Vector3 particePosition, Transform root = null, bool destroyOnFinish = true)
+    public static void PlayParticleAnimation(string particleFileName, Vector3 particePosition, Transform root = null, bool destroyOnFinish = true, System.Action onComplete = null)
     {
         var particlePrefab = LegacyResourceManager.LoadResourcesForObject<GameObject>(
             particleFileName, "Particles", true);
@@ -20,11 +20,14 @@ public class GameParticles
         particleSystem.Play();
 
         // The whole instance is destroyed after the system's duration, measured from this call.
-        if (destroyOnFinish)
+        if (destroyOnFinish || onComplete != null)
         {
             MonoSingleton<Director>.Instance.Scheduler.Schedule(go =>
                                                 {
-                                                    GameObject.Destroy(go as GameObject);
+                                                    if (destroyOnFinish)
+                                                        GameObject.Destroy(go as GameObject);
+                                                    if (onComplete != null)
+                                                        onComplete();
                                                 }, particleGameObject, particleSystem.duration);
         }
     }

@@ -11,6 +11,7 @@ using QuestsSystem;
 using Toolbox;
 using Toolbox.Debugging;
 using DeadDrop.Static;
+using Gameplay.Infrastructure.Cities.StaticData;
 using TutorialSystem;
 using TutorialSystem.Models;
 using Core.Analytics;

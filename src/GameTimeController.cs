@@ -1,6 +1,4 @@
 using Core.Messaging;
-using Core.Timer;
-using Core.Utils;
 
 #if UNITY_EDITOR
 #endif

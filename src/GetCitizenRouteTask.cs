@@ -4,7 +4,6 @@ using GameRolesBehaviourSystem;
 using static Game;
 using PathfindingSystem;
 using UnityEngine;
-using Utilities.Extension;
 
 /// <summary>
 /// Chooses what a citizen does at a crossroad: removal, leaving through a funnel, heading to a

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using NotificationScripts;
+using PlantsModels;
 using UnityEngine;
 
 /// <summary>
@@ -39,6 +41,7 @@ public class GrowHouseBehaviourPresenter : BuildingBehaviourPresenter<GrowHouseB
         Controller.Planters.CollectionChanged += Controller_Planters_CollectionChanged;
 
         MonoSingleton<WindowsPool>.Instance.CurrentWindow.ValueChanged += OnWindowOpened;
+        NotificationCenter.Instance.AddObserver(HandlePlanterTappedNotification, "PlanterTappedNotification", true);
         
         _yawnAudioController = new BuildingStaffYawnAudioController(Controller.Building);
         _yawnAudioController.Start();
@@ -158,6 +161,35 @@ public class GrowHouseBehaviourPresenter : BuildingBehaviourPresenter<GrowHouseB
         if (type == WindowType.ProductSelectWindow)
         {
         }
+    }
+
+    /// <summary>
+    /// A tap on an empty planter of this building opens the strain picker linked to that planter,
+    /// showing the tapped strain and the planter's buffs.
+    /// </summary>
+    private void HandlePlanterTappedNotification(Notification notification)
+    {
+        var planter = notification.Sender as PlanterPresenter;
+        if (planter == null || !_planters.Contains(planter) || planter.Controller.CurrentPlant != null)
+        {
+            return;
+        }
+
+        var window = MonoSingleton<WindowsPool>.Instance.GetWindowControllerByType(WindowType.ProductSelectWindow) as ProductSelectWindowController;
+        if (window == null)
+        {
+            window = new ProductSelectWindowController(WindowsPriority.MiddlePriority);
+            window.Init();
+        }
+        window.SetLinkedPlanter(planter);
+        MonoSingleton<WindowsPool>.Instance.ShowWindow(window);
+        window.SetSelected(notification.Data["StrainKey"] as PlantStrain);
+        window.UpdateBuffs(notification.Data["buffs"] as Buffs);
+    }
+
+    private void OnDestroy()
+    {
+        NotificationCenter.Instance.RemoveObserver(HandlePlanterTappedNotification, "PlanterTappedNotification");
     }
 
     private void AddPlanter(IPlanterController controller, GameObject prefab, PlanterPlaceInfo placeInfo, bool shouldPlayShowAnimation = false)

@@ -1,6 +1,5 @@
 using Behaviour;
 using Core.Messaging;
-using HumansModels;
 using UnityEngine;
 
 

@@ -39,8 +39,8 @@ public class HistoryLogItemPresenter : ViewPresenter
 	{
 		_crewRecon = crew;
 		_historyLogText = historyLog;
-		_timeLogLabel.SetText(time, rewriteCaptions: false);
-		_historyLogLabel.SetText(historyLog, rewriteCaptions: false);
+		_timeLogLabel.SetText(time, isUpperCase: false);
+		_historyLogLabel.SetText(historyLog, isUpperCase: false);
 		_isUseTimer = needToShowTimer;
 		if (needToShowTimer)
 		{
@@ -86,7 +86,7 @@ public class HistoryLogItemPresenter : ViewPresenter
 			// The update reschedules itself each tick, so it stops once time reaches zero, the
 			// timer is turned off, or the label rejects the text.
 			_decisionSchedular = MonoSingleton<Director>.Instance.Scheduler.Schedule(OnDecisionTimerUpdate, 0.5f);
-			if (!_historyLogLabel.SetText($"{_historyLogText} {remainingTime:D}s", rewriteCaptions: false))
+			if (!_historyLogLabel.SetText($"{_historyLogText} {remainingTime:D}s", isUpperCase: false))
 			{
 				MonoSingleton<Director>.Instance.Scheduler.UnSchedule(_decisionSchedular);
 				SetDefaultHistoryLogText();
@@ -109,6 +109,6 @@ public class HistoryLogItemPresenter : ViewPresenter
 
 	private void SetDefaultHistoryLogText()
 	{
-		_historyLogLabel.SetText(_historyLogText, rewriteCaptions: false);
+		_historyLogLabel.SetText(_historyLogText, isUpperCase: false);
 	}
 }

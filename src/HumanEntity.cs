@@ -4,7 +4,6 @@ using System.Collections.ObjectModel.Extensions;
 using Celebrities;
 using Core.Messaging;
 using DependecyInjection;
-using EventsSubsystem;
 using InventorySystem;
 using InventorySystem.Models;
 using PurchaseSystem;

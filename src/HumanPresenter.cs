@@ -5,6 +5,7 @@ using PathfindingSystem;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using Spine.Unity;
 using UnityEngine;
 
 /// <summary>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Spine.Unity;
 using UnityEngine;
 using Object = UnityEngine.Object;
 

@@ -450,7 +450,7 @@ public class HumanSpawnController
 
             CrossRoad cr = behaviour.CurrentRoadConnection.Connection.ToCrossRoad;
             countCross2 = usedCrossRoad.FindAll((c) => { return c == cr; }).Count;
-        } while (behaviour.CurrentRoadConnection.Connection.Type != TrackConnection.ConnectionType.Lane || countCross >= countCross2);
+        } while (behaviour.CurrentRoadConnection.Connection.Type != TypeConnection.Distributed || countCross >= countCross2);
 
         busyCrossRoad[behaviour.CurrentRoadConnection.Connection.ToCrossRoad] += 1;
     }

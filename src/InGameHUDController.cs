@@ -3,13 +3,18 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Collections.Generic.Extensions;
 using System.Linq;
-using Data;
 using UnityEngine;
 using UnityEngine.UI;
 
 public class InGameHUDController : RootPanelController
 {
 	public delegate void BackButtonClick();
+
+	public enum HUDViewState
+	{
+		OutsideView = 0,
+		InsideView = 1
+	}
 
 	[SerializeField]
 	private ExpandableMenuPresenter _expandableMenuPresenter;
@@ -202,15 +207,20 @@ public class InGameHUDController : RootPanelController
 		}
 	}
 
+	public void SetState(HUDViewState state)
+	{
+		SetState((int)state);
+	}
+
 	public void SetMenuButtonsActivity(bool state)
 	{
 		if (state)
 		{
-			_expandableMenuPresenter.ExpandMenu(quickReaction: false);
+			_expandableMenuPresenter.ExpandMenu(animated: true);
 		}
 		else
 		{
-			_expandableMenuPresenter.CollapseMenu(quickReaction: false);
+			_expandableMenuPresenter.CollapseMenu(animated: true);
 		}
 	}
 
@@ -298,7 +308,7 @@ public class InGameHUDController : RootPanelController
 			// flag was set in OnReconStateChange.
 			_reconAlertedActiveHuman = _reconAlertedFinishedHumans[0];
 			base.StartCoroutine(ShowReconWindowWithDelay(_reconAlertedFinishedHumans[0], 0.5f));
-			Game.Controller.FindHumanHint(_reconAlertedActiveHuman, performByClick: true, showWindow: true, showArrow: true);
+			Game.Controller.FindHumanHint(_reconAlertedActiveHuman, true, true, true);
 			UpdateReconAlertButtonView();
 		}
 		else
@@ -329,7 +339,7 @@ public class InGameHUDController : RootPanelController
 			}
 			if (flag4)
 			{
-				Game.Controller.FindHumanHint(_reconAlertedActiveHuman, performByClick: true, showWindow: true, showArrow: true);
+				Game.Controller.FindHumanHint(_reconAlertedActiveHuman, true, true, true);
 			}
 			UpdateReconAlertButtonView();
 		}

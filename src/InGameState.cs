@@ -111,7 +111,7 @@ public class InGameState : State
     {
         _time.LogTime("InGame scene loaded");
 
-        MonoSingleton<WindowsPool>.Instance.ClearWindowsList();
+        MonoSingleton<WindowsPool>.Instance.ClearWindowsList(true);
 
 		// Replaces the controller created in Start once the scene has loaded.
 		_loadingUIController = new LoadingUIController();

@@ -1,6 +1,5 @@
 using System;
 using InventorySystem.Models;
-using InventorySystem.UI.WindowScripts;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;

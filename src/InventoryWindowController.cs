@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using DeadDrops;
 using GameConstants;
 using InventorySystem.Models;
 

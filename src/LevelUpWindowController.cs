@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Core.Messaging;
 using RewardSystem;
 using InventorySystem.Models;
-using Experiences;
 using UnityEngine;
 using Convert = System.Convert;
 

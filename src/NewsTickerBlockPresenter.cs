@@ -1,4 +1,3 @@
-using Packages.CoreWrapper.Runtime.Ultility;
 using UnityEngine;
 using UnityEngine.UI;
 

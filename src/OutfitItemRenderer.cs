@@ -1,5 +1,3 @@
-using Analytics.Collections;
-using ClipScripts;
 using Spine.Unity;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,5 +1,4 @@
 using Core.Data;
-using UnityEngine.Assertions;
 
 /// <summary>
 /// Switches a tutorial zone between its original and its overridden form in one step, then

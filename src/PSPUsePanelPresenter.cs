@@ -1,4 +1,5 @@
 using Core.Messaging;
+using UnityEngine;
 using PlantsModels;
 
 /// <summary>

@@ -100,7 +100,7 @@ public class PlantGrowProcessWindowPresenter : UIDataViewPresenter
 		// With no staff assigned, the button is always Disabled whatever the stored flag is.
 		if (_isHumanAssigned)
 		{
-			AutoplantingState state = (!autoplanting) ? AutoplantingState.Disable : AutoplantingState.Enable;
+			AutoplantingState state = (!autoplanting) ? AutoplantingState.Enabled : AutoplantingState.Turned;
 			_autoplantingButton.SetState(state);
 		}
 		else

@@ -35,7 +35,7 @@ public class PlanterController : IAlertEventsProvider, IDeInitializable, IPositi
 
 	public event Action<IPlant> OnPlantStrainAdded;
 
-	IReadOnlyProperty<bool, IPlanterController> ISelectable<IPlanterController>.IsSelected
+	IReadOnlyProperty<bool> ISelectable.IsSelected
 	{
 		get { return _isSelected; }
 	}
@@ -108,6 +108,8 @@ public class PlanterController : IAlertEventsProvider, IDeInitializable, IPositi
 			DetachStaff(_assignedStaff.Value);
 		}
 		_assignedStaff.Set(e);
+		TryHarvestByStaff();
+		TryPlantByStaff();
 	}
 
 	/// <summary>
@@ -121,9 +123,22 @@ public class PlanterController : IAlertEventsProvider, IDeInitializable, IPositi
 		}
 	}
 
+	/// <summary>
+	/// A Staff-post employee at the planter harvests a grown plant and, with autoplanting on,
+	/// plants the last strain again into the empty planter.
+	/// </summary>
 	private void TryHarvestByStaff()
 	{
+		if (HasWorkingStaff() && CanHarvest())
+		{
+			Harvest();
+		}
     }
+
+	private bool HasWorkingStaff()
+	{
+		return _assignedStaff.Value != null && _assignedStaff.Value.Human.Post.Value == HumanCharacteristic.Post.Staff;
+	}
 
     public bool CanHarvest()
     {
@@ -134,6 +149,15 @@ public class PlanterController : IAlertEventsProvider, IDeInitializable, IPositi
 
     private void TryPlantByStaff()
     {
+        if (HasWorkingStaff() && Autoplanting.Value && CurrentPlant == null && CanPlant())
+        {
+            Plant();
+        }
+    }
+
+    private void Autoplanting_OnValueChanged(bool autoplanting)
+    {
+        TryPlantByStaff();
     }
 
     public string Id { get; private set; }
@@ -180,7 +204,7 @@ public class PlanterController : IAlertEventsProvider, IDeInitializable, IPositi
 
 	public IAlertEventsProvider AlertsQueue { get { return this; } }
 
-	public IReadOnlyProperty<bool> IsSelected { get { return _isSelected; } }
+	public IReadOnlyProperty<bool, IPlanterController> IsSelected { get { return _isSelected; } }
 
     /// <summary>
     /// Uses the plant's buffs while a plant exists, and the building's buffs otherwise.
@@ -205,6 +229,7 @@ public class PlanterController : IAlertEventsProvider, IDeInitializable, IPositi
         // HasPlant.Set.
         HasPlant = new Property<bool>();
         Autoplanting = new Property<bool>(state.Autoplanting);
+        Autoplanting.ValueChanged += Autoplanting_OnValueChanged;
         GlobalPosition = new Vector3Property();
         Id = state.Id;
         // The restored plant gets _buildingBuffs, so building buffs have to be set before Init, as
@@ -279,6 +304,7 @@ public class PlanterController : IAlertEventsProvider, IDeInitializable, IPositi
 		if(PlanterEvent != null) PlanterEvent(this, new PlanterEvent() { Type = PlanterEventType.GrowCompleted});
 		RaiseUpdateAlerts();
 		PlaySecateurSfx();
+		TryHarvestByStaff();
 	}
 
 	private void Plant_WateringPeriodActive_OnValueChanged(bool value)
@@ -325,6 +351,7 @@ public class PlanterController : IAlertEventsProvider, IDeInitializable, IPositi
         if (PlanterEvent != null)
             PlanterEvent(this, new PlanterEvent() { Type = PlanterEventType.Harvested });
         RaiseUpdateAlerts();
+        TryPlantByStaff();
 	}
 
 	/// <summary>

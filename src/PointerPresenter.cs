@@ -18,7 +18,7 @@ public class PointerPresenter: ViewPresenter
     [SerializeField]
     private List<GameObject> _objectsForHide;
     [SerializeField]
-    private List<Behaviour> _componentsForHide;
+    private List<UnityEngine.Behaviour> _componentsForHide;
 
     public void SetLowerPriority()
     {

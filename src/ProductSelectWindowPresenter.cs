@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using PlantsModels;
 using static Game;
-using UI;
 using NotificationScripts;
 using System.Collections;
 

@@ -1,6 +1,4 @@
-using Logic;
 using System.Collections.Generic;
-using UI.Levels;
 using UnityEngine;
 
 /// <summary>

@@ -99,7 +99,7 @@ public class ProgressPanelPresenter : UIDataViewPresenter
 		UpdateProgressLabel();
 	}
 
-	public void SetProgress(int currentProgress, int maxProgress, bool isAnimated)
+	public void SetProgress(int currentProgress, int maxProgress, bool isAnimated = false)
 	{
 		_currentProgress = currentProgress;
 		_maxProgress = maxProgress;

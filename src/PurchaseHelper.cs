@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core.Notifications;
 using Core.Serialization;
 using InputSystem;
 using PurchaseSystem;

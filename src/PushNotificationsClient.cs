@@ -1,5 +1,4 @@
 using System;
-using Core.Google.Analytics;
 using PlayFab;
 using PlayFab.ClientModels;
 using UnityEngine;

@@ -142,7 +142,7 @@ public class ReconInventorySlotButtonPresenter : UIButtonPresenter
 		{
 			itemCardWindowController.SetPriority(17);
 		}
-		itemCardWindowController.UpdateItemData(_item.Item, showShop: false);
+		itemCardWindowController.UpdateItemData(_item.Item, needShowMarketPanel: false);
 		MonoSingleton<WindowsPool>.Instance.ShowWindow(itemCardWindowController);
 	}
 
@@ -158,7 +158,7 @@ public class ReconInventorySlotButtonPresenter : UIButtonPresenter
 		{
 			seedCardWindowController.SetPriority(17);
 		}
-		seedCardWindowController.UpdateSeedInfoData(_item.Seed.Strain, showShop: false);
+		seedCardWindowController.UpdateSeedInfoData(_item.Seed.Strain, needShowMarketPanel: false);
 		MonoSingleton<WindowsPool>.Instance.ShowWindow(seedCardWindowController);
 	}
 }

@@ -214,7 +214,7 @@ public class ReconPresenter : MonoBehaviour
         return poses;
     }
 
-    public WaypointController[] GetRoute(CrewReconBehaviour bHuman, int start, int count)
+    public WaypointController[] GetRoute(CrewReconBehaviour bHuman, int start = 1, int count = 4)
     {
         WaypointController[] poses = null;
         WaypointController exactPose = new ExactPositionWaypointController(Game.Controller.City.CityPathfindingSystem, bHuman.Controller.Position.Value);

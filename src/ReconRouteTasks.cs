@@ -1,5 +1,4 @@
 using System;
-using Behaviour.Tasks;
 using CoreEditor;
 using GameRolesBehaviourSystem;
 using static Game;

@@ -7,8 +7,6 @@ using System.Diagnostics;
 using System.Linq;
 using DependecyInjection;
 using GameRolesBehaviourSystem;
-using HumanItems;
-using UI;
 using UnityEngine;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;

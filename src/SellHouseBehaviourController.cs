@@ -9,12 +9,10 @@ using Core.Messaging;
 using DeliverySystem;
 using GameConstants;
 using InventorySystem.Models;
-using InventorySystem.View;
 using NotificationScripts;
 using PlantsModels;
 using UnityEngine;
 using UnityEngine.UI;
-using VersionControlScripts;
 
 public class SellHouseBehaviourController : IAlertEventsProvider, IBuildingBehaviour, IBuildingBehaviourController,
     IDeInitializable, IStateOwner<BuildingBehaviourState>, DeliverySystem.IHarvestDeliveryDestination,

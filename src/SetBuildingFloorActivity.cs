@@ -31,11 +31,11 @@ public class SetBuildingFloorActivity : TreeNode
 						{
 								if (ActionType == SetDoubleTap.ActionTypes.Disable)
 								{
-										Game.Interaction.DisableInteractive(floorPresenter.Id);
+										Game.Interaction.DisableInteractive(new[] { floorPresenter.Id });
 								}
 								else
 								{
-										Game.Interaction.EnableInteractive(floorPresenter.Id);
+										Game.Interaction.EnableInteractive(new[] { floorPresenter.Id });
 								}
 						}
 						else

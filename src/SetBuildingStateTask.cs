@@ -1,5 +1,6 @@
 using System;
 using Behaviour;
+using Content.Building;
 using Core;
 using Core.Data;
 using Core.Serialization;

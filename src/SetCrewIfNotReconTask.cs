@@ -1,6 +1,5 @@
 using System;
 using Behaviour;
-using Core.Content;
 using Core.Data;
 using CoreEditor;
 using GameRolesBehaviourSystem;

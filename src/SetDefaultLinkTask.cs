@@ -1,6 +1,5 @@
 using Behaviour;
 using Core;
-using Core.Controller;
 using Core.Data;
 using CoreEditor;
 using DeliverySystem;

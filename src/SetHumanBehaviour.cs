@@ -1,6 +1,6 @@
 using System;
 using Behaviour;
-using Core;
+using Core.Data;
 
 [Serializable]
 [CoreEditor.Category("Human")]

@@ -1,4 +1,3 @@
-using Behaviour.Tasks;
 using CoreEditor;
 using GameRolesBehaviourSystem;
 using static Game;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Recon;
 
 [System.Serializable]
 [CoreEditor.Category("GameState")]

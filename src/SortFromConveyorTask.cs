@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using FourDirectionConveyor;
-using Utils;
 using CoreEditor;
 
 [System.Serializable]
@@ -107,7 +105,7 @@ public class SortFromConveyorTask : HumanTask
 
             int d = _conveyor.QueueSlots[i].Item.GetCurrentDemand();
 
-            if (_conveyor.SortingType == ConveyorSortingType.HightDemand)
+            if (_conveyor.SortingType == ConveyorSortingType.HighDemand)
             {
                 if (d < min && index > i)
                 {

@@ -1,6 +1,5 @@
 using PathfindingSystem;
 using UnityEngine;
-using Utility;
 using System.Collections.Generic;
 using GameRolesBehaviourSystem;
 

@@ -1,5 +1,4 @@
 using Behaviour;
-using Utils;
 using UnityEngine;
 using System;
 using CoreEditor;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Utils;
 using CoreEditor;
 
 [System.Serializable]
@@ -60,6 +59,7 @@ public class StayInQueueTask : HumanTask
 
             _inQueueHandler.OnStateChanged += QueueSlotHandler_OnStateChanged;
             _stayingInQueue = true;
+            _firstInQueue = _inQueueHandler.Position == 0;
             return SetState(Behaviour.NodeState.Running);
         }
         else if (_firstInQueue)
@@ -80,7 +80,7 @@ public class StayInQueueTask : HumanTask
 	{
 		// A closed slot drops the token, and the task fails on the next tick. Reaching position 0
 		// unsubscribes but keeps the token.
-		if (handler.State == LiveQueueController.QueueTokenState.slotClosed)
+		if (handler.State == LiveQueueController<IHuman>.QueueTicketStates.None)
 		{
 			// task failed
 			_inQueueHandler.OnStateChanged -= QueueSlotHandler_OnStateChanged;

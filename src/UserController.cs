@@ -123,8 +123,8 @@ public class UserController : IDeInitializable, IPausable, IUserController, ICon
 		_planting.Init(state.Planting, staticData.Plants);
 		_wallet.Init(state.CurrencyValue);
 		_demands.Init(state.DemandsToE, staticData.Demands);
-		_deadDrops.Init(state.DeadDrops, staticData.DeadDropData);
 		_humans.Init(state.Humans, staticData.Humans, staticData.PeopleStaticData, staticData.Celebrities);
+		_deadDrops.Init(state.DeadDrops, staticData.DeadDropData);
 		_employees.Init(state.Employees, staticData.Employees);
 		// Purchases and PurchasesProvider are null until this line has run.
 		_hardPurchases = PurchaseAdapter.CreateHardCurrencyAdapter(state.Purchases);

@@ -5,7 +5,6 @@ using Toolbox;
 using Core.Messaging;
 using Core.Data;
 using RewardSystem;
-using RewardSystem.Models;
 using QuestsSystem;
 using PlantsModels;
 using UnityEngine;

@@ -6,10 +6,10 @@ using System.Collections.Specialized;
 using System.Linq;
 using Core.Audio;
 using DependecyInjection;
-using Extensions;
 using static GameConstants.BuildingAlerts;
 using UnityEngine;
 using BuildingConstants = GameConstants.BuildingConstants;
+using Log = Logger;
 
 public class WarehouseBehaviourController : IAlertEventsProvider, IWarehouseBehaviour
 {

@@ -1,9 +1,6 @@
 using System;
-using Corporations;
 using Core.Messaging;
-using RewardSystem;
 using InventorySystem.Models;
-using Experiences;
 
 public class WarehouseLinkingWindowController : BaseWindowController
 {

@@ -1,7 +1,6 @@
 using Core.Serialization;
 using PlayFab;
 using PlayFab.ClientModels;
-using PlayFab.Internal;
 using System;
 
 namespace DataManagement

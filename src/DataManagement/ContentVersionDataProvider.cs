@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using PlayFab.Internal;
 using UnityEngine;
 using Core.Serialization;
 using System.Collections.Generic;

@@ -8,6 +8,15 @@ namespace DataManagement
 {
     public class DownloadableContentDataProvider : ContentStorageDataProvider<Resource>
     {
+        public override void Get(string key, SuccessResultHandler resultCallback, DataProvider.ErrorResultHandler errorCallback)
+        {
+            GetDownloadFileURL(key, url => ExecuteRequest(url, null, www =>
+            {
+                if (resultCallback != null)
+                    resultCallback(new RString(key, www.text));
+            }, errorCallback), errorCallback);
+        }
+
         /// <summary>
         /// Writes the payload under key, replacing any file already stored there.
         /// </summary>

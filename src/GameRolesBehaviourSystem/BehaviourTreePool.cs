@@ -17,7 +17,7 @@ namespace GameRolesBehaviourSystem
             if (!BehaviourTreesPrototypes.ContainsKey(resourceKey))
             {
                 var behaviourresString =
-                    ((IDynamicContext)MonoSingleton<AppResources>.Instance.ResourceManager).Evaluate(resourceKey).ToString();
+                    ((IDynamicContext)MonoSingleton<AppResources>.Instance.ResourceManager).Evaluate(resourceKey)?.ToString();
                 if (!string.IsNullOrEmpty(behaviourresString))
                 {
                     var loadedBehaviourTree=Serializer.DeSerializeFromString<BehaviourTree>(behaviourresString);

@@ -1,13 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Core.BehaviourTrees;
 using Core.Data;
 using Celebrities;
-using Core.Services;
 using UnityEngine;
 using DependecyInjection;
-using GameExtensions;
 
 namespace GameRolesBehaviourSystem
 {
@@ -505,7 +502,7 @@ namespace GameRolesBehaviourSystem
 		{
 			SetState(ReconStates.None);
 
-			_reconEndTime = _recon.Now();
+			_reconEndTime = ReconDuration;
 
 			if (_stranger != null)
 			{
@@ -1656,7 +1653,7 @@ namespace GameRolesBehaviourSystem
 
 			public override ReconStates Type
 			{
-				get { return ReconStates.None; }
+				get { return ReconStates.PreJail; }
 			}
 			public override void Start()
 			{
@@ -1672,7 +1669,7 @@ namespace GameRolesBehaviourSystem
 
 			public override ReconStates Type
 			{
-				get { return ReconStates.None; }
+				get { return ReconStates.PreHospital; }
 			}
 			public override void Start()
 			{

@@ -35,7 +35,7 @@ public class ReconRouteController
 
 	public void Disable()
 	{
-		_humanPresenter.Waypoint.ValueChanged -= Waypoint_OnValueChanged;
+		_humanPresenter.HumanMovementComponent.TargetWaypoint.ValueChanged -= Waypoint_OnValueChanged;
 	}
 	
 	/// <summary>
@@ -76,7 +76,7 @@ public class ReconRouteController
 		// Moves on only while a later point exists; at the last index it disables instead.
 		if (_route != null && _route.Length > 0 && _cuurentIndex < _route.Length - 1)
 		{
-			_humanPresenter.Waypoint.Set(_route[++_cuurentIndex], false);
+			_humanPresenter.Waypoint.Set(_route[++_cuurentIndex]);
 			if (_cuurentIndex >= _route.Length)
 			{
 				Disable();
@@ -167,7 +167,7 @@ namespace GameRolesBehaviourSystem
 		public HumanBehaviourState GetState()
 		{
 			// Always returns a fresh state object; nothing from this instance is copied into it.
-			var state = new ReconBehaviourState();
+			var state = new PolicemanBehaviourState();
 			return state;
 		}
 

@@ -1,6 +1,5 @@
 using System;
 using Core.Data;
-using Core.DataBinding;
 using DependecyInjection;
 using InventorySystem.Models;
 using PlantsModels;
@@ -98,7 +97,7 @@ namespace GameRolesBehaviourSystem
 
 		public void AddSoftCurrency(int count)
 		{
-			_softCurrency.Set(_softCurrency.Value + count, false);
+			_softCurrency.Set(_softCurrency.Value + count);
 		}
 
 		/// <summary>
@@ -146,7 +145,7 @@ namespace GameRolesBehaviourSystem
 				_items.Reset(i);
 			}
 			_current = 0;
-			_softCurrency.Set(0, false);
+			_softCurrency.Set(0);
 		}
 	}
 }

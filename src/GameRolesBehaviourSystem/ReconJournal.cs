@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Collections.Generic.Extensions;
 using Core.Data;
-using Core.DataBinding;
 using System;
 using System.Linq;
 

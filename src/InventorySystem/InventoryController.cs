@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Controller;
 using Core.Messaging;
 using DependecyInjection;
 using Extensions;
@@ -8,7 +7,6 @@ using InventorySystem.Models;
 using NotificationScripts;
 using PurchaseSystem;
 using UnityEngine;
-using UnityEngine.Assertions;
 
 
 namespace InventorySystem
@@ -262,7 +260,7 @@ namespace InventorySystem
                 BuyableItems.Clear();
                 for (int i = 0; i < data.Items.Count; i++)
                 {
-                    if (data.Items[i].Rarity == ItemRarity.Common)
+                    if (data.Items[i].Rarity == GameConstants.Rarity.Common)
                         BuyableItems[data.Items[i].Id] = new BuyableItem(this, data.Items[i]);
                 }
             }

@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using Core;
-using Core.Data.Implementation;
 using Core.Serialization;
 using Spine;
+using Spine.Unity;
 using UnityEngine;
 
 namespace PeopleEditor

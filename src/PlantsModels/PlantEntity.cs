@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GameConstants;
-using Global;
 using Core.Messaging;
 
 namespace PlantsModels

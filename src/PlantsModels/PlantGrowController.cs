@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using GameConstants;
-using Global;
 using UnityEngine;
 
 namespace PlantsModels

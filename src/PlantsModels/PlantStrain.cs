@@ -1,7 +1,4 @@
 using System;
-using Core.Purchasing;
-using Core.Utils;
-using Global;
 using UnityEngine;
 using System.Collections.Generic;
 using GameConstants;

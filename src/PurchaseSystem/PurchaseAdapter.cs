@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Core.Serialization;
-using Core.Win;
 using PurchaseSystem.Managers;
 using PurchaseSystem.Providers;
 using QuestsSystem;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel.Extensions;
-using Core.Entities;
 using Core.Messaging;
 using DependecyInjection;
 using Toolbox.MiscTools;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using RewardSystem;
-using UnityEngine.Assertions;
 
 namespace QuestsSystem
 {

@@ -15,7 +15,7 @@ namespace QuestsSystem
         /// <summary>
         /// List of all quest with their series and reward info
         /// </summary>
-        public List<QuestPrototype> Prototypes;
+        public List<QuestPrototype> Prototypes = new List<QuestPrototype>();
 
         /// <summary>
         /// Default cooldown is one day, 86400 seconds. It is kept as int seconds for serialization,

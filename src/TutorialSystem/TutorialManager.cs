@@ -4,13 +4,9 @@ using System.Linq;
 using Behaviour;
 using Core;
 using Core.Data;
-using Core.Data.Resources;
 using Core.Messaging;
 using Core.Serialization;
-using Tutorial;
 using TutorialSystem.PersistantTasks;
-using UI;
-using UI.Pointer;
 using UnityEngine;
 
 namespace TutorialSystem

@@ -7,8 +7,8 @@ namespace TycoonBuilder
 	using Core.Data;
 	using Core.Localization;
 	using Core.Messaging;
-	using Core.Popups.Messaging;
 	using DependecyInjection;
+	using Gameplay.Infrastructure.Cities.Controllers;
 	using GameRolesBehaviourSystem;
 	using InputSystem;
 	using TutorialSystem;
@@ -491,6 +491,11 @@ namespace TycoonBuilder
 			ShowOutsideView();
 		}
 
+		void Hud_OnNewsButtonClick()
+		{
+			_bannersController.ShowNewsBanner();
+		}
+
 		private void WatchTutorCommand()
 		{
 			Messaging.GlobalMessageBus.Post(this, new TutorialWatchMessage("game controller"));
@@ -632,6 +637,10 @@ namespace TycoonBuilder
 				InGameHUDController.Init();
 
 				InGameHUDController.OnBackButtonClick += Hud_OnBackToMapButtonClick;
+				InGameHUDController.OnLinkButtonClicked += _uiController.OpenWarehouseLinkingWindow;
+				InGameHUDController.OnNewsButtonClick += Hud_OnNewsButtonClick;
+				InGameHUDController.OnInfoButtonClick += _uiController.OpenInfoWindow;
+				InGameHUDController.OnStaffButtonClick += _uiController.OpenStaffWindow;
 
 				_questsRewardController = hud.GetComponent<QuestsRewardNotificationController>();
 				if(_questsRewardController)
@@ -645,6 +654,10 @@ namespace TycoonBuilder
 		{
 			// This assumes SetupMainUI found the HUD.
 			InGameHUDController.OnBackButtonClick -= Hud_OnBackToMapButtonClick;
+			InGameHUDController.OnLinkButtonClicked -= _uiController.OpenWarehouseLinkingWindow;
+			InGameHUDController.OnNewsButtonClick -= Hud_OnNewsButtonClick;
+			InGameHUDController.OnInfoButtonClick -= _uiController.OpenInfoWindow;
+			InGameHUDController.OnStaffButtonClick -= _uiController.OpenStaffWindow;
 			InGameHUDController.Destroy();
 
 			if (_questsRewardController)

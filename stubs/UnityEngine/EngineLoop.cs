@@ -223,7 +223,7 @@ namespace UnityEngine
         {
             try
             {
-                return Activator.CreateInstance(type, true);
+                return FillSerializedCollections(Activator.CreateInstance(type, true));
             }
             catch (MissingMethodException)
             {
@@ -234,6 +234,31 @@ namespace UnityEngine
                 Debug.LogException(e.InnerException ?? e);
                 return null;
             }
+        }
+
+        /// <summary>Unity's serializer never leaves a serialized list or array of the game's types null.</summary>
+        private static object FillSerializedCollections(object instance)
+        {
+            for (Type t = instance.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), false);
+                    if (!serialized || f.IsInitOnly || f.IsNotSerialized || f.GetValue(instance) != null)
+                    {
+                        continue;
+                    }
+                    if (f.FieldType.IsArray)
+                    {
+                        f.SetValue(instance, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                    }
+                    else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))
+                    {
+                        f.SetValue(instance, Activator.CreateInstance(f.FieldType));
+                    }
+                }
+            }
+            return instance;
         }
 
         #region Objects

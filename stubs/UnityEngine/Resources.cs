@@ -130,6 +130,8 @@ namespace UnityEngine
         public byte[] bytes => _bytes;
 
         public string text => new UTF8Encoding(false).GetString(_bytes).TrimStart('\uFEFF');
+
+        public override string ToString() => text;
     }
 
     /// <summary>No bundles can be read here: loading one fails.</summary>

@@ -75,7 +75,7 @@ namespace UnityEngine
             set { rotation = Quaternion.LookRotation(value); }
         }
 
-        private Vector3 LossyScale => (object)_parent == null ? _localScale : Vector3.Scale(_parent.LossyScale, _localScale);
+        internal Vector3 LossyScale => (object)_parent == null ? _localScale : Vector3.Scale(_parent.LossyScale, _localScale);
 
         public Transform parent
         {

@@ -10,6 +10,11 @@ namespace UnityEngine
         public float y;
         public float z;
 
+        public float this[int index]
+        {
+            get { return index == 0 ? x : index == 1 ? y : z; }
+        }
+
         public Vector3(float x, float y, float z)
         {
             this.x = x;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Core.Data;
-using Core.Utility;
 
 public static class RendererExtensions
 {

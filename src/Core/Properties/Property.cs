@@ -9,9 +9,9 @@ public class Property<T> : ReadonlyProperty<T>
     }
 
     /// <summary>
-    /// Returns false, and notifies nobody, when the value is already equal.
+    /// Returns whether the value changed; an equal value notifies only when broadcast.
     /// </summary>
-    public bool Set(T value, bool broadcast = true)
+    public bool Set(T value, bool broadcast = false)
     {
         return Change(value, broadcast);
     }

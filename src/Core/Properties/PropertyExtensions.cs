@@ -22,6 +22,11 @@ public static class PropertyExtensions
         property.ValueChanged -= handler;
     }
 
+    public static void Detach<T>(this IReadOnlyProperty<T> property, Action handler)
+    {
+        property.Changed -= handler;
+    }
+
     public static bool Set<T>(this Property<T> property, T value, bool notifyListeners)
     {
         return property.Set(value, broadcast: notifyListeners);

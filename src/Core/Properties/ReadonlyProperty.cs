@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// Subscribers are notified only when the value really changes, and only if the change is
+/// Subscribers are notified when the value changes, and also for an equal value when the set is
 /// broadcast.
 /// </summary>
 public abstract class ReadonlyProperty<T> : IReadOnlyProperty<T>
@@ -25,16 +25,16 @@ public abstract class ReadonlyProperty<T> : IReadOnlyProperty<T>
 
     protected bool Change(T value, bool broadcast)
     {
-        if (IsEquals(value))
+        bool changed = !IsEquals(value);
+        if (changed)
         {
-            return false;
+            _value = value;
         }
-        _value = value;
-        if (broadcast)
+        if (changed || broadcast)
         {
             OnChanged();
         }
-        return true;
+        return changed;
     }
 
     protected virtual bool IsEquals(T another)

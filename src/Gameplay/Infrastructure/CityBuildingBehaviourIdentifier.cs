@@ -1,10 +1,6 @@
-using DangerousProfits.Infrastructure.Cities.Controllers;
 using Core.Serialization;
-using Gameplay.Infrastructure.Buildings.Behaviours;
 using System;
 
-namespace Gameplay.Infrastructure
-{
     /// <summary>
     /// CityObjectIdentifier that retrieves dynamically the behaviour of a building
     /// </summary>
@@ -54,4 +50,3 @@ namespace Gameplay.Infrastructure
             };
         }
     }
-}

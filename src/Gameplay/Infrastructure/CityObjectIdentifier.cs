@@ -1,9 +1,6 @@
-using DangerousProfits.Infrastructure.Cities.Controllers;
 using System;
 using UnityEngine;
 
-namespace Gameplay.Infrastructure
-{
     /// <summary>
     /// Retrieves any object from the city construct.
     /// </summary>
@@ -29,4 +26,3 @@ namespace Gameplay.Infrastructure
             return ResolveCityObject(city) as T;
         }
     }
-}

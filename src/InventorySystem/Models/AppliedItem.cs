@@ -1,4 +1,5 @@
 using System;
+using Extensions;
 using GameConstants;
 using UnityEngine;
 

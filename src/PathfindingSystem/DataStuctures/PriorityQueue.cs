@@ -7,6 +7,11 @@ namespace PathfindingSystem.DataStuctures
     /// </summary>
     public class PriorityQueue<T> : BinaryHeapBase<PriorityQueue<T>.QueueItem>
     {
+        public PriorityQueue(int capacity, QueueType type)
+            : base(capacity, type == QueueType.Min ? ItemComparerMin.instance : ItemComparerMax.instance)
+        {
+        }
+
         public void Enqueue(T item, int priority)
         {
             AddInternal(new QueueItem(item, priority));

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using PlayFab.Json;
-using PlayFab.SharedModels;
 using UnityEngine;
 
 namespace PathfindingSystem.Hierarchical

@@ -18,8 +18,7 @@ namespace PathfindingSystem.Hierarchical
             public Node ParentNode;
             public int CostSoFar;
             /// <summary>
-            /// Holds only the heuristic estimate, not cost plus estimate, so the queue orders by
-            /// the heuristic alone.
+            /// Cost so far plus the heuristic estimate; the queue orders by it.
             /// </summary>
             public int EstimatedTotalCost;
         }
@@ -28,8 +27,8 @@ namespace PathfindingSystem.Hierarchical
         private Dictionary<Node, NodeRecord> _closedList = new Dictionary<Node, NodeRecord>();
         private Dictionary<Node, NodeRecord> _openListNodeMap = new Dictionary<Node, NodeRecord>();
         /// <summary>
-        /// Min-queue keyed by EstimatedTotalCost. Records are never removed on improvement, so
-        /// stale or duplicate entries can be dequeued.
+        /// Min-queue keyed by EstimatedTotalCost. An improved record is queued again, so stale
+        /// entries of it can still be dequeued later.
         /// </summary>
         private PriorityQueue<NodeRecord> _openListQueue = new PriorityQueue<NodeRecord>(10, QueueType.Min);
 
@@ -169,11 +168,13 @@ namespace PathfindingSystem.Hierarchical
                 NodeRecord record;
                 if (_openListNodeMap.TryGetValue(connection.ToNode, out record))
                 {
-                    // A cheaper route updates the parent and cost, but not the queued priority.
+                    // A cheaper route updates the parent and cost and queues the record again.
                     if (record.CostSoFar > costSoFar)
                     {
                         record.ParentNode = connection.FromNode;
                         record.CostSoFar = costSoFar;
+                        record.EstimatedTotalCost = costSoFar + heuristic.Estimate(connection.ToNode);
+                        AddToOpenList(record);
                     }
                 }
                 else
@@ -182,7 +183,7 @@ namespace PathfindingSystem.Hierarchical
                     {
                         Node = connection.ToNode,
                         ParentNode = connection.FromNode,
-                        EstimatedTotalCost = heuristic.Estimate(connection.ToNode),
+                        EstimatedTotalCost = costSoFar + heuristic.Estimate(connection.ToNode),
                         CostSoFar = costSoFar
                     });
                 }

@@ -1,7 +1,5 @@
 using System;
 using Core;
-using Core.Notifications;
-using Core.Windows;
 using PurchaseSystem;
 
 namespace PurchaseSystem.Custom

@@ -26,7 +26,7 @@ namespace Toolbox.Debugging
         {
         }
 
-        public void LogTime(string message, bool reset = true, bool startAgain = true)
+        public void LogTime(string message = null, bool reset = true, bool startAgain = true)
         {
             // A null message, as sent by Start and Stop, logs only the tag, e.g. "[target] ".
             Logger.Info.Log(_target, message);

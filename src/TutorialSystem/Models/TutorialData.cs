@@ -3,7 +3,6 @@ using Behaviour;
 using UnityEngine;
 using Core.Messaging;
 using Core.Data;
-using Core.Data.Resources;
 using Core.Serialization;
 using TutorialSystem.PersistantTasks;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using PathfindingSystem;
-using SpawnSystem;
 
 namespace TutorialSystem.Tasks {
 	[Serializable]

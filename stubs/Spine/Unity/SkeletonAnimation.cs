@@ -26,7 +26,7 @@ namespace Spine.Unity
             state.Update(deltaTime);
         }
 
-        private void Update()
+        public void Update()
         {
             Update(Time.deltaTime);
         }

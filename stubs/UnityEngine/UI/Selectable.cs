@@ -9,6 +9,7 @@ namespace UnityEngine.UI
         private Image _image;
 
         public bool interactable { get; set; } = true;
+        public ColorBlock colors { get; set; }
 
         /// <summary>The image that shows the control's state; the Image beside it unless one is set.</summary>
         public Image image

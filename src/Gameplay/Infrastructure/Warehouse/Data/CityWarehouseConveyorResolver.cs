@@ -1,11 +1,5 @@
-using Gameplay.Infrastructure.Buildings.Behaviours;
-using Gameplay.Infrastructure.Warehouse.Conveyor;
-using Gameplay.Infrastructure.Warehouse.Conveyor.Delivery;
-using Gameplay.Infrastructure.Warehouse.Conveyor.Delivery.Tokens;
 using Core.Serialization;
 using UnityEngine;
-namespace Gameplay.Infrastructure.Warehouse.Data
-{
     /// <summary>
     /// CityObjectIdentifier that retrieves dynamically the resolved conveyor
     /// </summary>
@@ -24,12 +18,12 @@ namespace Gameplay.Infrastructure.Warehouse.Data
 
         protected override System.Type BaseType => typeof(IWarehouseConveyor);
 
-        protected override object ResolveCityObject(DangerousProfits.Infrastructure.Cities.Controllers.ICityController city)
+        protected override object ResolveCityObject(ICityController city)
         {
             return ResolveWarehouseConveyor(city);
         }
         
-        public IWarehouseConveyor ResolveWarehouseConveyor(DangerousProfits.Infrastructure.Cities.Controllers.ICityController city)
+        public IWarehouseConveyor ResolveWarehouseConveyor(ICityController city)
         {
             var bb = ResolveBuildingBehaviour(city);
             return ResolveWarehouseConveyor(bb);
@@ -69,4 +63,3 @@ namespace Gameplay.Infrastructure.Warehouse.Data
             };
         }
     }
-}

@@ -1,14 +1,9 @@
 using System;
 using System.Collections.Generic.Extensions;
-using Core.Controllers;
-using DangerousProfits.Conveyor;
 using DependecyInjection;
-using Disposables;
 using Core.Serialization;
 using UnityEngine;
 
-namespace Gameplay.Infrastructure.Warehouse.Data
-{
     /// <summary>
     /// Wraps a WeedContainerController carried on a warehouse conveyor and forwards its delivery
     /// and removal requests as events.
@@ -165,4 +160,3 @@ namespace Gameplay.Infrastructure.Warehouse.Data
             }
         }
     }
-}

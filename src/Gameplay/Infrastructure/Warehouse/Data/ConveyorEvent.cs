@@ -1,7 +1,5 @@
 using UnityEngine;
 
-namespace Gameplay.Infrastructure.Warehouse.Data
-{
     public class ConveyorEvent
     {
         /// <summary>
@@ -11,8 +9,8 @@ namespace Gameplay.Infrastructure.Warehouse.Data
         {
             Empty = 0,
             Grown,
+            SortTypeChanged,
         }
 
         public ConveyorEventType Type;
     }
-}

@@ -1,0 +1,3 @@
+public class ApplyActiveRewardMessage : Core.Messaging.MessageBase
+{
+}

@@ -1,0 +1,6 @@
+public enum AxisTypes
+{
+    X,
+    Y,
+    Z
+}

@@ -1,0 +1,10 @@
+namespace Behaviour
+{
+	public enum NodeState
+	{
+		Running,
+		Succeed,
+		Failed,
+		Stopped
+	}
+}

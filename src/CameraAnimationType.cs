@@ -1,0 +1,8 @@
+public enum CameraAnimationType
+{
+    None,
+    ShowOutsideBuilding,
+    ShowInsideBuilding,
+    CenterOnHuman,
+    CenterOnBuilding
+}

@@ -1,0 +1,6 @@
+public enum ConveyorSortingType
+{
+    NoSorting,
+    LowDemand,
+    HighDemand
+}

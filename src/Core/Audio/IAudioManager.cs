@@ -1,0 +1,13 @@
+namespace Core.Audio
+{
+    public interface IAudioManager
+    {
+        IAudioChannel SoundChannel { get; }
+
+        IAudioChannel VoiceChannel { get; }
+
+        IAudioChannel MusicChannel { get; }
+
+        IAudioChannel NoiseChannel { get; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace Core.Data
+{
+    public enum VariableTypes
+    {
+        Dynamic,
+        Override
+    }
+}

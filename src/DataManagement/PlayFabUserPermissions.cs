@@ -1,0 +1,8 @@
+namespace DataManagement
+{
+    public enum PlayFabUserPermissions
+    {
+        SendPushNotifications,
+        UploadContent
+    }
+}

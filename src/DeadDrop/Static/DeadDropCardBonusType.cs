@@ -1,0 +1,13 @@
+namespace DeadDrop.Static
+{
+    public enum DeadDropCardBonusType
+    {
+        None,
+        CharacterItem,
+        CharacterOutfit,
+        BuildingEquipment,
+        StrainSeed,
+        Celebrity,
+        SoftCurrency
+    }
+}

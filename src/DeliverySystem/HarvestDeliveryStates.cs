@@ -1,0 +1,12 @@
+namespace DeliverySystem
+{
+  public enum HarvestDeliveryStates
+  {
+    NoDeliveryLink,
+    NothingToDeliver,
+    DestinationStorageIsNotReady,
+    DeliveryInProgress,
+    DeliveryIsPause,
+    DeliveryAvailable
+  }
+}

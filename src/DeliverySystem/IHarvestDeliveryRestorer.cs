@@ -1,0 +1,7 @@
+namespace DeliverySystem
+{
+  public interface IHarvestDeliveryRestorer
+  {
+    void RegisterForRestore(IRestoreableHarvestDelivery delivery);
+  }
+}

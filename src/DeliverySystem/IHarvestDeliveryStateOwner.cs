@@ -1,0 +1,7 @@
+namespace DeliverySystem
+{
+  public interface IHarvestDeliveryStateOwner
+  {
+    void UpdateDeliveryState();
+  }
+}

@@ -1,0 +1,7 @@
+namespace DeliverySystem
+{
+  public interface IRestoreableHarvestDelivery
+  {
+    HarvestDeliveryToken RestoreHarvestDelivery();
+  }
+}

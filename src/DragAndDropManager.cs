@@ -1,0 +1,141 @@
+using System;
+using System.Linq;
+using InputSystem;
+using UnityEngine;
+
+/// <summary>
+/// Follows the one object being dragged: finds the drop zone under the finger every frame (UI zones
+/// first), tells the zones and the object, and on release drops the object on its zone (the action
+/// ends) or, with no zone, cancels it.
+/// </summary>
+public class DragAndDropManager : MonoSingleton<DragAndDropManager>
+{
+    private DragAndDropZone[] _zones = new DragAndDropZone[0];
+    private Vector2 _pointerPosition;
+    private bool _hasPointerPosition;
+
+    public event Action<DragObjectController> OnStartDrag;
+    public event Action<DragObjectController> OnEndDrag;
+
+    public DragObjectController CurrentDragObject { get; private set; }
+
+    /// <summary>
+    /// A drag already under way is cancelled first. Zones are gathered once, at the start.
+    /// </summary>
+    public void StartDragging(DragObjectController dragObject)
+    {
+        if (CurrentDragObject != null)
+        {
+            CancelDraggingCurrentObject();
+        }
+
+        CurrentDragObject = dragObject;
+        _hasPointerPosition = false;
+        _zones = FindObjectsOfType(typeof(DragAndDropZone)).OfType<DragAndDropZone>()
+            .OrderBy(z => z.IsUIZone ? 0 : 1).ToArray();
+
+        InputManager.Instance.OnDrag += InputManager_OnDrag;
+        dragObject.OnDragEnd += DragObject_OnDragEnd;
+
+        if (OnStartDrag != null)
+        {
+            OnStartDrag(dragObject);
+        }
+    }
+
+    public void CancelDraggingCurrentObject()
+    {
+        var dragObject = CurrentDragObject;
+        if (dragObject == null)
+            return;
+
+        FinishDragging();
+        LeaveZone(dragObject);
+        dragObject.OnActionCanceled();
+
+        if (OnEndDrag != null)
+        {
+            OnEndDrag(dragObject);
+        }
+    }
+
+    private void Update()
+    {
+        if (CurrentDragObject == null || !_hasPointerPosition)
+            return;
+
+        var dragObject = CurrentDragObject;
+        var zone = _zones.FirstOrDefault(z => z != null && z.isActiveAndEnabled && z.ContainsScreenPoint(_pointerPosition));
+        var previous = dragObject.CurrentDropZone;
+        if (zone == previous)
+        {
+            if (zone != null)
+            {
+                zone.Stay(dragObject);
+            }
+            return;
+        }
+
+        if (previous != null)
+        {
+            previous.Exit(dragObject);
+        }
+
+        dragObject.CurrentDropZone = zone;
+        if (zone != null)
+        {
+            zone.Enter(dragObject);
+        }
+    }
+
+    private void InputManager_OnDrag(Gesture gesture)
+    {
+        _pointerPosition = gesture.Position;
+        _hasPointerPosition = true;
+    }
+
+    private void DragObject_OnDragEnd()
+    {
+        var dragObject = CurrentDragObject;
+        FinishDragging();
+
+        var zone = dragObject.CurrentDropZone;
+        LeaveZone(dragObject);
+        if (zone != null && zone.isActiveAndEnabled)
+        {
+            zone.Handle(dragObject);
+            dragObject.OnActionEnded();
+        }
+        else
+        {
+            dragObject.OnActionCanceled();
+        }
+
+        if (OnEndDrag != null)
+        {
+            OnEndDrag(dragObject);
+        }
+    }
+
+    private void LeaveZone(DragObjectController dragObject)
+    {
+        var zone = dragObject.CurrentDropZone;
+        dragObject.CurrentDropZone = null;
+        if (zone != null)
+        {
+            zone.Exit(dragObject);
+        }
+    }
+
+    private void FinishDragging()
+    {
+        if (InputManager.Exists)
+        {
+            InputManager.Instance.OnDrag -= InputManager_OnDrag;
+        }
+
+        CurrentDragObject.OnDragEnd -= DragObject_OnDragEnd;
+        CurrentDragObject = null;
+        _zones = new DragAndDropZone[0];
+    }
+}

@@ -1,0 +1,5 @@
+public enum ExperienceType
+{
+    Harvesting,
+    CelebrityFound
+}

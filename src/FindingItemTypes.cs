@@ -1,0 +1,8 @@
+public enum FindingItemTypes
+{
+	None,
+	InterriorItem,
+	ItemInHand,
+	Outfit,
+	UnlockedSeeds
+}

@@ -1,0 +1,3 @@
+public class GamePauseMessage : Core.Messaging.MessageBase
+{
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace GameRolesBehaviourSystem
+{
+	/// <summary>
+	/// Holds the end handlers that a behaviour exposes through IHumanBehaviour.
+	/// </summary>
+	public abstract class BaseBehaviour
+	{
+		protected Action OnFinished;
+		protected Action OnFailed;
+	}
+}

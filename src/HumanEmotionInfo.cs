@@ -1,0 +1,7 @@
+public class HumanEmotionInfo
+{
+    public string GroupName;
+    public string SpriteName;
+    public bool OnTheRight;
+    public bool OnTheTop;
+}

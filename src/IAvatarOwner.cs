@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public interface IAvatarOwner
+{
+    GameObject GetAvatar();
+
+    Rect GetViewRect();
+
+    void OnAvatarReturned();
+}

@@ -1,0 +1,6 @@
+public interface IContainerPlace
+{
+    IContainerHolder ContainerHolder { get; }
+
+    int Position { get; }
+}

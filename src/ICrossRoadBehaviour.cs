@@ -1,0 +1,6 @@
+/// <summary>
+/// A walker's way through the crossings.
+/// </summary>
+public interface ICrossRoadBehaviour
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The crossings of a walking network.
+/// </summary>
+public interface ICrossRoadSystem
+{
+}

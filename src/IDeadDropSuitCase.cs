@@ -1,0 +1,6 @@
+public interface IDeadDropSuitCase
+{
+    DeadDrop.Models.DeadDropCard[] Cards { get; }
+
+    bool Purchased { get; }
+}

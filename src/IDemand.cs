@@ -1,0 +1,6 @@
+using PlantsModels;
+
+public interface IDemand
+{
+    PlantStrain Strain { get; }
+}

@@ -1,0 +1,7 @@
+using PlantsModels;
+
+public interface IDemandContext
+{
+    PlantStrain Strain { get; }
+    int Quantity { get; }
+}

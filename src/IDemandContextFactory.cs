@@ -1,0 +1,4 @@
+public interface IDemandContextFactory
+{
+    IDemandContext CreateDemandContext(IDemand demand);
+}

@@ -1,0 +1,4 @@
+public interface IDemandUser
+{
+    Demand Demand { get; }
+}

@@ -1,0 +1,4 @@
+public interface IEmployee
+{
+    IHuman Human { get; }
+}

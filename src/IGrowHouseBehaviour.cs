@@ -1,0 +1,6 @@
+using DeliverySystem;
+
+public interface IGrowHouseBehaviour : IBuildingBehaviour, IHarvestDeliveryStateOwner
+{
+    IEmployee DeliveryPerformer { get; }
+}

@@ -1,0 +1,4 @@
+public interface IHarvestHolder
+{
+    Harvest AsHarvest();
+}

@@ -1,0 +1,11 @@
+using System;
+
+public interface IHumanBehaviour
+{
+	event Action OnFinished;
+	event Action OnFailed;
+
+	void Activate();
+	void Deactivate();
+	HumanBehaviourState GetState();
+}

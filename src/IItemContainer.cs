@@ -1,0 +1,4 @@
+public interface IItemContainer
+{
+    InventorySystem.Models.Item Item { get; }
+}

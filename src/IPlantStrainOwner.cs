@@ -1,0 +1,6 @@
+using PlantsModels;
+
+public interface IPlantStrainOwner
+{
+    PlantStrain PlantStrain { get; }
+}

@@ -1,0 +1,6 @@
+public interface IPlanterOwner
+{
+    bool TryHarvest(IPlanterController sender);
+
+    void OnNewPlantAdding(IPlanterController sender);
+}

@@ -1,0 +1,4 @@
+public interface IPresenter<T> : IPresenter
+{
+    void Init(T controller);
+}

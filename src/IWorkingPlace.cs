@@ -1,0 +1,6 @@
+public interface IWorkingPlace
+{
+    void AttachStaff(IEmployee e);
+
+    void DetachStaff(IEmployee e);
+}

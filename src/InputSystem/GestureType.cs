@@ -1,0 +1,11 @@
+namespace InputSystem
+{
+    public enum GestureType
+    {
+        SimpleTap,
+        DoubleTap,
+        Swipe,
+        Drag,
+        Pinch
+    }
+}

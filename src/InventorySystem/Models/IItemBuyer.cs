@@ -1,0 +1,7 @@
+namespace InventorySystem.Models
+{
+    public interface IItemBuyer
+    {
+        void Buy(BuyableItem item);
+    }
+}

@@ -1,0 +1,10 @@
+namespace InventorySystem.Models
+{
+    public enum ItemCategories
+    {
+        None,
+        HandItem,
+        Outfit,
+        BuildingEquipment
+    }
+}

@@ -1,0 +1,4 @@
+public class JournalingStaticData
+{
+    public Journaling.JournalSettings MarketDemandsSettings = new Journaling.JournalSettings();
+}

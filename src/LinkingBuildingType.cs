@@ -1,0 +1,5 @@
+public enum LinkingBuildingType
+{
+    Warehouses,
+    Sellhouses
+}

@@ -1,0 +1,7 @@
+public enum LocationStates
+{
+    Map,
+    City,
+    Exterrior,
+    Interrior
+}

@@ -1,0 +1,7 @@
+using Core.Messaging;
+
+public class MarketDemandShareChangedMessage : MessageBase
+{
+    public IMarketDemand MarketDemand;
+    public float MarketShareDelta;
+}

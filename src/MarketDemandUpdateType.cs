@@ -1,0 +1,7 @@
+public enum MarketDemandUpdateType
+{
+    None,
+    Daily,
+    Weekly,
+    NewStrainUnlocked
+}

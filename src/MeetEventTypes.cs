@@ -1,0 +1,8 @@
+public enum MeetEventTypes
+{
+	Met,
+	PositiveOutcome,
+	Runaway,
+	NegativeOutcome,
+	WentToBuilding
+}

@@ -1,0 +1,7 @@
+namespace Notifications
+{
+    public interface INotificationsBroker
+    {
+        void RegisterForNotifications();
+    }
+}

@@ -1,0 +1,4 @@
+public class PlanterEvent
+{
+    public PlanterEventType Type { get; set; }
+}

@@ -1,0 +1,12 @@
+public enum PlanterEventType
+{
+    Idle,
+    Planted,
+    WateringPeriodStarted,
+    WateringPeriodFinished,
+    WateringStarted,
+    WateringFinished,
+    GrowCompleted,
+    Harvested,
+    HarvestFailed
+}

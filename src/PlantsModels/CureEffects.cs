@@ -1,0 +1,12 @@
+namespace PlantsModels
+{
+    public enum CureEffects
+    {
+        None,
+        Pain,
+        Stress,
+        Insomnia,
+        Nausea,
+        Appetite
+    }
+}

@@ -1,0 +1,9 @@
+namespace PlantsModels
+{
+    public enum GrowingState
+    {
+        Growing,
+        Pausing,
+        HasGrown
+    }
+}

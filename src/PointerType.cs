@@ -1,0 +1,8 @@
+public enum PointerType
+{
+    Arrow,
+    Finger,
+    DoubleTapFinger,
+    SwipeFinger,
+    CrewFindArrow
+}

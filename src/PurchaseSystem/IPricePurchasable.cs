@@ -1,0 +1,7 @@
+namespace PurchaseSystem
+{
+    public interface IPricePurchasable : IPurchasable
+    {
+        float Price { get; }
+    }
+}

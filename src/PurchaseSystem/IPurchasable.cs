@@ -1,0 +1,7 @@
+namespace PurchaseSystem
+{
+    public interface IPurchasable
+    {
+        string ProductId { get; }
+    }
+}

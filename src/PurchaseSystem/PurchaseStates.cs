@@ -1,0 +1,9 @@
+namespace PurchaseSystem
+{
+    public enum PurchaseStates
+    {
+        Success,
+        Failed,
+        Canceled
+    }
+}

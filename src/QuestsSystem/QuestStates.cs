@@ -1,0 +1,10 @@
+namespace QuestsSystem
+{
+    public enum QuestStates
+    {
+        Open,
+        Completed,
+        Closed,
+        Skipped
+    }
+}

@@ -1,0 +1,9 @@
+public enum ReconEventTypes
+{
+	None,
+	NothingHapends,
+	MeetTheCop,
+	MeetTheGang,
+	GetItem,
+	GetSoftCurrency
+}

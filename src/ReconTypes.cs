@@ -1,0 +1,6 @@
+public enum ReconTypes
+{
+	None,
+	Exploring,
+	Intimidate
+}

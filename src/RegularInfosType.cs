@@ -1,0 +1,6 @@
+public enum RegularInfosType
+{
+	None,
+	CommonPhrase,
+	RarePhrase
+}

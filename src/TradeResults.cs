@@ -1,0 +1,6 @@
+public enum TradeResults
+{
+    None,
+    Success,
+    Fail
+}

@@ -1,0 +1,3 @@
+public class TutorialFinishMessage : Core.Messaging.MessageBase
+{
+}

@@ -1,0 +1,7 @@
+public enum WeedContainerBuildingTypes
+{
+    Growhouse,
+    Sellhouse,
+    WarehouseBoard,
+    WarehouseConveyor
+}

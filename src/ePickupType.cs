@@ -1,0 +1,7 @@
+public enum ePickupType
+{
+    XP,
+    Seed,
+    Harvest,
+    Coins
+}

@@ -1,0 +1,6 @@
+public enum eProcessResultAnimationType
+{
+    Money,
+    SpendMoney,
+    Strain
+}
