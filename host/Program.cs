@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using UnityEngine;
 
-// Does Unity's part: the first scene holds one object with CoreLoopBehaviour, and the player loop runs it.
+// Does Unity's part: the scenes' objects (Scenes), the first scene's object with CoreLoopBehaviour, and the player loop.
 public static class Program
 {
     private const float kFrameLength = 0.1f;
@@ -13,8 +13,8 @@ public static class Program
         int frames = args.Length > 0 ? int.Parse(args[0], CultureInfo.InvariantCulture) : kDefaultFrames;
         float frameLength = args.Length > 1 ? float.Parse(args[1], CultureInfo.InvariantCulture) : kFrameLength;
 
-        var coreLoop = new GameObject("CoreLoop");
-        coreLoop.AddComponent<CoreLoopBehaviour>();
+        Scenes.Install();
+        new GameObject("CoreLoop").AddComponent<CoreLoopBehaviour>();
 
         EngineLoop.Run(frames, frameLength);
         EngineLoop.Quit();

@@ -236,8 +236,11 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Unity's serializer never leaves a serialized list or array of the game's types null.</summary>
-        private static object FillSerializedCollections(object instance)
+        /// <summary>
+        /// Unity's serializer never leaves a serialized list, array or [Serializable] class of the game's types null
+        /// (nested classes up to its depth limit).
+        /// </summary>
+        private static object FillSerializedCollections(object instance, int depth = 0)
         {
             for (Type t = instance.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
             {
@@ -248,13 +251,20 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    if (f.FieldType.IsArray)
+                    Type type = f.FieldType;
+                    if (type.IsArray)
                     {
-                        f.SetValue(instance, Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                        f.SetValue(instance, Array.CreateInstance(type.GetElementType(), 0));
                     }
-                    else if (f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>))
+                    else if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
                     {
-                        f.SetValue(instance, Activator.CreateInstance(f.FieldType));
+                        f.SetValue(instance, Activator.CreateInstance(type));
+                    }
+                    else if (depth < 7 && type.IsClass && !type.IsAbstract && !type.IsGenericType
+                        && type.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(type)
+                        && !(type.Namespace ?? "").StartsWith("System") && type.GetConstructor(Type.EmptyTypes) != null)
+                    {
+                        f.SetValue(instance, FillSerializedCollections(Activator.CreateInstance(type), depth + 1));
                     }
                 }
             }

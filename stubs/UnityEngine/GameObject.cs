@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: GameObject, a named holder of components with a Transform, active state and tag.
+// Stand-in for the Unity engine: GameObject, a named holder of components with a Transform, active state and tag;
+// a blank placeholder (see Placeholders) supplies the components asked of it.
 using System;
 using System.Collections.Generic;
 
@@ -11,6 +12,7 @@ namespace UnityEngine
         internal bool _activeSelf = true;
         internal string _scene;
         internal bool _inScene;
+        internal bool _placeholder;
 
         public GameObject() : this("New Game Object")
         {
@@ -113,6 +115,10 @@ namespace UnityEngine
             }
             component._gameObject = this;
             _components.Add(component);
+            if (_placeholder)
+            {
+                Placeholders.Fill(component);
+            }
             EngineLoop.AddComponent(component);
             return component;
         }
@@ -152,7 +158,7 @@ namespace UnityEngine
                     return c;
                 }
             }
-            return null;
+            return Placeholders.Supply(this, type);
         }
 
         public T GetComponent<T>()
@@ -164,7 +170,7 @@ namespace UnityEngine
                     return found;
                 }
             }
-            return default(T);
+            return (T)(object)Placeholders.Supply(this, typeof(T));
         }
 
         public T[] GetComponents<T>()
@@ -189,7 +195,7 @@ namespace UnityEngine
         {
             var found = new List<T>();
             Collect(found, includeInactive, true);
-            return found.Count > 0 ? found[0] : default(T);
+            return found.Count > 0 ? found[0] : (T)(object)Placeholders.Supply(this, typeof(T));
         }
 
         public T[] GetComponentsInChildren<T>()

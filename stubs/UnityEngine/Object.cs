@@ -231,6 +231,7 @@ namespace UnityEngine
             }
             go._transform.CopyFrom(source._transform);
             go._activeSelf = source._activeSelf;
+            go._placeholder = source._placeholder;
             go.tag = source.tag;
             go.isStatic = source.isStatic;
             map[source] = go;

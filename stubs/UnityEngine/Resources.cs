@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: Resources (text files from the output folder, placeholders for the rest), TextAsset, AssetBundle.
+// Stand-in for the Unity engine: Resources (text files from the output folder, placeholders for the rest: a prefab is
+// a blank placeholder object, see Placeholders), TextAsset, AssetBundle.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -77,11 +78,11 @@ namespace UnityEngine
             }
             if (type == typeof(GameObject))
             {
-                return new GameObject(name, false);
+                return new GameObject(name, false) { _placeholder = true };
             }
             if (typeof(Component).IsAssignableFrom(type))
             {
-                return new GameObject(name, false).AddComponent(type);
+                return new GameObject(name, false) { _placeholder = true }.AddComponent(type);
             }
             Object placeholder = typeof(ScriptableObject).IsAssignableFrom(type)
                 ? ScriptableObject.CreateInstance(type)

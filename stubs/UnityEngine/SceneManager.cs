@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: scenes, which hold nothing; a load completes on the next frame.
+// Stand-in for the Unity engine: scenes, which hold what the host builds on sceneLoaded; a load completes on the next frame.
 using System;
 using System.Collections.Generic;
 

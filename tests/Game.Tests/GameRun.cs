@@ -1,0 +1,79 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Core.Data;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Boots the game as the host does, in a fresh data folder: the engine is reset, the host's scenes installed and the
+/// CoreLoop object created; the loop runs until Game.Running. Dispose tears the game down (the game's own OnDestroy
+/// path) and deletes the folder.
+/// </summary>
+public sealed class GameRun : IDisposable
+{
+    public const float FrameLength = 0.1f;
+    private const int MaxBootFrames = 600;
+
+    public readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+
+    /// <summary>With running false, only the CoreLoop object is created: the caller runs the frames.</summary>
+    public GameRun(bool running = true)
+    {
+        Boot(running);
+    }
+
+    /// <summary>A second start of the game on the same data folder.</summary>
+    public void Restart()
+    {
+        Boot(true);
+    }
+
+    public void Frames(int count)
+    {
+        EngineLoop.Run(count, FrameLength);
+    }
+
+    public void Seconds(float seconds)
+    {
+        Frames((int)Math.Ceiling(seconds / FrameLength));
+    }
+
+    /// <summary>Runs frames until the condition holds; fails after maxFrames.</summary>
+    public void Until(Func<bool> condition, string what, int maxFrames = MaxBootFrames)
+    {
+        for (int i = 0; !condition(); i++)
+        {
+            if (i == maxFrames)
+            {
+                throw new TimeoutException(what + " not reached in " + maxFrames + " frames; see the game's log above.");
+            }
+            EngineLoop.Frame(FrameLength);
+        }
+    }
+
+    public void Dispose()
+    {
+        EngineLoop.Reset();
+        if (Directory.Exists(DataPath))
+        {
+            Directory.Delete(DataPath, true);
+        }
+    }
+
+    private void Boot(bool running)
+    {
+        EngineLoop.Reset();
+        Environment.SetEnvironmentVariable("UNITY_DATA_PATH", DataPath);
+        // The game reads its disk cache's map once per process; another data folder is another device.
+        typeof(DataCache).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        Scenes.Install();
+        new GameObject("CoreLoop").AddComponent<CoreLoopBehaviour>();
+        if (running)
+        {
+            Until(() => Game.Running.Value, "Game.Running");
+        }
+    }
+}
