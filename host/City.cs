@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Core.Data;
 using Core.Serialization;
 using Gameplay.Infrastructure.Cities.StaticData;
@@ -19,18 +20,25 @@ public static class City
     };
 
     /// <summary>
-    /// Each building's view with its id and the behaviour presenter of its kind, its empty arrays (staff points, places,
-    /// cashboxes...) holding as many as its data ever needs; the city presenter over them; the pool of humans, whose
-    /// prefab holds the human's presenter and those that InitPresenters links to it and to its controller (asked of
-    /// the placeholder prefab, each is added once).
+    /// The planter prefab's 1-unit box that taps hit and its child with the watering bonus sprites;
+    /// each building's view with its id, a 4-unit box behind it (clear of its door and staff) that taps hit and the tap handling of a building (under its
+    /// id), its alerts' point above it, the behaviour presenter of its kind (a grow house's planters 1.2 units apart), its empty arrays (staff points, places,
+    /// cashboxes...) holding as many as its data ever needs; a sell house's game zone, a flat trigger on the ground under it and its door;
+    /// its outside spot; a box that taps hit on each alert icon of the alerts' prefab; the city presenter over them; the pool
+    /// of humans, whose prefab holds a 1-unit box, a drag handle in the world, the human's presenter and those that InitPresenters links to it and to its
+    /// controller (asked of the placeholder prefab, each is added once).
     /// </summary>
     public static void Build()
     {
         string json = MonoSingleton<AppResources>.Instance.ResourceManager.Evaluate<string>("default_city_data") ?? "{}";
         var data = Serialization.Serializer.DeSerializeFromString<CityStaticData>(json);
         GameObject city = Placeholders.Create("City");
-        foreach (var building in data.Buildings)
+        GameObject planter = Resources.Load<GameObject>("_planterPrefab");
+        planter.AddComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
+        Resources.Load<GameObject>("_wateringBonusSprites").GetComponent<WateringBonusSpritesPresenter>().transform.SetParent(planter.transform);
+        for (int k = 0; k < data.Buildings.Count; k++)
         {
+            var building = data.Buildings[k];
             var levels = data.GetBuildingBehaviour(building)?.Levels ?? new List<BuildingBehaviourType.LevelInfo>();
             data.BuildingsStats.InitialData.MaxContainersData.TryGetValue(building.Type, out int containers);
             Placeholders.ArrayLength = levels.SelectMany(l => l.GetType().GetFields().Select(f => f.GetValue(l))).OfType<int>()
@@ -38,20 +46,103 @@ public static class City
             GameObject view = Scenes.Hidden(building.Id, city.transform);
             var presenter = view.AddComponent<BuildingPresenter>();
             Scenes.Set(presenter, "_id", building.Id);
+            view.transform.position = new Vector3(-21 + 6 * k, 0, 6);
+            var box = view.AddComponent<BoxCollider>();
+            box.center = new Vector3(0, 2, 3);
+            box.size = new Vector3(4, 4, 4);
+            Scenes.Set(presenter, "_outsideColliders", new Collider[] { box });
+            view.transform.Find("_topViewPoint").localPosition = new Vector3(0, 5, 0);
+            var tap = view.AddComponent<InteractiveComponent>();
+            Scenes.Set(tap, "_id", building.Id);
+            Scenes.Set(tap, "_interactionControllerType", InteractiveComponent.InteractionControllerType.Building);
+            foreach (Waypoint door in presenter.OutsidePoints ?? Enumerable.Empty<Waypoint>())
+            {
+                door.transform.localPosition = new Vector3(0, 0, -3);
+            }
             if (Behaviours.TryGetValue(building.Type, out Type behaviour))
             {
-                Placeholders.Create("Behaviour", view.transform).AddComponent(behaviour);
+                var part = Placeholders.Create("Behaviour", view.transform).AddComponent(behaviour);
+                var places = (part as GrowHouseBehaviourPresenter)?.GetType().GetField("_planterPlacesInfo", BindingFlags.Instance | BindingFlags.NonPublic);
+                for (int i = 0; places != null && i < Placeholders.ArrayLength; i++)
+                {
+                    ((PlanterPlaceInfo[])places.GetValue(part))[i].PlanterPosition.localPosition = new Vector3(i % 3 - 1, 0, i / 3 - 1) * 1.2f;
+                }
+            }
+            if (building.Type == Kind.Sell)
+            {
+                var zone = new GameObject("GameZone");
+                zone.transform.SetParent(view.transform, false);
+                var trigger = zone.AddComponent<BoxCollider>();
+                trigger.isTrigger = true;
+                trigger.center = new Vector3(0, 0, -1.5f);
+                trigger.size = new Vector3(3, 0.2f, 6);
+                Scenes.Set(presenter, "_gameZone", zone.AddComponent<SellHouseGameZone>());
             }
             Placeholders.ArrayLength = 0;
+            OutsideSpots(view.GetComponentInChildren<OutsideWaypointZoneController>(true));
             view.SetActive(true);
         }
-        city.AddComponent<CityPresenter>();
+        foreach (var alert in Resources.Load<BuildingAlertsComponent>("UI/BuildingAlertSprites").GetComponentsInChildren<BuildingAlertPresenter>(true))
+        {
+            alert.gameObject.AddComponent<BoxCollider>();
+        }
+        Recon(city.AddComponent<CityPresenter>().Recon);
         GameObject human = Resources.Load<GameObject>("_humanPrefab");
+        human.AddComponent<HumanPresenter>();
         foreach (Type part in typeof(HumanPresenter).Assembly.GetTypes().Where(t => !t.IsAbstract && (t == typeof(HumanPresenter)
             || typeof(IPresenter<HumanPresenter>).IsAssignableFrom(t) || typeof(IPresenter<IHuman>).IsAssignableFrom(t))))
         {
             human.GetComponent(part);
         }
+        human.GetComponent<BoxCollider>();
+        Scenes.Set(human.GetComponent<DragObjectController>(), "_isObjectIn3DSpace", true);
+        Scenes.Set(human.GetComponent<DragObjectController>(), "_isAvatarIn3DSpace", true);
         Placeholders.Create("Humans").AddComponent<HumanPoolPresenter>();
+    }
+
+    /// <summary>
+    /// A building's outside spot, where staff wait and people are dragged to: at the street's edge before its door, two
+    /// standby points a unit apart and a 4 x 2 drop zone on the ground.
+    /// </summary>
+    private static void OutsideSpots(OutsideWaypointZoneController outside)
+    {
+        outside.transform.localPosition = new Vector3(0, 0, -5.5f);
+        var points = new Waypoint[2];
+        for (int i = 0; i < points.Length; i++)
+        {
+            GameObject point = Placeholders.Create("Standby" + i, outside.transform);
+            point.transform.localPosition = new Vector3(i - 0.5f, 0, 0);
+            point.AddComponent<StandbyPoint>();
+            points[i] = point.AddComponent<Waypoint>();
+        }
+        Scenes.Set(outside.gameObject.AddComponent<WaypointNode>(), "_waypoints", points);
+        var zone = outside.gameObject.AddComponent<DragAndDropZone>();
+        zone.DropRectBound = null;
+        Scenes.Set(zone, "_groundSize", new Vector2(4, 2));
+    }
+
+    /// <summary>
+    /// The recon view's routes on the street (IDS geometry): a route through every street node, police waypoints
+    /// between its ends, police spawn points every other node; each waypoint gets its StandbyPoint on Init.
+    /// </summary>
+    private static void Recon(ReconPresenter recon)
+    {
+        Scenes.Set(recon, "_reconRoutes", new List<ReconRoute> { Route("Route", recon, -24, 6) });
+        Scenes.Set(recon, "_policeWaypoints", Route("PoliceWaypoints", recon, -18, 6));
+        Scenes.Set(recon, "_policeSpownWaypoints", Route("PoliceSpawn", recon, -24, 12));
+    }
+
+    private static ReconRoute Route(string name, ReconPresenter recon, int from, int step)
+    {
+        var route = Placeholders.Create(name, recon.transform).AddComponent<ReconRoute>();
+        var points = new List<Waypoint>();
+        for (int x = from; x <= -from; x += step)
+        {
+            GameObject point = Placeholders.Create(name + x, route.transform);
+            point.transform.position = new Vector3(x, 0, 0);
+            points.Add(point.AddComponent<Waypoint>());
+        }
+        Scenes.Set(route, "_waypoints", points);
+        return route;
     }
 }

@@ -1,8 +1,10 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using InventorySystem.Models;
 using UnityEngine;
 using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Object = UnityEngine.Object;
 
@@ -13,6 +15,8 @@ public static class Scenes
     public static void Install()
     {
         Placeholders.RuntimeOnly.Add(typeof(HumanPresenter));
+        Placeholders.RuntimeOnly.Add(typeof(PlantPresenter));
+        Placeholders.RuntimeOnly.Add(typeof(BuildingAlertsSpritesPresenter));
         SceneManager.sceneLoaded += OnSceneLoaded;
     }
 
@@ -24,17 +28,19 @@ public static class Scenes
                 Canvas();
                 break;
             case "InGameScene":
+                MainCamera();
                 Transform canvas = Canvas();
                 GameObject hud = Placeholders.Create("HUDPanel", canvas);
                 hud.AddComponent<InGameHUDController>();
                 hud.AddComponent<QuestsRewardNotificationController>();
                 Placeholders.Create("Banners", canvas).AddComponent<BannersPresenter>();
                 Placeholders.Create("DynamicButtonsPanel", canvas).AddComponent<DynamicButtonsPanelPresenter>();
+                Placeholders.Create("ProcessResultAnimationPanel", canvas).AddComponent<ProcessResultAnimationPanelController>();
+                PickupPanel(canvas);
+                Set(hud.GetComponent<InGameHUDController>(), "_buildingInsideStateVisiblePanels",
+                    new System.Collections.Generic.List<ViewPresenter> { Hidden("Bin", hud.transform).AddComponent<BinPresenter>() });
                 Singletons();
-                GameObject camera = Placeholders.Create("Main Camera");
-                camera.tag = "MainCamera";
-                camera.AddComponent<Camera>();
-                camera.AddComponent<CameraBehaviour>();
+                QuestNotification(hud);
                 break;
             case "BaseCity":
                 City.Build();
@@ -43,26 +49,144 @@ public static class Scenes
     }
 
     /// <summary>
-    /// The main canvas with a hidden view per window presenter (a WindowType's view, the sale progress window...), named
-    /// after it without "Presenter"; an event system.
+    /// The city's orthographic camera, looking down at 45 degrees from 100 units (its outside distance) at the
+    /// street's middle; it may move over 120 x 100 units of ground. Made first: the input keeps the main camera it finds.
+    /// </summary>
+    private static void MainCamera()
+    {
+        GameObject camera = Hidden("Main Camera", null);
+        camera.tag = "MainCamera";
+        Camera view = camera.AddComponent<Camera>();
+        view.orthographic = true;
+        view.orthographicSize = 15f;
+        camera.transform.rotation = Quaternion.Euler(45f, 0f, 0f);
+        CameraBehaviour behaviour = camera.AddComponent<CameraBehaviour>();
+        Set(behaviour, "_previousOnMapCameraPosition", new Vector3(0f, 0f, 3f) - camera.transform.forward * 100f);
+        Set(behaviour, "_moveArea", new Rect(-60f, -45f, 120f, 100f));
+        camera.SetActive(true);
+    }
+
+    /// <summary>
+    /// The main canvas with a hidden view per window presenter (a WindowType's view, the sale progress window...),
+    /// named after it without "Presenter"; the building window with a slot per staff place (3), the collection's pack
+    /// (1), the item card's and inventory's stat slots (5), the character card's item slots (clothes, hand item), the
+    /// sorting window's toggles (3); the strain picker's seed slots; the linking window's cells; a blank instance of each
+    /// asset (ScriptableObject) that a view names, a content in each scroll, a rect to each list and its elements, the
+    /// case opening's four start cards, a collection element's buff slots (4), the shop's and collection's sub-tabs set
+    /// to their category; the camera of the UI; an event system.
     /// </summary>
     private static Transform Canvas()
     {
         GameObject canvas = Placeholders.Create("Canvas");
         canvas.AddComponent<RectTransform>();
         canvas.AddComponent<Canvas>();
+        GameObject uiCamera = Placeholders.Create("UICamera");
+        uiCamera.tag = "UICamera";
+        uiCamera.AddComponent<Camera>();
         foreach (Type presenter in typeof(ViewPresenter).Assembly.GetTypes()
             .Where(t => typeof(ViewPresenter).IsAssignableFrom(t) && !t.IsAbstract && t.Name.EndsWith("WindowPresenter")))
         {
+            Placeholders.ArrayLength = presenter == typeof(BuildingInfoWindowPresenter) ? 3 : presenter == typeof(CollectionWindowPresenter) ? 1
+                : presenter == typeof(ItemCardWindowPresenter) || presenter == typeof(InventoryWindowPresenter) ? 5 : presenter == typeof(CharacterInfoWindowPresenter) ? 2
+                : presenter == typeof(ConveyorSortingWindowPresenter) ? 3 : 0;
             Hidden(presenter.Name.Substring(0, presenter.Name.Length - "Presenter".Length), canvas.transform).AddComponent(presenter);
+        }
+        Placeholders.ArrayLength = 0;
+        var itemSlots = canvas.GetComponentInChildren<CharacterInfoWindowPresenter>(true).GetComponentsInChildren<CharacterItemButtonPresenter>(true);
+        Set(itemSlots[0], "_humanAssigment", GameConstants.Items.HumanAssignment.Clothes);
+        Set(itemSlots[1], "_humanAssigment", GameConstants.Items.HumanAssignment.HandItems);
+        PlantSlots(canvas.GetComponentInChildren<ProductSelectWindowPresenter>(true));
+        LinkingCells(canvas.GetComponentInChildren<WarehouseLinkingWindowPresenter>(true));
+        foreach (MonoBehaviour view in canvas.GetComponentsInChildren<MonoBehaviour>(true))
+        {
+            foreach (FieldInfo f in view.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                .Where(f => typeof(ScriptableObject).IsAssignableFrom(f.FieldType) && f.GetValue(view) == null))
+            {
+                f.SetValue(view, ScriptableObject.CreateInstance(f.FieldType));
+            }
+        }
+        foreach (ScrollRect scroll in canvas.GetComponentsInChildren<ScrollRect>(true).Where(s => !s.content))
+        {
+            scroll.content = Placeholders.Create("Content", scroll.transform).AddComponent<RectTransform>();
+        }
+        foreach (CustomUiScrollView list in canvas.GetComponentsInChildren<CustomUiScrollView>(true).Where(l => !(l.transform is RectTransform)))
+        {
+            list.gameObject.AddComponent<RectTransform>();
+        }
+        Resources.Load<GameObject>("_elementPrefab").AddComponent<RectTransform>();
+        foreach (CaseAnimatorController cases in canvas.GetComponentsInChildren<CaseAnimatorController>(true))
+        {
+            var cards = (System.Collections.Generic.List<Animator>)typeof(CaseAnimatorController)
+                .GetField("_startCardsAnimators", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cases);
+            cards.AddRange(Enumerable.Range(0, 4).Select(i => Placeholders.Create("StartCard" + i, cases.transform).AddComponent<Animator>()));
+        }
+        Placeholders.ArrayLength = 4;
+        Resources.Load<GameObject>("_itemElementPrefab").GetComponent<ItemCollectionElementPresenter>();
+        Placeholders.ArrayLength = 0;
+        foreach (var items in canvas.GetComponentsInChildren<CollectionItemsPresenter>(true))
+        {
+            Set(items, "_categories", Enum.Parse<ItemCategories>(Sub(items.name, "HandItem", "Outfit", "BuildingEquipment")));
+        }
+        foreach (var shop in canvas.GetComponentsInChildren<ItemsShopWindowPresenter>(true))
+        {
+            Set(shop, "_itemsType", Enum.Parse<ItemsShopWindowPresenter.eItemType>(Sub(shop.name, "Items", "Outfits", "Equipment")));
         }
         Placeholders.Create("EventSystem").AddComponent<EventSystem>();
         return canvas.transform;
     }
 
+    /// <summary>The linking window's scroll element: a cell (its presenter, which is its select button) in a slot.</summary>
+    private static void LinkingCells(WarehouseLinkingWindowPresenter window)
+    {
+        GameObject slot = Resources.Load<GameObject>("_linkingSlotPrefab");
+        slot.AddComponent<RectTransform>();
+        GameObject cell = Resources.Load<GameObject>("_linkingCell");
+        cell.AddComponent<RectTransform>();
+        Set(cell.AddComponent<WarehouseLinkingItemPresenter>(), "_selectButton", cell.AddComponent<UIButtonPresenter>());
+        cell.transform.SetParent(slot.transform);
+        ((CustomUiScrollView)typeof(WarehouseLinkingWindowPresenter).GetField("_customScroll", BindingFlags.Instance | BindingFlags.NonPublic)
+            .GetValue(window)).SetPrefab(slot);
+    }
+
+    /// <summary>The strain picker's six seed slots (its least), each in an element of its scroll.</summary>
+    private static void PlantSlots(ProductSelectWindowPresenter window)
+    {
+        FieldInfo field(string name) => typeof(ProductSelectWindowPresenter).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
+        var scroll = (CustomUiScrollView)field("_customScroll").GetValue(window);
+        var slots = (System.Collections.Generic.List<PlantsBtnPresenter>)field("_productBtns").GetValue(window);
+        scroll.gameObject.AddComponent<RectTransform>();
+        GameObject slot = Resources.Load<GameObject>("_plantSlotPrefab");
+        slot.AddComponent<RectTransform>();
+        Resources.Load<GameObject>("_plantsBtn").GetComponent<PlantsBtnPresenter>().transform.SetParent(slot.transform);
+        scroll.SetPrefab(slot);
+        for (int i = 0; i < 6; i++)
+        {
+            scroll.AddScrollElement(e => slots.Add(e.GetComponentInChildren<PlantsBtnPresenter>()));
+        }
+    }
+
+    /// <summary>The HUD's queue of quest notifications shows them with the quest reward's slide-in (its control, an abstract field).</summary>
+    private static void QuestNotification(GameObject hud)
+    {
+        HUDNotificationsController queue = hud.GetComponentInChildren<HUDNotificationsController>();
+        Set(queue, "_control", Placeholders.Create("QuestsRewardNotification", queue.transform).AddComponent<QuestsRewardNotificationControl>());
+    }
+
+    /// <summary>The pickups' panel, whose templates are inactive, as a template in a scene is: only the pool's copies wake.</summary>
+    private static void PickupPanel(Transform canvas)
+    {
+        GameObject panel = Hidden("PickupPanel", canvas);
+        panel.AddComponent<PickupPanelPresenter>();
+        foreach (PickupPresenter template in panel.GetComponentsInChildren<PickupPresenter>(true))
+        {
+            template.gameObject.SetActive(false);
+        }
+        panel.SetActive(true);
+    }
+
     /// <summary>
     /// The singletons with serialized references are scene objects (the others are made on demand); the jars' pool
-    /// gets the prefab that the buildings' views name _containerPrefab.
+    /// gets the prefab that the buildings' views name _containerPrefab; the reward icons hold one per kind (coins, dead drop, XP).
     /// </summary>
     private static void Singletons()
     {
@@ -72,7 +196,16 @@ public static class Scenes
                 .Any(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && typeof(Object).IsAssignableFrom(f.FieldType)))
             .Select(t => Hidden(t.Name, null).AddComponent(t)).ToList();
         Set(singletons.OfType<ContainerObjectsPool>().Single(), "_weedContainerPrefab", Resources.Load<GameObject>("_containerPrefab"));
+        RewardIconHolder icons = singletons.OfType<AvatarHolderPresenter>().Single().RewardIconHolder;
+        Set(icons, "_rewardIcons", new Sprite[3]);
+        Set(icons, "_rewardIconPositions", new Vector2[3]);
         singletons.ForEach(s => s.gameObject.SetActive(true));
+    }
+
+    /// <summary>The value that a shop or collection sub-tab's placeholder (named after its field) stands for.</summary>
+    private static string Sub(string field, string items, string outfits, string equipment)
+    {
+        return field == "_outfitSubtab" ? outfits : field == "_equipmentSubtab" ? equipment : items;
     }
 
     internal static void Set(object target, string field, object value)

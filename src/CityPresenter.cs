@@ -39,11 +39,6 @@ public class CityPresenter : MonoBehaviour
             }
             presenter.Init(building);
         }
-
-        if (Recon != null)
-        {
-            Recon.Init();
-        }
     }
 
     /// <summary>

@@ -16,6 +16,8 @@ public class GameSceneUIController
         NotificationCenter.Instance.AddObserver(HandleSellhousesLinkingWindowShouldBeOpenedNotification, "SellhousesLinkingWindowShouldBeOpenedNotification", true);
         NotificationCenter.Instance.AddObserver(HandleSeedInfoShouldBeOpenedNotification, "HandleSeedInfoShouldBeOpenedNotification", true);
         NotificationCenter.Instance.AddObserver(HandleOpenQuestsWindow, "HandleOpenQuestsWindow", true);
+        NotificationCenter.Instance.AddObserver(HandleItemInfoShouldBeOpenedNotification, "HandleItemInfoShouldBeOpenedNotification", true);
+        NotificationCenter.Instance.AddObserver(HandleOpenShopInCollectionWindow, "HandleOpenShopInCollectionWindow", true);
     }
 
     public void Destroy()
@@ -28,6 +30,8 @@ public class GameSceneUIController
         NotificationCenter.Instance.RemoveObserver(HandleSellhousesLinkingWindowShouldBeOpenedNotification, "SellhousesLinkingWindowShouldBeOpenedNotification");
         NotificationCenter.Instance.RemoveObserver(HandleSeedInfoShouldBeOpenedNotification, "HandleSeedInfoShouldBeOpenedNotification");
         NotificationCenter.Instance.RemoveObserver(HandleOpenQuestsWindow, "HandleOpenQuestsWindow");
+        NotificationCenter.Instance.RemoveObserver(HandleItemInfoShouldBeOpenedNotification, "HandleItemInfoShouldBeOpenedNotification");
+        NotificationCenter.Instance.RemoveObserver(HandleOpenShopInCollectionWindow, "HandleOpenShopInCollectionWindow");
     }
 
     /// <summary>
@@ -133,8 +137,8 @@ public class GameSceneUIController
         {
             moreInfoWindow.SetPriority(owner.CurrentSiblingIndex + 1);
         }
-        moreInfoWindow.UpdateData(notification.Data);
         pool.ShowWindow(moreInfoWindow);
+        moreInfoWindow.UpdateData(notification.Data);
     }
 
     /// <summary>
@@ -165,7 +169,8 @@ public class GameSceneUIController
 
     /// <summary>
     /// The HUD link button and a grow house without a warehouse link open the warehouse list for
-    /// the grow house shown inside; elsewhere nothing opens.
+    /// the grow house shown inside; elsewhere nothing opens. The window is filled once shown: its
+    /// cells are found among its active children.
     /// </summary>
     public void OpenWarehouseLinkingWindow()
     {
@@ -176,8 +181,26 @@ public class GameSceneUIController
         }
 
         WarehouseLinkingWindowController linkingWindow = GetLinkingWindow(LinkingBuildingType.Warehouses);
-        linkingWindow.UpdateData(building, LinkingBuildingType.Warehouses);
         MonoSingleton<WindowsPool>.Instance.ShowWindow(linkingWindow);
+        linkingWindow.UpdateData(building, LinkingBuildingType.Warehouses);
+    }
+
+    /// <summary>
+    /// The HUD's building button, shown inside a building: the info window of the building shown inside.
+    /// </summary>
+    public void OpenBuildingInfoWindow()
+    {
+        IBuildingController building = Game.Controller.City.CurrentInterrior.Value;
+        if (building == null)
+        {
+            return;
+        }
+
+        WindowsPool pool = MonoSingleton<WindowsPool>.Instance;
+        BuildingInfoWindowController infoWindow = pool.GetWindowControllerByType(WindowType.BuildingInfoWindow) as BuildingInfoWindowController
+            ?? new BuildingInfoWindowController();
+        infoWindow.Init(ViewController.Instance.CityPresenter.GetBuildingForID(building.Id));
+        pool.ShowWindow(infoWindow);
     }
 
     public void OpenInfoWindow()
@@ -209,8 +232,8 @@ public class GameSceneUIController
         }
 
         WarehouseLinkingWindowController linkingWindow = GetLinkingWindow(LinkingBuildingType.Sellhouses);
-        linkingWindow.Init(conveyor, LinkingBuildingType.Sellhouses);
         MonoSingleton<WindowsPool>.Instance.ShowWindow(linkingWindow);
+        linkingWindow.Init(conveyor, LinkingBuildingType.Sellhouses);
     }
 
     /// <summary>
@@ -256,6 +279,62 @@ public class GameSceneUIController
             questWindow.UpdateData();
         }
         pool.ShowWindow(questWindow);
+    }
+
+    /// <summary>
+    /// Posted by the item shop and the collection with the item type as sender; its card opens above any open window.
+    /// </summary>
+    private void HandleItemInfoShouldBeOpenedNotification(Notification notification)
+    {
+        InventorySystem.Models.ItemType item = notification.Sender as InventorySystem.Models.ItemType;
+        if (item == null)
+        {
+            return;
+        }
+
+        WindowsPool pool = MonoSingleton<WindowsPool>.Instance;
+        ItemCardWindowController itemCardWindow = pool.GetWindowControllerByType(WindowType.ItemCardWindow) as ItemCardWindowController;
+        if (itemCardWindow == null)
+        {
+            itemCardWindow = new ItemCardWindowController(WindowsPriority.MiddlePriority);
+            itemCardWindow.Init();
+        }
+        if (pool.GetAllActiveWindows().Count > 0)
+        {
+            itemCardWindow.SetPriority(17);
+        }
+        itemCardWindow.UpdateItemData(item);
+        pool.ShowWindow(itemCardWindow);
+    }
+
+    /// <summary>
+    /// The HUD's collection button; the window keeps the tab it had.
+    /// </summary>
+    public void OpenCollectionWindow()
+    {
+        OpenCollection();
+    }
+
+    /// <summary>
+    /// Posted by the strain picker's shop button: the collection opens at the seed shop.
+    /// </summary>
+    private void HandleOpenShopInCollectionWindow(Notification notification)
+    {
+        OpenCollection().OpenShopTab();
+    }
+
+    private static CollectionWindowController OpenCollection()
+    {
+        WindowsPool pool = MonoSingleton<WindowsPool>.Instance;
+        CollectionWindowController collectionWindow = pool.GetWindowControllerByType(WindowType.CollectionWindow) as CollectionWindowController;
+        if (collectionWindow == null)
+        {
+            collectionWindow = new CollectionWindowController(WindowsPriority.MiddlePriority);
+            collectionWindow.Init();
+        }
+        pool.ShowWindow(collectionWindow);
+        pool.HideAllWindowsExceptCurrentAndTypes(WindowType.DebugInfoWindow);
+        return collectionWindow;
     }
 
     private static WarehouseLinkingWindowController GetLinkingWindow(LinkingBuildingType type)

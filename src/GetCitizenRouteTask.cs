@@ -50,7 +50,7 @@ public class GetCitizenRouteTask : HumanTask
         return SetState(Behaviour.NodeState.Stopped);
       }
       else if (!_target.Controller.Purchased.Value && _target.Controller.LifePoint.Value <= 0
-               && _target.Controller.Enabled.Value)
+               && _target.Controller.Enabled.Value && _target.Controller.Post.Value == HumanCharacteristic.Post.None)
       {
         _target.Controller.WaitDestroy.Set(true);
         if (Controller.Camera.IsInView(_target.Controller.Position.Value))

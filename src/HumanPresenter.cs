@@ -143,6 +143,7 @@ public class HumanPresenter : MonoBehaviour, IControllable, IHasIdentifier, IInt
 		_human.Suit.Changed += OnSuitChanged;
 		Game.Controller.City.Look.Changed += CheckForDestroy;
 		_human.Enabled.Bind(OnEnabledChanged);
+		_human.Position.Bind(position => transform.position = position);
 		_human.Post.Bind(UpdatedPost);
 		// Subscribed before the initial Set, so the first value can subscribe to or drop tap
 		// events.
@@ -153,6 +154,7 @@ public class HumanPresenter : MonoBehaviour, IControllable, IHasIdentifier, IInt
 		_behaviourComponent = GetComponent<HumanBehaviourComponent>();
 		_humanMovementComponent = GetComponent<HumanMovementComponent>();
 		_dragController = GetComponentInChildren<DragObjectController>();
+		_dragController.ObjectOwner = this;
 		CahsGameObject.InitPresentersStrict(this);
 		CahsGameObject.InitPresenters(Controller);
 		// The current post is applied once by hand; later changes arrive through ValueChanged.
@@ -177,7 +179,7 @@ public class HumanPresenter : MonoBehaviour, IControllable, IHasIdentifier, IInt
 				MonoSingleton<WindowsPool>.Instance.HideWindow(windowControllerByType);
 				return;
 			}
-			ReconWindowController reconWindowController = MonoSingleton<WindowsPool>.Instance.GetWindowControllerByType(WindowType.CharacterInfoWindow) as ReconWindowController;
+			ReconWindowController reconWindowController = MonoSingleton<WindowsPool>.Instance.GetWindowControllerByType(WindowType.ReconWindow) as ReconWindowController;
 			if (reconWindowController != null && reconWindowController.IsHumanEqual(_human))
 			{
 				MonoSingleton<WindowsPool>.Instance.HideWindow(reconWindowController);

@@ -7,7 +7,7 @@ using System.Linq;
 
 /// <summary>
 /// Brings staff, celebrities and citizens onto the streets through the Director scheduler and
-/// removes them in Stop. The three keys identify its pending scheduled calls so they can be
+/// removes them in Stop. The keys identify its pending scheduled calls so they can be
 /// cancelled.
 /// </summary>
 public class HumanSpawnController
@@ -24,6 +24,7 @@ public class HumanSpawnController
     private uint _celebritiesUpdateKey;
     private uint _updateCitizenQueueKey;
     private uint _scheduleSpawnCitizensKey;
+    private uint _preloadCityKey;
 
     #endregion Fields
 
@@ -111,6 +112,7 @@ public class HumanSpawnController
 
         Director.Instance.Scheduler.UnSchedule(_updateCitizenQueueKey);
         Director.Instance.Scheduler.UnSchedule(_scheduleSpawnCitizensKey);
+        Director.Instance.Scheduler.UnSchedule(_preloadCityKey);
     }
 
     /// <summary>
@@ -424,7 +426,7 @@ public class HumanSpawnController
 
         if (ViewController.Instance.HumanPoolPresenter.GetActiveCustomers().Count < Game.Controller.StaticData.Humans.GeneratedCitizensCount * 0.7f)
         {
-            Director.Instance.Scheduler.Schedule(SchedulerPreloadCity, 0.01f);
+            _preloadCityKey = Director.Instance.Scheduler.Schedule(SchedulerPreloadCity, 0.01f);
         }
     }
 

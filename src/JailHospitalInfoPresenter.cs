@@ -61,6 +61,9 @@ public class JailHospitalInfoPresenter : ViewPresenter
         if (_payOutBtn != null) {
             _payOutBtn.Command().Clicked += OnPayOutClicked;
         }
+        if (_buttonSelect != null) {
+            _buttonSelect.Command().Clicked += OnHumanSelectClicked;
+        }
     }
 
     public void SetEnableBackground(bool enable)

@@ -133,6 +133,7 @@ public class OutsideWaypointZoneController : MonoBehaviour
             target.ReserveForHuman(human);
             Waypoint waypoint = target.GetComponent<Waypoint>();
             human.Waypoint.Set(waypoint.WaypointController);
+            human.InnerNotificationManager.AddObserver(HandleWaypointEndedNotification, "WaypointEndedNotification", true);
         }
     }
 

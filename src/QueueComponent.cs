@@ -15,6 +15,10 @@ public class QueueComponent : MonoBehaviour
     {
         Controller = controller;
         Controller.Slots.CollectionChanged += Slots_CollectionChanged;
+        foreach (var point in _slotPoints ?? new Waypoint[0])
+        {
+            point.Init();
+        }
     }
 
     private void OnDestroy()

@@ -1110,7 +1110,7 @@ public class ReconWindowPresenter : UIDataViewPresenter
 		var newHuman = GetPreviousHuman();
 		if ( newHuman != null )
 		{
-			Game.Controller.FindHumanHint( newHuman, false, false );
+			Game.Controller.FindHumanHint( newHuman, false, false, false );
 			// Init resubscribes to the new human and recon, and InitUiData redraws the panel. Show
 			// is not called again.
 			Init( newHuman );
@@ -1123,7 +1123,7 @@ public class ReconWindowPresenter : UIDataViewPresenter
 		var newHuman = GetNextHuman();
 		if ( newHuman != null )
 		{
-			Game.Controller.FindHumanHint( newHuman, false, false );
+			Game.Controller.FindHumanHint( newHuman, false, false, false );
 			Init( newHuman );
 			InitUiData();
 		}

@@ -117,10 +117,11 @@ public class UserController : IDeInitializable, IPausable, IUserController, ICon
 	public void Init(UserState state, GameStaticData staticData)
 	{
 		_staticData = staticData;
-		_quests.Init(state.Quests, staticData.Quests);
 		_inventory.Init(state.Inventory, staticData.Inventory);
 		_experience.Init(state.Experience, staticData.Experience);
 		_planting.Init(state.Planting, staticData.Plants);
+		// The quests' validator reads the user's strains and their locks, set up just above.
+		_quests.Init(state.Quests, staticData.Quests);
 		_wallet.Init(state.CurrencyValue);
 		_demands.Init(state.DemandsToE, staticData.Demands);
 		_humans.Init(state.Humans, staticData.Humans, staticData.PeopleStaticData, staticData.Celebrities);

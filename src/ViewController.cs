@@ -83,6 +83,12 @@ public class ViewController : MonoSingleton<ViewController>
 
     public void Init(GameController controller)
     {
+        // The recon routes come first: a crew member's presenter takes the nearest of their waypoints as it is made.
+        if (CityPresenter != null && CityPresenter.Recon != null)
+        {
+            CityPresenter.Recon.Init();
+        }
+
         if (HumanPoolPresenter != null)
         {
             HumanPoolPresenter.Init(controller.User.Humans, controller.StaticData.PeopleStaticData.HumanAssets);

@@ -640,7 +640,9 @@ namespace TycoonBuilder
 				InGameHUDController.OnLinkButtonClicked += _uiController.OpenWarehouseLinkingWindow;
 				InGameHUDController.OnNewsButtonClick += Hud_OnNewsButtonClick;
 				InGameHUDController.OnInfoButtonClick += _uiController.OpenInfoWindow;
+				InGameHUDController.OnBuildingInfoButtonClick += _uiController.OpenBuildingInfoWindow;
 				InGameHUDController.OnStaffButtonClick += _uiController.OpenStaffWindow;
+				InGameHUDController.OnCollectionButtonClick += _uiController.OpenCollectionWindow;
 
 				_questsRewardController = hud.GetComponent<QuestsRewardNotificationController>();
 				if(_questsRewardController)
@@ -657,7 +659,9 @@ namespace TycoonBuilder
 			InGameHUDController.OnLinkButtonClicked -= _uiController.OpenWarehouseLinkingWindow;
 			InGameHUDController.OnNewsButtonClick -= Hud_OnNewsButtonClick;
 			InGameHUDController.OnInfoButtonClick -= _uiController.OpenInfoWindow;
+			InGameHUDController.OnBuildingInfoButtonClick -= _uiController.OpenBuildingInfoWindow;
 			InGameHUDController.OnStaffButtonClick -= _uiController.OpenStaffWindow;
+			InGameHUDController.OnCollectionButtonClick -= _uiController.OpenCollectionWindow;
 			InGameHUDController.Destroy();
 
 			if (_questsRewardController)

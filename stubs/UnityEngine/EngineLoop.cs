@@ -90,8 +90,8 @@ namespace UnityEngine
 
         /// <summary>
         /// Runs one frame: time advances by deltaTime (scaled by Time.timeScale), scene loads asked for earlier
-        /// complete, then FixedUpdate, Start, Update, Invoke calls, coroutines, LateUpdate, end-of-frame
-        /// coroutines and the destroys that are due.
+        /// complete, then FixedUpdate, the triggers' messages (see Physics), Start, Update, Invoke calls, coroutines,
+        /// LateUpdate, end-of-frame coroutines and the destroys that are due.
         /// </summary>
         public static void Frame(float deltaTime)
         {
@@ -111,6 +111,7 @@ namespace UnityEngine
                     Time.deltaTime = Time.fixedDeltaTime;
                     SendToStarted(m => m.FixedUpdate);
                 }
+                Physics.UpdateTriggers();
                 Time.deltaTime = scaled;
 
                 int count = _behaviours.Count;
@@ -522,7 +523,7 @@ namespace UnityEngine
             }
         }
 
-        private static object Call(object target, MethodInfo method, params object[] args)
+        internal static object Call(object target, MethodInfo method, params object[] args)
         {
             if (method == null)
             {

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: colliders and physics queries. Rays hit the axis-aligned boxes of enabled box
-// colliders on active objects (every object is on layer 0; rotation is ignored).
+// colliders on active objects, not triggers (every object is on layer 0, and a scene keeps its trigger zones on a layer
+// that taps skip; rotation is ignored); triggers see the boxes and, for any other collider, its point.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -7,6 +8,7 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
+        public bool isTrigger { get; set; }
     }
 
     public class BoxCollider : Collider
@@ -26,6 +28,8 @@ namespace UnityEngine
     public class Physics
     {
         public const int DefaultRaycastLayers = -5;
+
+        private static HashSet<(Collider, Collider)> _touching = new HashSet<(Collider, Collider)>();
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
@@ -57,20 +61,90 @@ namespace UnityEngine
             foreach (Object o in Object.FindObjectsOfType(typeof(BoxCollider)))
             {
                 var box = (BoxCollider)o;
-                if (!box.enabled)
+                if (!box.enabled || box.isTrigger)
                 {
                     continue;
                 }
-                Vector3 scale = box.transform.LossyScale;
-                Vector3 half = Vector3.Scale(box.size, scale) * 0.5f;
-                Vector3 middle = box.transform.position + Vector3.Scale(box.center, scale);
+                Bounds(box, out Vector3 min, out Vector3 max);
                 float distance;
-                if (Intersects(ray, middle - Abs(half), middle + Abs(half), out distance) && distance <= maxDistance)
+                if (Intersects(ray, min, max, out distance) && distance <= maxDistance)
                 {
                     hits.Add(new RaycastHit { collider = box, distance = distance, point = ray.origin + ray.direction * distance });
                 }
             }
             return hits;
+        }
+
+        /// <summary>
+        /// Once a frame, after the fixed steps: two enabled colliders on active objects, one of them a trigger, whose
+        /// bounds begin or cease to overlap send OnTriggerEnter/OnTriggerExit(the other) to the scripts of both objects
+        /// (also disabled ones, as Unity does); a collider that is disabled or goes away sends no exit.
+        /// </summary>
+        internal static void UpdateTriggers()
+        {
+            var colliders = new List<Collider>();
+            foreach (GameObject go in EngineLoop._objects)
+            {
+                foreach (Component c in go._components)
+                {
+                    if (c is Collider collider && collider.enabled && !go._destroyed && go.activeInHierarchy)
+                    {
+                        colliders.Add(collider);
+                    }
+                }
+            }
+            var touching = new HashSet<(Collider, Collider)>();
+            foreach (Collider trigger in colliders.FindAll(c => c.isTrigger))
+            {
+                Bounds(trigger, out Vector3 min, out Vector3 max);
+                foreach (Collider other in colliders)
+                {
+                    Bounds(other, out Vector3 otherMin, out Vector3 otherMax);
+                    bool overlap = other != trigger && !touching.Contains((other, trigger));
+                    for (int axis = 0; axis < 3; axis++)
+                    {
+                        overlap &= min[axis] <= otherMax[axis] && otherMin[axis] <= max[axis];
+                    }
+                    if (overlap)
+                    {
+                        touching.Add((trigger, other));
+                    }
+                }
+            }
+            var exits = new List<(Collider, Collider)>(_touching);
+            exits.RemoveAll(pair => touching.Contains(pair) || !colliders.Contains(pair.Item1) || !colliders.Contains(pair.Item2));
+            var enters = new List<(Collider, Collider)>(touching);
+            enters.RemoveAll(_touching.Contains);
+            _touching = touching;
+            exits.ForEach(pair => Send(pair, "OnTriggerExit"));
+            enters.ForEach(pair => Send(pair, "OnTriggerEnter"));
+        }
+
+        private static void Send((Collider, Collider) pair, string message)
+        {
+            foreach (var (to, other) in new[] { pair, (pair.Item2, pair.Item1) })
+            {
+                foreach (Component c in to._gameObject._components.ToArray())
+                {
+                    if (c is MonoBehaviour mb && mb)
+                    {
+                        EngineLoop.Call(mb, Messages.Find(mb.GetType(), message, typeof(Collider)), other);
+                    }
+                }
+            }
+        }
+
+        private static void Bounds(Collider collider, out Vector3 min, out Vector3 max)
+        {
+            min = max = collider.transform.position;
+            if (collider is BoxCollider box)
+            {
+                Vector3 scale = box.transform.LossyScale;
+                Vector3 half = Abs(Vector3.Scale(box.size, scale) * 0.5f);
+                Vector3 middle = box.transform.position + Vector3.Scale(box.center, scale);
+                min = middle - half;
+                max = middle + half;
+            }
         }
 
         private static Vector3 Abs(Vector3 v)

@@ -4,7 +4,8 @@
 // one; a script (not the engine's) added to it gets its null serialized references (components, GameObject,
 // Transform, also inside its [Serializable] classes) as blank placeholder children named after the fields, before
 // its Awake; a field named as a prefab gets the prefab that Resources loads by the field's name (one asset per name).
-// Empty serialized arrays stay empty unless the host sets ArrayLength; types in RuntimeOnly are never filled in.
+// Empty serialized arrays stay empty unless the host sets ArrayLength; types in RuntimeOnly are never filled in nor
+// supplied.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -35,11 +36,11 @@ namespace UnityEngine
             return go;
         }
 
-        /// <summary>The component that a placeholder lacks, added blank; null for other types.</summary>
+        /// <summary>The component that a placeholder lacks, added blank (a RectTransform takes its Transform's place); null for other types.</summary>
         internal static Component Supply(GameObject go, Type type)
         {
-            bool component = typeof(Component).IsAssignableFrom(type) && !typeof(Transform).IsAssignableFrom(type) && !type.IsAbstract
-                && !type.ContainsGenericParameters;
+            bool component = typeof(Component).IsAssignableFrom(type) && (!typeof(Transform).IsAssignableFrom(type) || type == typeof(RectTransform)) && !type.IsAbstract
+                && !type.ContainsGenericParameters && !RuntimeOnly.Contains(type);
             return go._placeholder && !go._dying && component ? go.AddComponent(type) : null;
         }
 

@@ -346,9 +346,10 @@ namespace UnityEngine
         public Mesh mesh { get; set; }
     }
 
+    /// <summary>A renderer has its material, as the prefabs' renderers do.</summary>
     public class Renderer : Component
     {
-        private Material[] _materials = new Material[0];
+        private Material[] _materials = { new Material((Shader)null) };
 
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }

@@ -1,10 +1,14 @@
 // Stand-in for the Unity engine: Resources (text files from the output folder, placeholders for the rest: a prefab is
-// a blank placeholder object, see Placeholders), TextAsset, AssetBundle.
+// a blank placeholder object, see Placeholders; a data asset's serialized fields come from <path>.json when there is
+// one, with the assets it refers to named by their paths), TextAsset, AssetBundle.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 
 namespace UnityEngine
 {
@@ -55,7 +59,8 @@ namespace UnityEngine
         private static Object LoadAsset(string path, Type type)
         {
             string name = path.Substring(path.LastIndexOf('/') + 1);
-            if (type.IsAssignableFrom(typeof(TextAsset)))
+            Type scriptable = type == typeof(Object) ? ScriptableType(name) : null;
+            if ((object)scriptable == null && type.IsAssignableFrom(typeof(TextAsset)))
             {
                 string basePath = Path.Combine(AppContext.BaseDirectory, "Resources", path);
                 string file = Extensions.Select(e => basePath + e).FirstOrDefault(File.Exists);
@@ -70,7 +75,7 @@ namespace UnityEngine
             }
             if (type == typeof(Object))
             {
-                type = ScriptableType(name) ?? typeof(GameObject);
+                type = scriptable ?? typeof(GameObject);
             }
             if (type.IsAbstract || !typeof(Object).IsAssignableFrom(type))
             {
@@ -91,7 +96,49 @@ namespace UnityEngine
             {
                 placeholder.name = name;
             }
+            string data = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
+            if (placeholder is ScriptableObject && File.Exists(data))
+            {
+                JsonConvert.PopulateObject(File.ReadAllText(data), placeholder,
+                    new JsonSerializerSettings { ContractResolver = new SerializedFields(), Converters = { new AssetReference() } });
+            }
             return placeholder;
+        }
+
+        /// <summary>An asset's reference to another (a sprite...): its Resources path.</summary>
+        private sealed class AssetReference : JsonConverter
+        {
+            public override bool CanConvert(Type objectType)
+            {
+                return typeof(Object).IsAssignableFrom(objectType);
+            }
+
+            public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+            {
+                return reader.Value is string path ? Load(path, objectType) : null;
+            }
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer)
+            {
+                throw new NotSupportedException();
+            }
+        }
+
+        /// <summary>What Unity serializes of an asset: its public and [SerializeField] fields.</summary>
+        private sealed class SerializedFields : DefaultContractResolver
+        {
+            protected override List<MemberInfo> GetSerializableMembers(Type objectType)
+            {
+                return objectType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
+                    .Where(f => f.IsPublic || f.IsDefined(typeof(SerializeField), false)).Cast<MemberInfo>().ToList();
+            }
+
+            protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
+            {
+                JsonProperty property = base.CreateProperty(member, memberSerialization);
+                property.Writable = true;
+                return property;
+            }
         }
 
         /// <summary>A load without a type of a data object: the ScriptableObject type that the path's last part names.</summary>

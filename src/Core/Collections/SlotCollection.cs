@@ -4,8 +4,8 @@ using System.Collections.Specialized;
 using System.Linq;
 
 /// <summary>
-/// A fixed number of slots; an empty slot holds null. Filling a slot notifies an Add and emptying
-/// it a Remove, so replacing an item notifies both.
+/// A fixed number of slots; an empty slot holds null. Filling, emptying or refilling a slot notifies
+/// a Replace of its old item (null when it was empty) by its new one (null when emptied).
 /// </summary>
 public class SlotCollection<T> : ObservableCollection<T>, IReadonlySlotCollection<T>
 {
@@ -19,24 +19,18 @@ public class SlotCollection<T> : ObservableCollection<T>, IReadonlySlotCollectio
 
     public void Set(int index, T item)
     {
-        Reset(index);
-        if (item == null)
+        T oldItem = Items[index];
+        if (oldItem == null && item == null)
         {
             return;
         }
         Items[index] = item;
-        OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, item, index));
+        OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Replace, item, oldItem, index));
     }
 
     public void Reset(int index)
     {
-        T oldItem = Items[index];
-        if (oldItem == null)
-        {
-            return;
-        }
-        Items[index] = default(T);
-        OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, oldItem, index));
+        Set(index, default(T));
     }
 
     public IEnumerable<T> EnumerateValues()
