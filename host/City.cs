@@ -22,9 +22,9 @@ public static class City
     /// <summary>
     /// The planter prefab's 1-unit box that taps hit and its child with the watering bonus sprites;
     /// each building's view with its id, a 4-unit box behind it (clear of its door and staff) that taps hit and the tap handling of a building (under its
-    /// id), its alerts' point above it, the behaviour presenter of its kind (a grow house's planters 1.2 units apart), its empty arrays (staff points, places,
+    /// id), its alerts' point above it, a drop zone on the ground under the box, the behaviour presenter of its kind (a grow house's planters 1.2 units apart), its empty arrays (staff points, places,
     /// cashboxes...) holding as many as its data ever needs; a sell house's game zone, a flat trigger on the ground under it and its door;
-    /// its outside spot; a box that taps hit on each alert icon of the alerts' prefab; the city presenter over them; the pool
+    /// its outside spot; a box that taps hit on each alert icon of the alerts' prefab, hidden until shown; the city presenter over them; the pool
     /// of humans, whose prefab holds a 1-unit box, a drag handle in the world, the human's presenter and those that InitPresenters links to it and to its
     /// controller (asked of the placeholder prefab, each is added once).
     /// </summary>
@@ -51,7 +51,11 @@ public static class City
             box.center = new Vector3(0, 2, 3);
             box.size = new Vector3(4, 4, 4);
             Scenes.Set(presenter, "_outsideColliders", new Collider[] { box });
-            view.transform.Find("_topViewPoint").localPosition = new Vector3(0, 5, 0);
+            view.transform.Find("_topViewPoint").localPosition = new Vector3(0, 6, 3);
+            var drop = view.transform.Find("_dragAndDropZone").GetComponent<DragAndDropZone>();
+            drop.DropRectBound = null;
+            drop.transform.localPosition = new Vector3(0, 0, 3);
+            Scenes.Set(drop, "_groundSize", new Vector2(4, 4));
             var tap = view.AddComponent<InteractiveComponent>();
             Scenes.Set(tap, "_id", building.Id);
             Scenes.Set(tap, "_interactionControllerType", InteractiveComponent.InteractionControllerType.Building);
@@ -85,6 +89,7 @@ public static class City
         foreach (var alert in Resources.Load<BuildingAlertsComponent>("UI/BuildingAlertSprites").GetComponentsInChildren<BuildingAlertPresenter>(true))
         {
             alert.gameObject.AddComponent<BoxCollider>();
+            alert.gameObject.SetActive(false);
         }
         Recon(city.AddComponent<CityPresenter>().Recon);
         GameObject human = Resources.Load<GameObject>("_humanPrefab");

@@ -30,6 +30,7 @@ public static class Scenes
             case "InGameScene":
                 MainCamera();
                 Transform canvas = Canvas();
+                canvas.gameObject.AddComponent<IXRIRA.UI.UIRoot>();
                 GameObject hud = Placeholders.Create("HUDPanel", canvas);
                 hud.AddComponent<InGameHUDController>();
                 hud.AddComponent<QuestsRewardNotificationController>();
@@ -37,6 +38,7 @@ public static class Scenes
                 Placeholders.Create("DynamicButtonsPanel", canvas).AddComponent<DynamicButtonsPanelPresenter>();
                 Placeholders.Create("ProcessResultAnimationPanel", canvas).AddComponent<ProcessResultAnimationPanelController>();
                 PickupPanel(canvas);
+                Tutorial(canvas);
                 Set(hud.GetComponent<InGameHUDController>(), "_buildingInsideStateVisiblePanels",
                     new System.Collections.Generic.List<ViewPresenter> { Hidden("Bin", hud.transform).AddComponent<BinPresenter>() });
                 Singletons();
@@ -68,7 +70,7 @@ public static class Scenes
 
     /// <summary>
     /// The main canvas with a hidden view per window presenter (a WindowType's view, the sale progress window...),
-    /// named after it without "Presenter"; the building window with a slot per staff place (3), the collection's pack
+    /// named after it without "Presenter"; the building and radio station windows with a slot per staff place (3), the collection's pack
     /// (1), the item card's and inventory's stat slots (5), the character card's item slots (clothes, hand item), the
     /// sorting window's toggles (3); the strain picker's seed slots; the linking window's cells; a blank instance of each
     /// asset (ScriptableObject) that a view names, a content in each scroll, a rect to each list and its elements, the
@@ -86,7 +88,7 @@ public static class Scenes
         foreach (Type presenter in typeof(ViewPresenter).Assembly.GetTypes()
             .Where(t => typeof(ViewPresenter).IsAssignableFrom(t) && !t.IsAbstract && t.Name.EndsWith("WindowPresenter")))
         {
-            Placeholders.ArrayLength = presenter == typeof(BuildingInfoWindowPresenter) ? 3 : presenter == typeof(CollectionWindowPresenter) ? 1
+            Placeholders.ArrayLength = presenter == typeof(BuildingInfoWindowPresenter) || presenter == typeof(RadioStationInfoWindowPresenter) ? 3 : presenter == typeof(CollectionWindowPresenter) ? 1
                 : presenter == typeof(ItemCardWindowPresenter) || presenter == typeof(InventoryWindowPresenter) ? 5 : presenter == typeof(CharacterInfoWindowPresenter) ? 2
                 : presenter == typeof(ConveyorSortingWindowPresenter) ? 3 : 0;
             Hidden(presenter.Name.Substring(0, presenter.Name.Length - "Presenter".Length), canvas.transform).AddComponent(presenter);
@@ -163,6 +165,15 @@ public static class Scenes
         {
             scroll.AddScrollElement(e => slots.Add(e.GetComponentInChildren<PlantsBtnPresenter>()));
         }
+    }
+
+    /// <summary>The tutorial's skip menu and mentor, whose buttons have the ids that the scenes let the player use.</summary>
+    private static void Tutorial(Transform canvas)
+    {
+        var menu = Hidden("TutorialMenu", canvas).AddComponent<TutorialMenuPresenter>();
+        ((UIButtonPresenter)typeof(TutorialMenuPresenter).GetField("_skipBlockButton", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu)).Id = "tutor_skip_block";
+        var mentor = Hidden("Mentor", canvas).AddComponent<MentorPresenter>();
+        ((UIButtonPresenter)typeof(MentorPresenter).GetField("_tapToContinue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(mentor)).Id = "tutor_tap_to_continue";
     }
 
     /// <summary>The HUD's queue of quest notifications shows them with the quest reward's slide-in (its control, an abstract field).</summary>

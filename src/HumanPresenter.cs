@@ -154,7 +154,6 @@ public class HumanPresenter : MonoBehaviour, IControllable, IHasIdentifier, IInt
 		_behaviourComponent = GetComponent<HumanBehaviourComponent>();
 		_humanMovementComponent = GetComponent<HumanMovementComponent>();
 		_dragController = GetComponentInChildren<DragObjectController>();
-		_dragController.ObjectOwner = this;
 		CahsGameObject.InitPresentersStrict(this);
 		CahsGameObject.InitPresenters(Controller);
 		// The current post is applied once by hand; later changes arrive through ValueChanged.

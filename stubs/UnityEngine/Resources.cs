@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Resources (text files from the output folder, placeholders for the rest: a prefab is
+// Stand-in for the Unity engine: Resources (text files and .wav clips from the output folder, placeholders for the rest: a prefab is
 // a blank placeholder object, see Placeholders; a data asset's serialized fields come from <path>.json when there is
 // one, with the assets it refers to named by their paths), TextAsset, AssetBundle.
 using System;
@@ -73,6 +73,11 @@ namespace UnityEngine
                     return null;
                 }
             }
+            string wav = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".wav");
+            if ((object)scriptable == null && type.IsAssignableFrom(typeof(AudioClip)) && File.Exists(wav))
+            {
+                return Clip(File.ReadAllBytes(wav), name);
+            }
             if (type == typeof(Object))
             {
                 type = scriptable ?? typeof(GameObject);
@@ -103,6 +108,19 @@ namespace UnityEngine
                     new JsonSerializerSettings { ContractResolver = new SerializedFields(), Converters = { new AssetReference() } });
             }
             return placeholder;
+        }
+
+        /// <summary>A PCM .wav file's clip: its channels, rate and the frames of its data chunk.</summary>
+        private static AudioClip Clip(byte[] wav, string name)
+        {
+            int channels = BitConverter.ToInt16(wav, 22);
+            int i = 12;
+            while (Encoding.ASCII.GetString(wav, i, 4) != "data")
+            {
+                i += 8 + BitConverter.ToInt32(wav, i + 4);
+            }
+            int frames = BitConverter.ToInt32(wav, i + 4) / (channels * BitConverter.ToInt16(wav, 34) / 8);
+            return AudioClip.Create(name, frames, channels, BitConverter.ToInt32(wav, 24), false);
         }
 
         /// <summary>An asset's reference to another (a sprite...): its Resources path.</summary>

@@ -426,4 +426,48 @@ public class BuildingsTests
             Assert.Same(Building("growhouse_1"), Game.Controller.SelectedItem.Value);
         }
     }
+
+    [Fact]
+    public void ACrewMemberDraggedAndHeldOverABoughtBuildingTakesTheCameraInsideButNotOverOneForSale()
+    {
+        using (var run = new GameRun())
+        {
+            Assert.True(Game.Controller.User.Employees.HireEmployee("employee_3"));
+            var crew = Game.Controller.User.Humans.GetHuman("employee_3").GetPresenter();
+            var pool = ViewController.Instance.HumanPoolPresenter;
+            if (!pool.IsHumanActivated(crew))
+            {
+                pool.ActivateHuman(crew);
+            }
+            crew.Controller.SetEnabled(true);
+            crew.Controller.Position.Set(new Vector3(-12, 0, 0.5f));
+            crew.HumanMovementComponent.Speed = 0;
+
+            // A long press (1 s of real time) starts the drag; the camera zooms out for it.
+            Vector2 at = OnScreen(crew.transform.position);
+            Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began, position = at });
+            run.Frames(1);
+            Thread.Sleep(1100);
+            for (int i = 0; i < 10; i++)
+            {
+                Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Stationary, position = at });
+                run.Frames(1);
+            }
+            Assert.Same(crew.DragController, DragAndDropManager.Instance.CurrentDragObject);
+            foreach (string id in new[] { "warehouse_1", "growhouse_1" })
+            {
+                at = OnScreen(View(id).transform.position + new Vector3(0, 0, 3));
+                for (int i = 0; i < 10; i++)
+                {
+                    Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Moved, position = at });
+                    run.Frames(1);
+                }
+                Assert.Equal(id == "growhouse_1", Game.Controller.Camera.IsLookChangingAnimation);
+            }
+            Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Ended, position = at });
+            run.Seconds(1);
+            Assert.Same(Building("growhouse_1"), Game.Controller.City.CurrentInterrior.Value);
+            Assert.Null(DragAndDropManager.Instance.CurrentDragObject);
+        }
+    }
 }

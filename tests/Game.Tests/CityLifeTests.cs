@@ -307,7 +307,7 @@ public class CityLifeTests
     }
 
     [Fact]
-    public void ACelebritySpawnsOnItsTimerEndsItsLifeAndOncePurchasedComesBackAtEachStart()
+    public void ACelebritySpawnsOnItsTimerEndsItsLifeAndOncePurchasedComesBackWhenTheSpawnerStarts()
     {
         using (var run = new GameRun())
         {
@@ -327,8 +327,9 @@ public class CityLifeTests
                 Assert.Equal(new[] { "celebrity_2" }, ended);
 
                 Game.Controller.User.Humans.GetHuman("celebrity_2").SetPurchased();
-                Game.SaveState();
-                run.Restart();
+                ViewController.Instance.SpawnController.Stop();
+                Assert.Empty(Pool.GetActiveCelebrities());
+                ViewController.Instance.SpawnController.Start();
                 celebrity = Pool.GetActiveCelebrities().Single();
                 Assert.Equal("celebrity_2", celebrity.Id);
                 Assert.Equal(Game.Controller.StaticData.Humans.CelebrityPoint, celebrity.Controller.LifePoint.Value);

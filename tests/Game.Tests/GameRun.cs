@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Core.Data;
 using UnityEngine;
@@ -19,9 +20,15 @@ public sealed class GameRun : IDisposable
 
     public readonly string DataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 
-    /// <summary>With running false, only the CoreLoop object is created: the caller runs the frames.</summary>
-    public GameRun(bool running = true)
+    private readonly bool _tutorial;
+
+    /// <summary>
+    /// With running false, only the CoreLoop object is created: the caller runs the frames. Without tutorial, a new
+    /// game's tutorial is skipped whole once its first scene starts (the manager's own skip-all), as by a player past it.
+    /// </summary>
+    public GameRun(bool running = true, bool tutorial = false)
     {
+        _tutorial = tutorial;
         Boot(running);
     }
 
@@ -69,11 +76,25 @@ public sealed class GameRun : IDisposable
         Environment.SetEnvironmentVariable("UNITY_DATA_PATH", DataPath);
         // The game reads its disk cache's map once per process; another data folder is another device.
         typeof(DataCache).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        // Nor does a new process keep the interaction lock of a tutorial scene that the last run left running.
+        Game.Interaction.DisableAllEnd();
         Scenes.Install();
         new GameObject("CoreLoop").AddComponent<CoreLoopBehaviour>();
         if (running)
         {
             Until(() => Game.Running.Value, "Game.Running");
+            SkipTutorial();
         }
+    }
+
+    private void SkipTutorial()
+    {
+        var tutorial = Game.Controller.Context.Evaluate<TutorialSystem.TutorialManager>(TutorialSystem.TutorialManager.kTutorialManagerKey);
+        if (_tutorial || tutorial == null || Game.Controller.StaticData.Tutorial.Items.All(i => tutorial.GetState().SkipedBlocks.Contains(i.BlockId)))
+        {
+            return;
+        }
+        Until(() => Game.Controller.IsTutorialStarted, "the tutorial's first scene");
+        typeof(TutorialSystem.TutorialManager).GetMethod("Tutor_ViewController_OnSkipAll", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tutorial, null);
     }
 }

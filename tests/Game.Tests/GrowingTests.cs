@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using Core.Messaging;
+using Extensions;
 using NotificationScripts;
 using PlantsModels;
 using UnityEngine;
@@ -107,25 +108,25 @@ public class GrowingTests
             Assert.True(Planter(1).Controller.IsSelected.Value);
             Assert.True(Shown(WindowType.ProductSelectWindow));
             var picker = Find<ProductSelectWindowPresenter>();
-            Field<List<PlantsBtnPresenter>>(picker, "_productBtns").First(s => s.PlantStrain?.StrainName == "Kush").OnSelect(null);
+            Field<List<PlantsBtnPresenter>>(picker, "_productBtns").First(s => s.PlantStrain?.StrainName == "Haze").OnSelect(null);
             Assert.True(picker.UsePanelPresenter.IsVisible);
             Click(Field<UIButtonPresenter>(picker.UsePanelPresenter, "_button"));
 
             var plant = Planter(1).Controller.CurrentPlant;
-            Assert.Equal("Kush", plant.Strain.StrainName);
-            Assert.Null(Planting.GetSeed("Kush"));
-            Assert.Equal(1, SeedsOf("Haze"));
+            Assert.Equal("Haze", plant.Strain.StrainName);
+            Assert.Null(Planting.GetSeed("Haze"));
+            Assert.Equal(1, SeedsOf("Kush"));
             Assert.NotNull(Planter(1).CurrentPlant);
             Assert.True(Shown(WindowType.PlantGrowProcessWindow));
-            Assert.Equal("Kush", started.All.Single().StrainName);
+            Assert.Equal("Haze", started.All.Single().StrainName);
             Assert.Same(plant.Strain, added.Single());
 
-            Planter(1).AddNewPlantStrain(Planting.GetStrain("Haze"));
+            Planter(1).AddNewPlantStrain(Planting.GetStrain("Kush"));
             Assert.Equal("The planter is busy!", Alert());
             Assert.Same(plant, Planter(1).Controller.CurrentPlant);
-            Assert.Equal(1, SeedsOf("Haze"));
+            Assert.Equal(1, SeedsOf("Kush"));
 
-            Planter(0).AddNewPlantStrain(Planting.GetStrain("Kush"));
+            Planter(0).AddNewPlantStrain(Planting.GetStrain("Haze"));
             Assert.Null(Planter(0).Controller.CurrentPlant);
             Assert.Single(started.All);
 
@@ -365,6 +366,58 @@ public class GrowingTests
             Assert.Null(Planting.GetSeed("Haze"));
             Assert.Equal(new[] { "Kush" }, slots.Where(s => s.PlantStrain != null).Select(s => s.PlantStrain.StrainName));
             Assert.Throws<InvalidOperationException>(() => Planting.RemoveSeed("Haze", 1));
+        }
+    }
+
+    /// <summary>Saves the game dated seconds earlier, as if it had been closed that long, and starts it again.</summary>
+    private static void Reopen(GameRun run, int seconds)
+    {
+        Game.SaveState();
+        string file = System.IO.Path.Combine(Application.persistentDataPath, "State", "gamestate.json");
+        string state = System.IO.File.ReadAllText(file);
+        state = System.Text.RegularExpressions.Regex.Replace(state, "\"WroteTime\": *\"([^\"]+)\"",
+            m => "\"WroteTime\": \"" + DateTime.Parse(m.Groups[1].Value).AddSeconds(-seconds).ToString("o") + "\"");
+        System.IO.File.WriteAllText(file, state);
+        run.Restart();
+    }
+
+    private static IPlantGrowController Growth(int planter) => Planter(planter).Controller.CurrentPlant.GrowController;
+
+    [Fact]
+    public void APlantGrowsWhileTheGameIsClosedUnlessPausedAndABuffChangeKeepsItsShareDone()
+    {
+        using (var run = new GameRun())
+        {
+            var kush = Planting.GetStrain("Kush");
+            Planting.AddSeed(kush, 2);
+            Planter(0).AddNewPlantStrain(kush);
+            Planter(1).AddNewPlantStrain(kush);
+            Pass(15);
+            Planter(1).Controller.CurrentPlant.Pause();
+            Assert.InRange(Growth(0).GrowProgress.Value, 0.24f, 0.27f);
+            float share = Growth(0).GrowProgress.Value;
+
+            var inventory = Game.Controller.User.Inventory;
+            var lamp = inventory.GetItemType("item_lamp");
+            inventory.Add(lamp, 1);
+            Game.Controller.City.GetBuilding("growhouse_1").AddItem(inventory.RemoveAndUse(lamp), 0);
+            run.Frames(1);
+            Assert.Equal(share, Growth(0).GrowProgress.Value, 2);
+            Assert.InRange(Growth(0).RemainingTime.Value.TotalSeconds, 35, 36);
+            Assert.True(Field<BuffPercentPresenter>(Find<PlantGrowProcessWindowPresenter>(), "_buffPercentPresenter").isActiveAndEnabled);
+
+            Reopen(run, 24);
+            Assert.InRange(Growth(0).GrowProgress.Value, share + 0.49f, share + 0.65f);
+            Assert.Equal(GameConstants.Plant.GrowthStates.Flowering, Growth(0).State.Value);
+            Assert.True(((PlantGrowController)Growth(1)).IsPaused.Value);
+            Assert.InRange(Growth(1).GrowProgress.Value, 0.24f, 0.27f);
+
+            Reopen(run, 60);
+            Assert.True(Planter(0).Controller.CanHarvest());
+            Reopen(run, 0);
+            Assert.True(Planter(0).Controller.CanHarvest());
+            Assert.Equal(GameConstants.Plant.GrowthStates.Ripe, Growth(0).State.Value);
+            Assert.False(Planter(1).Controller.CanHarvest());
         }
     }
 }

@@ -72,11 +72,14 @@ public class SellingTests
         return results;
     }
 
-    private static void LevelUp(int level)
+    /// <summary>The experience of the next level, claimed in the level-up window.</summary>
+    private static void LevelUp(GameRun run, int level)
     {
         var experience = Game.Controller.User.Experience;
         experience.AddExperience(experience.GetNextLevelExperience(level - 1));
-        experience.ClaimLevel(level);
+        run.Until(() => UnityEngine.Object.FindObjectOfType<LevelUpWindowPresenter>() != null, "the level-up window", 300);
+        Click(UnityEngine.Object.FindObjectOfType<LevelUpWindowPresenter>().YesButton);
+        Assert.Equal(level, experience.CurrentLevel.Value);
     }
 
     private static SaleProcessWindowPresenter EnterShop(GameRun run)
@@ -241,7 +244,7 @@ public class SellingTests
             Assert.Empty(updates);
 
             time.SetTimeScaleCoef(1f);
-            LevelUp(2);
+            LevelUp(run, 2);
             Assert.Equal(MarketDemandUpdateType.NewStrainUnlocked, updates.Single());
             Assert.Equal("Kush=60 Haze=40", Shares());
             run.Until(() => news.Shown, "the news", 50);
@@ -258,7 +261,7 @@ public class SellingTests
             run.Until(() => news.Shown && news.Message.Contains("over the last day"), "the day's news", 100);
             Assert.Contains(biggest.Strain + "</color>", news.Message);
 
-            LevelUp(3);
+            LevelUp(run, 3);
             Assert.Equal(MarketDemandUpdateType.Daily, updates[2]);
             Assert.Equal("Kush=75 Haze=20 Diesel=5", Shares());
         }
@@ -273,7 +276,7 @@ public class SellingTests
             Assert.NotEmpty(users);
             Assert.All(users, u => Assert.Same(Strain("Kush"), u.Demand.Strain));
 
-            LevelUp(2);
+            LevelUp(run, 2);
             Assert.Equal(new[] { "Haze", "Kush" }, users.Select(u => u.Demand.Strain.StrainName).Distinct().OrderBy(s => s));
             var factory = DependecyInjection.DependencyResolver<IDemandContextFactory>.Resolve();
             Assert.All(Enumerable.Range(0, 50).Select(i => factory.CreateDemandContext(users[0].Demand)), c => Assert.InRange(c.Quantity, 1, 5));
