@@ -241,6 +241,7 @@ public class ServicesTests
             var tip = Banners.InfoBanner;
             var banner = Banner<InfoBannerPresenter>("_infoBanner");
             Assert.True(Game.Controller.User.Employees.HireEmployee("employee_3"));
+            // He is a city employee too: his selection is posted twice, and the tip shows again once hidden.
             Game.Controller.Select(Game.Controller.User.Humans.GetHuman("employee_3"));
             run.Seconds(2);
             Assert.True(tip.Shown);
