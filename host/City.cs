@@ -23,7 +23,8 @@ public static class City
     /// The planter prefab's 1-unit box that taps hit and its child with the watering bonus sprites;
     /// each building's view with its id, a 4-unit box behind it (clear of its door and staff) that taps hit and the tap handling of a building (under its
     /// id), its alerts' point above it, a drop zone on the ground under the box, the behaviour presenter of its kind (a grow house's planters 1.2 units apart), its empty arrays (staff points, places,
-    /// cashboxes...) holding as many as its data ever needs; a sell house's game zone, a flat trigger on the ground under it and its door;
+    /// cashboxes...) holding as many as its data ever needs; the game zone of a building with a behaviour, a flat trigger on the ground under
+    /// it and its door (a sell house's hands out customers and sellers, a grow house's names its staff's tree);
     /// its outside spot; a box that taps hit on each alert icon of the alerts' prefab, hidden until shown; the city presenter over them; the pool
     /// of humans, whose prefab holds a 1-unit box, a drag handle in the world, the human's presenter and those that InitPresenters links to it and to its
     /// controller (asked of the placeholder prefab, each is added once).
@@ -72,7 +73,7 @@ public static class City
                     ((PlanterPlaceInfo[])places.GetValue(part))[i].PlanterPosition.localPosition = new Vector3(i % 3 - 1, 0, i / 3 - 1) * 1.2f;
                 }
             }
-            if (building.Type == Kind.Sell)
+            if (behaviour != null)
             {
                 var zone = new GameObject("GameZone");
                 zone.transform.SetParent(view.transform, false);
@@ -80,7 +81,12 @@ public static class City
                 trigger.isTrigger = true;
                 trigger.center = new Vector3(0, 0, -1.5f);
                 trigger.size = new Vector3(3, 0.2f, 6);
-                Scenes.Set(presenter, "_gameZone", zone.AddComponent<SellHouseGameZone>());
+                GameZone gameZone = building.Type == Kind.Sell ? zone.AddComponent<SellHouseGameZone>() : zone.AddComponent<GameZone>();
+                if (building.Type == Kind.Manufacture)
+                {
+                    Scenes.Set(gameZone, "_staffBehaviourKey", "growhouse_staff_bt");
+                }
+                Scenes.Set(presenter, "_gameZone", gameZone);
             }
             Placeholders.ArrayLength = 0;
             OutsideSpots(view.GetComponentInChildren<OutsideWaypointZoneController>(true));

@@ -166,6 +166,11 @@ public class BuildingPresenter : MonoBehaviour, IHasIdentifier, IInteractable
                 Logger.Warning.Log(this.gameObject, "No building Behaviour component for building id = " + Controller.Id);
             }
         }
+        // The staff that InitStaff put at their points stand in the building's zone, which hands them their work.
+        foreach (IEmployee employee in Staff)
+        {
+            employee.Human.GetPresenter().BehaviourComponent.GameZoneEnter(_gameZone);
+        }
         gameObject.InitPresenters(this);
         IsInteractive.ValueChanged += IsInteractive_ValueChanged;
         IsInteractive.Set(true, true);

@@ -200,7 +200,8 @@ public class HumanMovementComponent : BehaviourPresenter<HumanPresenter>
 
     private IEnumerator ExecutePathCoroutine()
     {
-        var currentWaypoint = _pathExecutor.GetNextWaypoint();
+        // With no path (a target in the node the human stands on) he walks straight to the target.
+        var currentWaypoint = _pathExecutor.GetNextWaypoint() ?? _targetWaypoint.Value;
         if (currentWaypoint == null)
         {
             _isMoving.Set(false);

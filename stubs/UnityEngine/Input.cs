@@ -82,13 +82,6 @@ namespace UnityEngine
             return !_keys.Contains(key) && _keysBefore.Contains(key);
         }
 
-        /// <summary>Host feed: the mouse position and whether the left button is held, from the next frame on.</summary>
-        public static void SetMouse(Vector3 position, bool down)
-        {
-            _mousePosition = position;
-            _mouseDown = down;
-        }
-
         /// <summary>Host feed: whether a key is held, from the next frame on (Down/Up come from the change).</summary>
         public static void SetKey(KeyCode key, bool down)
         {

@@ -296,7 +296,8 @@ public class GrowingTests
 
             var employees = Game.Controller.User.Employees;
             employees.HireEmployee("employee_4");
-            employees.AttachStaff(employees.GetEmployee("employee_4"), planter);
+            House.Controller.Building.AddEmployee(employees.GetEmployee("employee_4"));
+            run.Until(() => planter.AssignedStaff.Value != null, "the staff member at his point", 600);
             TapPlanter(run, 0);
             Assert.Equal(AutoplantingState.Enabled, autoplanting.State);
             Click(toggle);
@@ -304,11 +305,10 @@ public class GrowingTests
             Assert.True(planter.Autoplanting.Value);
             var first = planter.CurrentPlant;
 
-            Pass(61);
-            Assert.NotSame(first, planter.CurrentPlant);
+            run.Until(() => planter.CurrentPlant != first, "the harvest at the plant's end", 600);
             Assert.Equal("Kush", planter.CurrentPlant.Strain.StrainName);
             Assert.Null(Planting.GetSeed("Kush"));
-            Assert.Equal(4, House.Controller.Containers[0].ReservedCells);
+            Assert.Equal(5, House.Controller.Containers[0].ReservedCells); // 4, and 1 for the staff member's intelligence
 
             Click(toggle);
             Assert.Equal(AutoplantingState.Enabled, autoplanting.State);

@@ -208,7 +208,9 @@ public class SellingTests
             cashbox.Trading.OnTradeStarted += (customer, silent) => lastStart = Time.time;
             var employees = Game.Controller.User.Employees;
             employees.HireEmployee("employee_4");
-            employees.AttachStaff(employees.GetEmployee("employee_4"), cashbox);
+            Shop.Building.AddEmployee(employees.GetEmployee("employee_4"));
+            run.Until(() => cashbox.AssignedStaff.Value != null, "the seller at his cashbox", 600);
+            Assert.IsType<GameRolesBehaviourSystem.SellHumanBehaviour>(employees.GetEmployee("employee_4").Human.Behaviour);
             Stock(Shop, "Kush", 10);
             Time.timeScale = 4f;
 

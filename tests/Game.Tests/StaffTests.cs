@@ -299,6 +299,33 @@ public class StaffTests
     }
 
     [Fact]
+    public void ACrewMemberPostedToASlotWalksToItsPointAndWorksThereAsTheRadioDJsSitAtTheirPanels()
+    {
+        using (var run = new GameRun())
+        {
+            User.Wallet.Add(1000);
+            Hire(run, "employee_3");
+            IHuman crew = Human("employee_3");
+            BuildingPresenter growhouse = ViewController.Instance.CityPresenter.GetBuildingForID("growhouse_1");
+            growhouse.Controller.AddEmployee(User.Employees.GetEmployee("employee_3"), 0);
+            Assert.Equal(HumanCharacteristic.Post.Crew, crew.Post.Value);
+
+            run.Until(() => crew.Post.Value == HumanCharacteristic.Post.Staff, "the walk to the staff point", 900);
+            Assert.True(Field<StandbyPoint[]>(growhouse, "_staffPoints")[0].ContainHuman(crew.GetPresenter()));
+            Assert.All(growhouse.Controller.Behaviour.GetWorkingPlacesByGroup(0), p => Assert.Same(crew, ((PlanterController)p).AssignedStaff.Value.Human));
+            Vector3 point = crew.Position.Value;
+            run.Seconds(10);
+            Assert.Equal(point, crew.Position.Value);
+            Assert.IsType<GameRolesBehaviourSystem.StaffHumanBehaviour>(crew.Behaviour);
+            foreach (string dj in new[] { "employee_1", "employee_2" })
+            {
+                Assert.IsType<GameRolesBehaviourSystem.RadioStationStaffBehaviour>(Human(dj).Behaviour);
+                Assert.Equal(ViewController.Instance.CityPresenter.GetBuildingForID("radiostation_1").transform.position, Human(dj).Position.Value);
+            }
+        }
+    }
+
+    [Fact]
     public void ABuildingTakesAnEmployeeOnceAndNoMoreThanItsCells()
     {
         using (var run = new GameRun())
