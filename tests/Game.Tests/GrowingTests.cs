@@ -317,6 +317,34 @@ public class GrowingTests
     }
 
     [Fact]
+    public void TheStaffAutoPlantTaskPlantsTheLastStrainOnlyWithAutoplantingOnAndThePlanterEmpty()
+    {
+        using (var run = new GameRun())
+        {
+            Planting.AddSeed(Planting.GetStrain("Kush"), 2);
+            EnterHouse(run);
+            PlantFromPicker(run, 0, "Kush");
+            var planter = Planter(0).Controller;
+            var task = new ExecuteAutoPlantTask();
+            var context = new Core.Data.DynamicContext();
+            context.Set("PlanterController", planter);
+            task.Init(context);
+
+            planter.RemoveCurrentPlant();
+            Assert.Equal(Behaviour.NodeState.Failed, task.Tick(0.1f));
+            planter.Autoplanting.Set(true);
+            planter.Plant();
+            Assert.Equal(Behaviour.NodeState.Failed, task.Tick(0.1f));
+            Assert.Equal(0, SeedsOf("Kush"));
+            planter.RemoveCurrentPlant();
+            Planting.AddSeed(Planting.GetStrain("Kush"), 1);
+            Assert.Equal(Behaviour.NodeState.Succeed, task.Tick(0.1f));
+            Assert.Equal("Kush", planter.CurrentPlant.Strain.StrainName);
+            Assert.Equal(0, SeedsOf("Kush"));
+        }
+    }
+
+    [Fact]
     public void TheBinDeletesTheSelectedPlantOnceConfirmedAndForgetsTheSelectionWhenTheLookChanges()
     {
         using (var run = new GameRun())
