@@ -223,7 +223,11 @@ public class SellingTests
             MonoSingleton<ViewController>.Instance.CityPresenter.GetBuildingForID("sellhouse_1").GameZone.enabled = false;
             run.Until(() => cashbox.Queue.Count == 0 && cashbox.Trading.Customer == null, "the queue's end", 300);
             Time.timeScale = 1f;
-            EngineLoop.Run((int)((lastStart + 290f - Time.time) / 10f), 10f);
+            // Customers on their way before the zone closed may still trade and start the count again.
+            while (Time.time < lastStart + 290f)
+            {
+                EngineLoop.Run(1, 10f);
+            }
             Assert.Empty(quiet.All);
             EngineLoop.Run(2, 10f);
             Assert.Single(quiet.All);
