@@ -9,6 +9,7 @@ using InputSystem;
 using NotificationScripts;
 using UnityEngine;
 using Xunit;
+using static Fields;
 
 public class BuildingsTests
 {
@@ -22,9 +23,6 @@ public class BuildingsTests
     private static Vector2 On(string id) => OnScreen(View(id).transform.position + new Vector3(0, 2, 3));
 
     private static bool Shown(WindowType type) => WindowsPool.Instance.ContainsActiveWidnow(type);
-
-    private static T Field<T>(object owner, string name) =>
-        (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 
     private static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectOfType<T>();
 

@@ -11,29 +11,10 @@ using NotificationScripts;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Fields;
 
 public class DeliveryTests
 {
-    private sealed class Heard<T> : IHandleMessage<T>, IDisposable
-    {
-        public readonly List<T> All = new List<T>();
-
-        public Heard()
-        {
-            Messaging.GlobalMessageBus.Subscribe(this);
-        }
-
-        public void Handle(object sender, T message)
-        {
-            All.Add(message);
-        }
-
-        public void Dispose()
-        {
-            Messaging.GlobalMessageBus.Unsubscribe(this);
-        }
-    }
-
     private static ICityController City => Game.Controller.City;
     private static ICityDeliveryController Delivery => City.DeliveryController;
     private static GrowHouseBehaviourController GrowHouse => (GrowHouseBehaviourController)City.GetBuilding("growhouse_1").Behaviour;
@@ -81,19 +62,6 @@ public class DeliveryTests
     {
         Game.Controller.ShowInsideView(City.GetBuilding("growhouse_1"));
         run.Until(() => City.CurrentInterrior.Value != null, "inside the grow house");
-    }
-
-    private static T Field<T>(object target, string name)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (field != null)
-            {
-                return (T)field.GetValue(target);
-            }
-        }
-        throw new MissingFieldException(name);
     }
 
     /// <summary>The place of a holder's slot that a dragged jar is put on.</summary>
@@ -179,7 +147,7 @@ public class DeliveryTests
             }
             Fill(jar);
             Assert.Equal(HarvestDeliveryStates.DestinationStorageIsNotReady, GrowHouse.DeliveryState.Value);
-            using (var overfilled = new Heard<BuildingOverfilledMessage>())
+            using (var overfilled = new Posted<BuildingOverfilledMessage>())
             {
                 jar.RequestDelivery();
                 Assert.Contains(overfilled.All, m => m.IsOverfilled && m.Controller == Shop);

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Core.Data;
+using Core.Messaging;
 using UnityEngine;
 using Xunit;
 
@@ -96,5 +97,43 @@ public sealed class GameRun : IDisposable
         }
         Until(() => Game.Controller.IsTutorialStarted, "the tutorial's first scene");
         typeof(TutorialSystem.TutorialManager).GetMethod("Tutor_ViewController_OnSkipAll", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tutorial, null);
+    }
+}
+
+/// <summary>Records each message of type T that the game posts on the global bus; Dispose stops the recording.</summary>
+public sealed class Posted<T> : IHandleMessage<T>, IDisposable
+{
+    public readonly System.Collections.Generic.List<T> All = new System.Collections.Generic.List<T>();
+
+    public Posted()
+    {
+        Messaging.GlobalMessageBus.Subscribe(this);
+    }
+
+    public void Handle(object sender, T message)
+    {
+        All.Add(message);
+    }
+
+    public void Dispose()
+    {
+        Messaging.GlobalMessageBus.Unsubscribe(this);
+    }
+}
+
+/// <summary>Reads a script's serialized or private field, declared on its type or on a base type.</summary>
+public static class Fields
+{
+    public static T Field<T>(object owner, string name)
+    {
+        for (Type t = owner.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly);
+            if (field != null)
+            {
+                return (T)field.GetValue(owner);
+            }
+        }
+        throw new MissingFieldException(name);
     }
 }

@@ -10,24 +10,10 @@ using PlantsModels;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Fields;
 
 public class GrowingTests
 {
-    private sealed class Posted<T> : IHandleMessage<T>
-    {
-        public readonly List<T> All = new List<T>();
-
-        public Posted()
-        {
-            Messaging.GlobalMessageBus.Subscribe(this);
-        }
-
-        public void Handle(object sender, T message)
-        {
-            All.Add(message);
-        }
-    }
-
     private static IPlantingController Planting => Game.Controller.User.Planting;
 
     private static GrowHouseBehaviourPresenter House =>
@@ -36,9 +22,6 @@ public class GrowingTests
     private static PlanterPresenter Planter(int i) => House.Planters[i];
 
     private static int SeedsOf(string strain) => Planting.GetSeed(strain)?.Count.Value ?? 0;
-
-    private static T Field<T>(object owner, string name) =>
-        (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 
     private static T Find<T>(Func<T, bool> which = null) where T : Object =>
         Object.FindObjectsOfType(typeof(T)).Cast<T>().FirstOrDefault(which ?? (t => true));

@@ -7,32 +7,15 @@ using QuestsSystem;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Fields;
 
 public class ProgressTests
 {
-    private sealed class Posted<T> : IHandleMessage<T>
-    {
-        public readonly List<T> All = new List<T>();
-
-        public Posted()
-        {
-            Messaging.GlobalMessageBus.Subscribe(this);
-        }
-
-        public void Handle(object sender, T message)
-        {
-            All.Add(message);
-        }
-    }
-
     private static IQuestsController Quests => Game.Controller.User.Quests;
 
     private static IExperienceController Experience => Game.Controller.User.Experience;
 
     private static float Money => Game.Controller.User.Wallet.Currency.Value;
-
-    private static T Field<T>(object owner, string name) =>
-        (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 
     private static IEnumerable<T> Active<T>() where T : Component =>
         Object.FindObjectsOfType(typeof(T)).Cast<T>().Where(t => t.gameObject.activeInHierarchy);

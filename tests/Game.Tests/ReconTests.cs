@@ -11,6 +11,7 @@ using UnityEngine.UI;
 using Xunit;
 using ReconEndingState = GameRolesBehaviourSystem.CrewReconBehaviour.ReconEndingState;
 using States = GameRolesBehaviourSystem.CrewReconBehaviour.ReconStates;
+using static Fields;
 
 public class ReconTests
 {
@@ -392,9 +393,6 @@ public class ReconTests
     }
 
     private static UIButtonPresenter Button<T>(string field) where T : Object => Field<UIButtonPresenter>(Object.FindObjectOfType<T>(), field);
-
-    private static T Field<T>(object owner, string name) =>
-        (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 
     private static int Owned() => Game.Controller.User.Inventory.OwnItems.Sum(i => ((InventorySystem.Models.ICountableItem)i).Count.Value);
 

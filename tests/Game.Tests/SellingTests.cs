@@ -12,37 +12,15 @@ using UnityEngine.UI;
 using Xunit;
 using Inside = GameConstants.BuildingConstants.BuildingLook;
 using State = ManualTradingWindowPresenter.ManualTradingState;
+using static Fields;
 
 public class SellingTests
 {
-    private sealed class Posted<T> : IHandleMessage<T>, IDisposable
-    {
-        public readonly List<T> All = new List<T>();
-
-        public Posted()
-        {
-            Messaging.GlobalMessageBus.Subscribe(this);
-        }
-
-        public void Handle(object sender, T message)
-        {
-            All.Add(message);
-        }
-
-        public void Dispose()
-        {
-            Messaging.GlobalMessageBus.Unsubscribe(this);
-        }
-    }
-
     private static SellHouseBehaviourController Shop => (SellHouseBehaviourController)Game.Controller.City.GetBuilding("sellhouse_1").Behaviour;
 
     private static float Wallet => Game.Controller.User.Wallet.Currency.Value;
 
     private static PlantStrain Strain(string name) => Game.Controller.User.Planting.GetStrain(name);
-
-    private static T Field<T>(object owner, string name) =>
-        (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
 
     private static void Click(UIButtonPresenter button) => button.GetButton().onClick.Invoke();
 

@@ -18,24 +18,10 @@ using VoxelBusters.NativePlugins;
 using Xunit;
 using Look = GameConstants.BuildingConstants.BuildingLook;
 using Object = UnityEngine.Object;
+using static Fields;
 
 public class ServicesTests
 {
-    private sealed class Posted<T> : IHandleMessage<T>
-    {
-        public readonly List<T> All = new List<T>();
-
-        public Posted()
-        {
-            Messaging.GlobalMessageBus.Subscribe(this);
-        }
-
-        public void Handle(object sender, T message)
-        {
-            All.Add(message);
-        }
-    }
-
     private static BannersController Banners => (BannersController)Game.Controller.Banners;
 
     private static NotificationService Notifications => NPBinding.NotificationService;
@@ -46,9 +32,6 @@ public class ServicesTests
         .GetComponentInChildren<GrowHouseBehaviourPresenter>().Planters[0];
 
     private static RemoteNotificationsPermissionsPopup Popup => Object.FindObjectOfType<RemoteNotificationsPermissionsPopup>();
-
-    private static T Field<T>(object owner, string name) =>
-        (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
 
     private static bool Shown(WindowType type) => WindowsPool.Instance.ContainsActiveWidnow(type);
 

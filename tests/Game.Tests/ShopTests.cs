@@ -18,37 +18,13 @@ using VoxelBusters.NativePlugins;
 using Xunit;
 using static GameConstants.UI.CollectionWindow;
 using Object = UnityEngine.Object;
+using static Fields;
 
 public class ShopTests
 {
     private const string PackId = "com.game.pack_small";
 
-    private sealed class Heard<T> : IHandleMessage<T>, IDisposable
-    {
-        public readonly List<T> All = new List<T>();
-
-        public Heard()
-        {
-            Messaging.GlobalMessageBus.Subscribe(this);
-        }
-
-        public void Handle(object sender, T message)
-        {
-            All.Add(message);
-        }
-
-        public void Dispose()
-        {
-            Messaging.GlobalMessageBus.Unsubscribe(this);
-        }
-    }
-
     private static WindowsPool Pool => MonoSingleton<WindowsPool>.Instance;
-
-    private static T Field<T>(object target, string name)
-    {
-        return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-    }
 
     private static void Tap(UIButtonPresenter button)
     {
@@ -136,7 +112,7 @@ public class ShopTests
             Assert.Empty(user.DeadDrops.Cases);
             Assert.Equal("Store unreachable", AlertText());
 
-            using (var bought = new Heard<DeadDropBoughtMessage>())
+            using (var bought = new Posted<DeadDropBoughtMessage>())
             {
                 NPBinding.Billing.TestOnlySetPaid(PackId);
                 Tap(buy);
@@ -159,7 +135,7 @@ public class ShopTests
             var window = OpenCollection();
             window.OpenDeadDropTab();
             var rows = window.GetPresenter().GetComponentsInChildren<DeadDropCaseItemPresenter>(true);
-            using (var opened = new Heard<DeadDropCaseOpenedMessage>())
+            using (var opened = new Posted<DeadDropCaseOpenedMessage>())
             {
                 Tap(rows[0]);
                 Tap(rows[1]);
@@ -322,7 +298,7 @@ public class ShopTests
             Tap(In<ItemsItemPresenter>(window, i => i.BuyableItem?.Type.Id == "item_cap"));
             Assert.True(Shown(WindowType.ItemCardWindow));
             var buy = Field<UIButtonPresenter>(Object.FindObjectOfType<ItemCardWindowPresenter>(), "_buyButton");
-            using (var bought = new Heard<ItemBoughtMessage>())
+            using (var bought = new Posted<ItemBoughtMessage>())
             {
                 Tap(buy);
                 Assert.Equal(ItemBoughtMessage.eType.Outfit, bought.All.Single().Type);

@@ -11,24 +11,10 @@ using UnityEngine.UI;
 using VoxelBusters.NativePlugins;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Fields;
 
 public class StaffTests
 {
-    private sealed class Recorder<T> : IHandleMessage<T>
-    {
-        public readonly List<T> Messages = new List<T>();
-
-        public Recorder()
-        {
-            Messaging.GlobalMessageBus.Subscribe(this);
-        }
-
-        public void Handle(object sender, T message)
-        {
-            Messages.Add(message);
-        }
-    }
-
     private static IUserController User => Game.Controller.User;
 
     private static IHuman Human(string id) => User.Humans.GetHuman(id);
@@ -40,18 +26,6 @@ public class StaffTests
     private static bool Shown(WindowType type) => WindowsPool.Instance.ContainsActiveWidnow(type);
 
     private static T View<T>(WindowType type) => Field<T>(WindowsPool.Instance.GetWindowControllerByType(type), "_presenter");
-
-    private static T Field<T>(object owner, string name)
-    {
-        for (Type t = owner.GetType(); ; t = t.BaseType)
-        {
-            FieldInfo field = t.GetField(name, BindingFlags.Instance | BindingFlags.NonPublic);
-            if (field != null)
-            {
-                return (T)field.GetValue(owner);
-            }
-        }
-    }
 
     private static void Click(UIButtonPresenter button) => button.GetButton().onClick.Invoke();
 
@@ -125,8 +99,8 @@ public class StaffTests
     {
         using (var run = new GameRun())
         {
-            var hired = new Recorder<HireHumanMessage>();
-            var fired = new Recorder<FireHumanMessage>();
+            var hired = new Posted<HireHumanMessage>();
+            var fired = new Posted<FireHumanMessage>();
             IHuman local = Human("employee_3");
             User.Wallet.Add(300);
 
@@ -135,7 +109,7 @@ public class StaffTests
             Assert.Equal(HumanCharacteristic.Post.Crew, local.Post.Value);
             Assert.Same(local, User.Employees.Employees.Single().Human);
             Assert.Equal(1, User.Employees.TeamSize.Value);
-            Assert.Same(local, hired.Messages.Single().Human);
+            Assert.Same(local, hired.All.Single().Human);
             Assert.False(Visible(Card, "_hireButton"));
             Assert.True(Visible(Card, "_fireButton"));
             run.Seconds(2);
@@ -146,14 +120,14 @@ public class StaffTests
             Answer(false);
             Assert.True(User.Employees.ContainsEmployee("employee_3"));
             User.Employees.FireEmployee("nobody");
-            Assert.Empty(fired.Messages);
+            Assert.Empty(fired.All);
 
             Click(Card, "_fireButton");
             Answer(true);
             Assert.Empty(User.Employees.Employees);
             Assert.Equal(0, User.Employees.TeamSize.Value);
             Assert.Equal(HumanCharacteristic.Post.None, local.Post.Value);
-            Assert.Same(local, fired.Messages.Single().Human);
+            Assert.Same(local, fired.All.Single().Human);
             Assert.False(Card.gameObject.activeSelf);
         }
     }
@@ -351,7 +325,7 @@ public class StaffTests
     {
         using (var run = new GameRun())
         {
-            var selected = new Recorder<SelectCelebrityMessage>();
+            var selected = new Posted<SelectCelebrityMessage>();
             IHuman celebrity = Human("celebrity_2");
             run.Until(() => celebrity.Enabled.Value, "a celebrity in the city", 300);
 
@@ -364,7 +338,7 @@ public class StaffTests
             Tap(run, celebrity);
             run.Seconds(8);
             Assert.Equal(50, User.Experience.CurrentExperience.Value);
-            Assert.Equal(new[] { true, false }, selected.Messages.Select(m => m.Founded));
+            Assert.Equal(new[] { true, false }, selected.All.Select(m => m.Founded));
         }
     }
 

@@ -8,27 +8,10 @@ using TutorialSystem;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
+using static Fields;
 
 public class TutorialTests
 {
-    private sealed class Posted<T> : IHandleMessage<T>
-    {
-        public readonly List<T> All = new List<T>();
-
-        public Posted()
-        {
-            Messaging.GlobalMessageBus.Subscribe(this);
-        }
-
-        public void Handle(object sender, T message)
-        {
-            All.Add(message);
-        }
-    }
-
-    private static T Field<T>(object owner, string name) =>
-        (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-
     private static T Find<T>() where T : Object => Object.FindObjectsOfType(typeof(T)).Cast<T>().FirstOrDefault();
 
     private static void Click(UIButtonPresenter button) => button.GetButton().onClick.Invoke();
