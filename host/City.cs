@@ -97,6 +97,7 @@ public static class City
             alert.gameObject.AddComponent<BoxCollider>();
             alert.gameObject.SetActive(false);
         }
+        Billboard(city.transform.Find("jail_1"));
         Recon(city.AddComponent<CityPresenter>().Recon);
         GameObject human = Resources.Load<GameObject>("_humanPrefab");
         human.AddComponent<HumanPresenter>();
@@ -109,6 +110,18 @@ public static class City
         Scenes.Set(human.GetComponent<DragObjectController>(), "_isObjectIn3DSpace", true);
         Scenes.Set(human.GetComponent<DragObjectController>(), "_isAvatarIn3DSpace", true);
         Placeholders.Create("Humans").AddComponent<HumanPoolPresenter>();
+    }
+
+    /// <summary>
+    /// The city's billboard on a building's side, whose presenters link it (a 1.5-unit box that taps hit and its
+    /// interactive component with the billboard's controller), named as the ads' rule names it.
+    /// </summary>
+    private static void Billboard(Transform building)
+    {
+        GameObject billboard = Placeholders.Create("billboard_1", building);
+        billboard.transform.localPosition = new Vector3(3, 3, 3);
+        billboard.AddComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 1.5f);
+        Scenes.Set(billboard.AddComponent<InteractiveComponent>(), "_interactionControllerType", InteractiveComponent.InteractionControllerType.Billboard);
     }
 
     /// <summary>

@@ -46,6 +46,7 @@ public static class Scenes
                 break;
             case "BaseCity":
                 City.Build();
+                Placeholders.Create("DebugInfo").AddComponent<DebugInfoController>();
                 break;
         }
     }
@@ -98,6 +99,8 @@ public static class Scenes
         Set(itemSlots[0], "_humanAssigment", GameConstants.Items.HumanAssignment.Clothes);
         Set(itemSlots[1], "_humanAssigment", GameConstants.Items.HumanAssignment.HandItems);
         PlantSlots(canvas.GetComponentInChildren<ProductSelectWindowPresenter>(true));
+        SortButtons(canvas.GetComponentInChildren<StaffWindowPresenter>(true));
+        SortButtons(canvas.GetComponentInChildren<JailHospitalInfoWindowPresenter>(true));
         LinkingCells(canvas.GetComponentInChildren<WarehouseLinkingWindowPresenter>(true));
         foreach (MonoBehaviour view in canvas.GetComponentsInChildren<MonoBehaviour>(true))
         {
@@ -165,6 +168,20 @@ public static class Scenes
         {
             scroll.AddScrollElement(e => slots.Add(e.GetComponentInChildren<PlantsBtnPresenter>()));
         }
+    }
+
+    /// <summary>A people list's sort buttons: one per filter, comparing the EmployeeInfo member it names; Name's is on.</summary>
+    private static void SortButtons(MonoBehaviour window)
+    {
+        Set(window, "_sortButtons", Enum.GetValues<FilterType>().Select(filter =>
+        {
+            var button = Placeholders.Create("Sort" + filter, window.transform).AddComponent<SortButtonPresenter>();
+            Set(button, "_filterType", filter);
+            Set(button, "_enabled", filter == FilterType.Name);
+            Set(typeof(SortButtonPresenter).GetField("_sortInfo", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(button), "_memberName",
+                filter == FilterType.Building ? "BuildingIdValue" : filter == FilterType.Charisma ? "Charism" : filter.ToString());
+            return button;
+        }).ToArray());
     }
 
     /// <summary>The tutorial's skip menu and mentor, whose buttons have the ids that the scenes let the player use.</summary>

@@ -589,8 +589,8 @@ public class BuildingController : IBuildingController, ISelectable
         growSupeedBuff += sumIntelegence * GameConstants.BuildingConstants.GrowBonusPerStaffIntelligence;
         foreach (var item in Items.EnumerateValues())
         {
-            item.Type.Buffs.TryAffectValue(GameConstants.BuffTypes.Item_SaleBonus, ref saleBonus, false);
-            item.Type.Buffs.TryAffectValue(GameConstants.BuffTypes.Item_GrowSpeedBuff, ref growSupeedBuff, false);
+            item.Type.Buffs.TryAffectValue(GameConstants.BuffTypes.Item_SaleBonus, ref saleBonus);
+            item.Type.Buffs.TryAffectValue(GameConstants.BuffTypes.Item_GrowSpeedBuff, ref growSupeedBuff);
         }
 
         _buffs[GameConstants.BuffTypes.Item_SaleBonus] = saleBonus;

@@ -1,6 +1,8 @@
 using System;
+using System.Collections;
 using System.Linq;
 using InputSystem;
+using NotificationScripts;
 using UnityEngine;
 
 /// <summary>
@@ -101,6 +103,7 @@ public class DragAndDropManager : MonoSingleton<DragAndDropManager>
 
         var zone = dragObject.CurrentDropZone;
         LeaveZone(dragObject);
+        PostHumanDroppedInside(dragObject);
         if (zone != null && zone.isActiveAndEnabled)
         {
             zone.Handle(dragObject);
@@ -114,6 +117,20 @@ public class DragAndDropManager : MonoSingleton<DragAndDropManager>
         if (OnEndDrag != null)
         {
             OnEndDrag(dragObject);
+        }
+    }
+
+    /// <summary>
+    /// The outside zones ignore drops while the city looks at an interior: a human dropped there is handed on
+    /// with no receiving area, which the buildings take as a drop on the building in focus.
+    /// </summary>
+    private void PostHumanDroppedInside(DragObjectController dragObject)
+    {
+        var human = dragObject.ObjectOwner != null ? dragObject.ObjectOwner.GetComponent<HumanPresenter>() : null;
+        if (human != null && Game.Controller.City.Look.Value == LocationStates.Interrior)
+        {
+            var userInfo = new Hashtable { { "DraggedHumanKey", human }, { "DraggedHumanReceivingAreaKey", null } };
+            NotificationCenter.Instance.PostNotification("HumanWasDraggedNotification", new Notification(this, userInfo));
         }
     }
 

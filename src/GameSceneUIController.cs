@@ -18,6 +18,7 @@ public class GameSceneUIController
         NotificationCenter.Instance.AddObserver(HandleOpenQuestsWindow, "HandleOpenQuestsWindow", true);
         NotificationCenter.Instance.AddObserver(HandleItemInfoShouldBeOpenedNotification, "HandleItemInfoShouldBeOpenedNotification", true);
         NotificationCenter.Instance.AddObserver(HandleOpenShopInCollectionWindow, "HandleOpenShopInCollectionWindow", true);
+        NotificationCenter.Instance.AddObserver(HandleSoftCurrencyNotEnoughNotification, "SoftCurrencyNotEnoughNotification", true);
     }
 
     public void Destroy()
@@ -32,6 +33,7 @@ public class GameSceneUIController
         NotificationCenter.Instance.RemoveObserver(HandleOpenQuestsWindow, "HandleOpenQuestsWindow");
         NotificationCenter.Instance.RemoveObserver(HandleItemInfoShouldBeOpenedNotification, "HandleItemInfoShouldBeOpenedNotification");
         NotificationCenter.Instance.RemoveObserver(HandleOpenShopInCollectionWindow, "HandleOpenShopInCollectionWindow");
+        NotificationCenter.Instance.RemoveObserver(HandleSoftCurrencyNotEnoughNotification, "SoftCurrencyNotEnoughNotification");
     }
 
     /// <summary>
@@ -321,6 +323,15 @@ public class GameSceneUIController
     private void HandleOpenShopInCollectionWindow(Notification notification)
     {
         OpenCollection().OpenShopTab();
+    }
+
+    /// <summary>
+    /// Posted when a purchase fails for want of money (a building, an upgrade, a seed, an item).
+    /// </summary>
+    private void HandleSoftCurrencyNotEnoughNotification(Notification notification)
+    {
+        AlertWindowController alert = new AlertWindowController(MonoSingleton<WindowsPool>.Instance);
+        alert.ShowAlert("Alert", "Not enough money!", null);
     }
 
     private static CollectionWindowController OpenCollection()

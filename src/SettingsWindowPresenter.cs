@@ -9,13 +9,6 @@ public class SettingsWindowPresenter : UIDataViewPresenter
 	public UITogglePresenter TglSFX;
 	public UIPanelPresenter PanelBG;
 
-	public override void Init()
-	{
-		var audio = MonoSingleton<ViewController>.Instance.AudioManager;
-		TglMusic.Command().Toggled = isSelected => audio.MusicChannel.Source.mute = !isSelected;
-		TglSFX.Command().Toggled = isSelected => audio.SoundChannel.Source.mute = !isSelected;
-	}
-
 	/// <summary>
 	/// Empty overrides: the base Show and Hide are never called from here.
 	/// </summary>

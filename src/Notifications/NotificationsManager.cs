@@ -37,10 +37,7 @@ namespace Notifications
        _localNotificationsBroker.DidLaunchWithLocalNotificationEvent += HandleLaunchWithLocalNotification;
        
        _remoteNotificationsBroker = new RemoteNotificationsAdapter ();
-       Action<string> pushReceiver = _remoteNotificationsBroker.GetPushNotificationsReceivedEvent();
-       // Adding to a local copy of a delegate leaves the broker's event unchanged, so this handler
-       // is not attached there.
-       pushReceiver += HandleReceivedRemoteNotification;
+       _remoteNotificationsBroker.OnPushNotificationsReceived += HandleReceivedRemoteNotification;
      }
      
      private static NotificationsManager _instance = null;
@@ -72,9 +69,8 @@ namespace Notifications
          
          // Push registration is repeated only for players who already received a device token.
          if (!string.IsNullOrEmpty (_notificationState.DeviceToken)) {
+           _remoteNotificationsBroker.OnRegisteredForPushNotifications += HandleSuccessRegisterForRemote;
            _remoteNotificationsBroker.RegisterForNotifications ();
-           Action<string> registered = _remoteNotificationsBroker.GetSuccessRegisterEvent ();
-           registered += HandleSuccessRegisterForRemote;
          }
          
          _localNotificationController.Activate ();
@@ -88,6 +84,8 @@ namespace Notifications
        Messaging.GlobalMessageBus.Unsubscribe<StartGrowStrainMessage> (this);
        _notificationState = null;
        _localNotificationsBroker = null;
+       _remoteNotificationsBroker.OnPushNotificationsReceived -= HandleReceivedRemoteNotification;
+       _remoteNotificationsBroker.OnRegisteredForPushNotifications -= HandleSuccessRegisterForRemote;
        _remoteNotificationsBroker = null;
        if (_localNotificationController != null)
          _localNotificationController.DeInit ();
@@ -144,13 +142,7 @@ namespace Notifications
          _notificationState.DidShowPermissionPopup = true;
          
          if (null != _remoteNotificationsBroker) {
-           // The same local delegate copy pattern as in the constructor applies here.
-           Action<string> registeredForRemoteNotifs = 
-             _remoteNotificationsBroker.GetSuccessRegisterEvent();
-           Action<string> receivedRemoteNotif = 
-             _remoteNotificationsBroker.GetPushNotificationsReceivedEvent();
-           receivedRemoteNotif += HandleReceivedRemoteNotification;
-           registeredForRemoteNotifs += HandleSuccessRegisterForRemote;
+           _remoteNotificationsBroker.OnRegisteredForPushNotifications += HandleSuccessRegisterForRemote;
            _remoteNotificationsBroker.RegisterForNotifications();
          } else {
            Logger.Error.Log(this, "_remoteNotificationsBroker is null");

@@ -1,5 +1,9 @@
-// Stand-in for the Pushwoosh Unity plugin: records the settings and registration request; with no push server reachable, registration fails.
+// Stand-in for the Pushwoosh Unity plugin: records the settings; registration answers with
+// a token made from the device id; a push payload arrives only through a test's own call (Deliver).
 using System;
+using System.Security.Cryptography;
+using System.Text;
+using UnityEngine;
 
 public class Pushwoosh
 {
@@ -12,11 +16,15 @@ public class Pushwoosh
     public event Action<string> OnFailedToRegisteredForPushNotifications;
     public event Action<string> OnPushNotificationsReceived;
 
-    public int RegisterRequests { get; private set; }
-
     public void RegisterForPushNotifications()
     {
-        RegisterRequests++;
-        OnFailedToRegisteredForPushNotifications?.Invoke("Push server unreachable");
+        var hash = SHA256.HashData(Encoding.UTF8.GetBytes("push:" + SystemInfo.deviceUniqueIdentifier));
+        OnRegisteredForPushNotifications?.Invoke(Convert.ToHexString(hash));
+    }
+
+    /// <summary>For tests: a push payload as the plugin hands it on.</summary>
+    public void Deliver(string payload)
+    {
+        OnPushNotificationsReceived?.Invoke(payload);
     }
 }

@@ -167,9 +167,13 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>OnApplicationQuit to every behaviour on an active object.</summary>
+        /// <summary>
+        /// As the app is closed: OnApplicationPause(true), then OnApplicationQuit to every behaviour on an active object,
+        /// then every object is destroyed.
+        /// </summary>
         public static void Quit()
         {
+            SendApplicationPause(true);
             foreach (MonoBehaviour mb in _behaviours.ToArray())
             {
                 if (mb && !mb._dying && mb._gameObject.activeInHierarchy)
@@ -177,6 +181,7 @@ namespace UnityEngine
                     Call(mb, mb._messages.OnApplicationQuit);
                 }
             }
+            DestroyAll();
         }
 
         /// <summary>
@@ -185,17 +190,7 @@ namespace UnityEngine
         /// </summary>
         public static void Reset()
         {
-            foreach (GameObject go in _objects.ToArray())
-            {
-                if ((object)go._transform._parent == null)
-                {
-                    DestroyNow(go);
-                }
-            }
-            foreach (GameObject go in _objects.ToArray())
-            {
-                DestroyNow(go);
-            }
+            DestroyAll();
             foreach (ScriptableObject so in _scriptables.ToArray())
             {
                 DestroyNow(so);
@@ -213,6 +208,21 @@ namespace UnityEngine
             Input.Reset();
             Resources.Reset();
             PlayerPrefs.Reset();
+        }
+
+        private static void DestroyAll()
+        {
+            foreach (GameObject go in _objects.ToArray())
+            {
+                if ((object)go._transform._parent == null)
+                {
+                    DestroyNow(go);
+                }
+            }
+            foreach (GameObject go in _objects.ToArray())
+            {
+                DestroyNow(go);
+            }
         }
 
         internal static void OpenUrl(string url)

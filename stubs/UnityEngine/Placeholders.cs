@@ -122,7 +122,7 @@ namespace UnityEngine
             return value;
         }
 
-        /// <summary>A component of a type being filled up the chain is that one (no cycles).</summary>
+        /// <summary>A component of a type being filled further up the chain is that one (no cycles); the component being filled gets its own.</summary>
         private static object Reference(GameObject owner, string name, Type type, List<GameObject> made)
         {
             bool component = typeof(Component).IsAssignableFrom(type) && !typeof(Transform).IsAssignableFrom(type)
@@ -131,7 +131,7 @@ namespace UnityEngine
             {
                 return null;
             }
-            Component filling = _filling.Find(type.IsInstanceOfType);
+            Component filling = _filling.Find(c => type.IsInstanceOfType(c) && !ReferenceEquals(c, _filling[_filling.Count - 1]));
             if (component && (object)filling != null)
             {
                 return filling;

@@ -61,13 +61,6 @@ public class BuildingsTests
         }
     }
 
-    private static List<string> Observe(string notification)
-    {
-        var posted = new List<string>();
-        NotificationCenter.Instance.AddObserver(n => posted.Add(notification), notification);
-        return posted;
-    }
-
     [Fact]
     public void ATapSelectsABuildingAndOpensItsWindowASecondTapEntersItAndBackLeavesIt()
     {
@@ -223,7 +216,6 @@ public class BuildingsTests
         using (var run = new GameRun())
         {
             var wallet = Game.Controller.User.Wallet;
-            var shortOfMoney = Observe("SoftCurrencyNotEnoughNotification");
             Tap(run, On("warehouse_1"));
             var window = Find<BuildingBuyingInfoWindowPresenter>();
             Assert.Equal("$400", Field<UnityEngine.UI.Text>(window, "_buyPriceLabel").text);
@@ -231,7 +223,8 @@ public class BuildingsTests
             Click(Field<UIButtonPresenter>(window, "_buyButton"));
             Assert.False(Building("warehouse_1").IsBought.Value);
             Assert.Equal(150f, wallet.Currency.Value);
-            Assert.Single(shortOfMoney);
+            Assert.Equal("Not enough money!", Find<AlertWindowPresenter>().Message);
+            Find<AlertWindowPresenter>().OnButton1Clicked();
 
             wallet.Add(250);
             run.Seconds(1);
@@ -287,7 +280,6 @@ public class BuildingsTests
         {
             var growhouse = Building("growhouse_1");
             var wallet = Game.Controller.User.Wallet;
-            var shortOfMoney = Observe("SoftCurrencyNotEnoughNotification");
             Tap(run, On("growhouse_1"));
             var slots = Field<BuildingLevelItemPresenter[]>(Find<BuildingInfoWindowPresenter>(), "_unlockedContents");
             Func<int, string> state = i => Field<GameObject>(slots[i], "_stateUnlock").activeSelf ? "Unlock"
@@ -296,8 +288,9 @@ public class BuildingsTests
             Assert.Equal("300$", Field<UnityEngine.UI.Text>(slots[1], "_upgradePrice").text);
 
             Click(slots[1].UpgradeButton);
-            Assert.Null(Find<AlertWindowPresenter>());
-            Assert.Single(shortOfMoney);
+            Assert.Equal("Not enough money!", Find<AlertWindowPresenter>().Message);
+            Find<AlertWindowPresenter>().OnButton1Clicked();
+            Assert.Equal(1, growhouse.Level.Value);
 
             wallet.Add(150);
             Click(slots[1].UpgradeButton);
@@ -329,6 +322,8 @@ public class BuildingsTests
             var lamp = inventory.GetItemType("item_lamp");
             inventory.Add(lamp);
             var growhouse = Building("growhouse_1");
+            Assert.True(Game.Controller.User.Employees.HireEmployee("employee_3"));
+            growhouse.AddEmployee(Game.Controller.User.Employees.GetEmployee("employee_3"));
             Tap(run, On("growhouse_1"));
             var slot = Field<BuildingLevelItemPresenter[]>(Find<BuildingInfoWindowPresenter>(), "_unlockedContents")[0].ItemButton;
             Assert.False(slot.CanAssignItem(inventory.GetItemType("item_cap")));
@@ -341,14 +336,15 @@ public class BuildingsTests
                 .GetField("OnItemUseEvent", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(inventoryWindow.UsePanelPresenter);
             use(Field<List<InventorySlotPresenter>>(inventoryWindow, "_slots").First(s => s.Item != null && s.Item.Type == lamp).SlotButton);
             Assert.Same(lamp, growhouse.Items[0].Type);
-            Assert.Equal(0.25f, growhouse.Buffs[BuffTypes.Item_GrowSpeedBuff]);
+            // An item multiplies the staff's grow speed (4 intelligence: 0.04) by 1 + its buff.
+            Assert.Equal(0.05f, growhouse.Buffs[BuffTypes.Item_GrowSpeedBuff], 5);
             Assert.Equal(0, inventory.GetItem(lamp).Count.Value);
 
             Click(slot);
             Click(Field<UIButtonPresenter>(Field<BuildingInfoItemRemovePanelPresenter>(Find<BuildingInfoWindowPresenter>(), "_removeItemPanelPresenter"), "_button"));
             Find<AlertWindowPresenter>().OnButton2Clicked();
             Assert.Null(growhouse.Items[0]);
-            Assert.Equal(0f, growhouse.Buffs[BuffTypes.Item_GrowSpeedBuff]);
+            Assert.Equal(0.04f, growhouse.Buffs[BuffTypes.Item_GrowSpeedBuff], 5);
             Assert.Equal(1, inventory.GetItem(lamp).Count.Value);
         }
     }
@@ -426,7 +422,7 @@ public class BuildingsTests
     }
 
     [Fact]
-    public void ACrewMemberDraggedAndHeldOverABoughtBuildingTakesTheCameraInsideButNotOverOneForSale()
+    public void ACrewMemberDraggedOverABoughtBuildingTakesTheCameraInsideAndIsDroppedIntoItsStaffButNotOverOneForSale()
     {
         using (var run = new GameRun())
         {
@@ -462,10 +458,11 @@ public class BuildingsTests
                 }
                 Assert.Equal(id == "growhouse_1", Game.Controller.Camera.IsLookChangingAnimation);
             }
+            run.Until(() => Game.Controller.City.CurrentInterrior.Value == Building("growhouse_1"), "inside growhouse_1");
             Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Ended, position = at });
             run.Seconds(1);
-            Assert.Same(Building("growhouse_1"), Game.Controller.City.CurrentInterrior.Value);
             Assert.Null(DragAndDropManager.Instance.CurrentDragObject);
+            Assert.True(Building("growhouse_1").ContainsEmployee(Game.Controller.User.Employees.GetEmployee("employee_3")));
         }
     }
 }

@@ -221,7 +221,7 @@ public class DeliveryTests
             info.Init();
             Windows.ShowWindow(info);
             first.DeliverInstantly();
-            Assert.Empty(Windows.GetAllActiveWindows());
+            Assert.DoesNotContain(Windows.GetAllActiveWindows(), w => w.Type != WindowType.DebugInfoWindow);
             Assert.Same(first, conveyor.DeliveringContainer.Value.WeedContainer);
             Assert.Equal(HarvestDeliveryStates.DeliveryInProgress, conveyor.DeliveryState.Value);
             Assert.Equal(10, Shop.Containers.Sum(c => c.LoadedCells));

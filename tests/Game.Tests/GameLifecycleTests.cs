@@ -74,15 +74,18 @@ public class GameLifecycleTests
     }
 
     [Fact]
-    public void DisposeTwiceIsHarmless()
+    public void QuittingSavesTheGameAndDisposesItAndASecondDisposeIsHarmless()
     {
-        using (new GameRun())
+        using (var run = new GameRun())
         {
-            Game.Dispose();
-            Game.Dispose();
-
+            Game.Controller.User.Wallet.Add(500);
+            EngineLoop.Quit();
             Assert.Null(Game.Controller);
             Assert.False(Game.Running.Value);
+            Game.Dispose();
+
+            run.Restart();
+            Assert.Equal(650f, Game.Controller.User.Wallet.Currency.Value);
         }
     }
 }

@@ -411,14 +411,17 @@ public class GrowingTests
             var inventory = Game.Controller.User.Inventory;
             var lamp = inventory.GetItemType("item_lamp");
             inventory.Add(lamp, 1);
+            // The lamp multiplies the grow speed that the staff give (employee_3: 0.04) by 1.25.
+            Assert.True(Game.Controller.User.Employees.HireEmployee("employee_3"));
+            Game.Controller.City.GetBuilding("growhouse_1").AddEmployee(Game.Controller.User.Employees.GetEmployee("employee_3"));
             Game.Controller.City.GetBuilding("growhouse_1").AddItem(inventory.RemoveAndUse(lamp), 0);
             run.Frames(1);
             Assert.Equal(share, Growth(0).GrowProgress.Value, 2);
-            Assert.InRange(Growth(0).RemainingTime.Value.TotalSeconds, 35, 36);
+            Assert.InRange(Growth(0).RemainingTime.Value.TotalSeconds, 42, 43);
             Assert.True(Field<BuffPercentPresenter>(Find<PlantGrowProcessWindowPresenter>(), "_buffPercentPresenter").isActiveAndEnabled);
 
             Reopen(run, 24);
-            Assert.InRange(Growth(0).GrowProgress.Value, share + 0.49f, share + 0.65f);
+            Assert.InRange(Growth(0).GrowProgress.Value, share + 0.40f, share + 0.47f);
             Assert.Equal(GameConstants.Plant.GrowthStates.Flowering, Growth(0).State.Value);
             Assert.True(((PlantGrowController)Growth(1)).IsPaused.Value);
             Assert.InRange(Growth(1).GrowProgress.Value, 0.24f, 0.27f);

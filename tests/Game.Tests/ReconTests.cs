@@ -35,7 +35,7 @@ public class ReconTests
             Assert.Equal(card + 1, Pool.GetWindowControllerByType(WindowType.ReconSelectionWindow).CurrentSiblingIndex);
             Click<ReconSelectionWindowPresenter>("_intimidateButton");
 
-            Assert.Empty(Pool.ActiveWindows);
+            Assert.Empty(Opened);
             Assert.Equal(HumanCharacteristic.Post.Recon, human.Post.Value);
             Assert.Equal(ReconTypes.Intimidate, Recon(human).Type);
             Assert.Contains(human, Employees.Reconers);
@@ -132,7 +132,7 @@ public class ReconTests
             Assert.Equal(seeds, user.Planting.Seeds.Sum(s => s.Count.Value));
             Assert.Equal(HumanCharacteristic.Post.Crew, human.Post.Value);
             Assert.Empty(Employees.Reconers);
-            Assert.Empty(Pool.ActiveWindows);
+            Assert.Empty(Opened);
         }
     }
 
@@ -215,7 +215,7 @@ public class ReconTests
 
             Click<ReconWindowPresenter>("_runButton");
             Assert.Equal(States.Chase, recon.TheState.Value);
-            Assert.Empty(Pool.ActiveWindows);
+            Assert.Empty(Opened);
             run.Until(() => recon.TheState.Value != States.Chase, "the end of the chase", 50);
 
             var phrases = recon.Journal.Entities.Select(e => e.Event.Info).ToList();
@@ -267,7 +267,7 @@ public class ReconTests
             Assert.Equal(HumanCharacteristic.Post.Prisoner, human.Post.Value);
             Assert.Equal(ReconEndingState.InJail, recon.EndReconState.Value);
             Assert.DoesNotContain(human, Employees.Reconers);
-            Assert.Equal(new[] { WindowType.JailHospitalInfoWindow }, Pool.ActiveWindows.Select(w => w.Type));
+            Assert.Equal(new[] { WindowType.JailHospitalInfoWindow }, Opened.Select(w => w.Type));
             Pool.HideAllWindows();
             Game.Controller.Select(Game.Controller.City.GetBuilding("jail_1"));
             var window = Object.FindObjectOfType<JailHospitalInfoWindowPresenter>();
@@ -405,6 +405,9 @@ public class ReconTests
     private static InGameHUDController Hud => Object.FindObjectOfType<InGameHUDController>();
 
     private static WindowsPool Pool => MonoSingleton<WindowsPool>.Instance;
+
+    /// <summary>The windows shown, but the debug overlay.</summary>
+    private static IEnumerable<BaseWindowController> Opened => Pool.ActiveWindows.Where(w => w.Type != WindowType.DebugInfoWindow);
 
     private sealed class Started : IHandleMessage<ReconStartedMessage>
     {

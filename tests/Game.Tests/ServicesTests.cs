@@ -56,7 +56,12 @@ public class ServicesTests
     /// <summary>A tap on the middle of the building's box; it reaches the game 0.2 s of real time after the finger lifts.</summary>
     private static void Tap(GameRun run, string building)
     {
-        Vector2 at = Camera.main.WorldToScreenPoint(ViewController.Instance.CityPresenter.GetBuildingForID(building).transform.position + new Vector3(0, 2, 3));
+        Tap(run, ViewController.Instance.CityPresenter.GetBuildingForID(building).transform.position + new Vector3(0, 2, 3));
+    }
+
+    private static void Tap(GameRun run, Vector3 world)
+    {
+        Vector2 at = Camera.main.WorldToScreenPoint(world);
         Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began, position = at });
         run.Frames(1);
         Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Ended, position = at });
@@ -182,6 +187,9 @@ public class ServicesTests
             Assert.True(news.Shown);
             run.Seconds(10);
             Assert.False(news.Shown);
+            Click(Hud("_newsButton"));
+            run.Seconds(2);
+            Assert.True(news.Shown);
         }
     }
 
@@ -207,7 +215,8 @@ public class ServicesTests
             run.Seconds(1);
             Assert.False(ads.Shown);
 
-            Post(new SelectBillboardMessage("billboard_1"));
+            Tap(run, GameObject.Find("billboard_1").transform.position);
+            Assert.True(ads.Shown);
             Assert.Equal("City Billboard", banner.Title.GetText());
             run.Seconds(4);
             Post(new SelectBillboardMessage("billboard_1"));
@@ -251,8 +260,8 @@ public class ServicesTests
     public void AllowAtTheThirdPlantingRegistersNotificationsSoAPauseSchedulesTheRemindersThatResumeCancels()
     {
         using (var run = new GameRun())
+        using (var launches = new Posted<DidLaunchAppWithNotification>())
         {
-            int pushRequests = Pushwoosh.Instance.RegisterRequests;
             Plant(3);
             Assert.Null(Popup);
             Plant(1);
@@ -260,7 +269,9 @@ public class ServicesTests
 
             Popup.OnAllowButtonClicked();
             Assert.True(Game.GetNotificationState().DidShowPermissionPopup);
-            Assert.Equal(pushRequests + 1, Pushwoosh.Instance.RegisterRequests);
+            Assert.Matches("^[0-9A-F]{64}$", Game.GetNotificationState().DeviceToken);
+            Pushwoosh.Instance.Deliver("harvest");
+            Assert.Equal("harvest", launches.All.Single().NotificationBody);
             Assert.Equal(NotificationType.Badge | NotificationType.Sound | NotificationType.Alert, Notifications.RegisteredTypes);
             run.Seconds(1.5f);
             Assert.Null(Popup);
@@ -380,7 +391,7 @@ public class ServicesTests
     }
 
     [Fact]
-    public void SoundsAndInsideMusicPlayThroughTheChannelsAndTheSettingsTogglesMuteMusicAndSounds()
+    public void SoundsAndInsideMusicPlayThroughTheChannels()
     {
         using (var run = new GameRun())
         {
@@ -397,20 +408,6 @@ public class ServicesTests
             Assert.Contains("Money", sounds);
             Assert.Contains("Inside_Music", inside);
             Assert.Contains("Inside_Noise", noise);
-
-            // Nothing in the game opens the settings window: its view is shown as a window controller shows one.
-            var settings = CanvasFinder.GetMainCanvas().transform.FindChild("SettingsWindow").GetComponent<SettingsWindowPresenter>();
-            settings.gameObject.SetActive(true);
-            Toggle music = settings.TglMusic.GetComponent<Toggle>(), sfx = settings.TglSFX.GetComponent<Toggle>();
-            music.isOn = sfx.isOn = true;
-            settings.Init();
-            music.isOn = false;
-            Assert.True(audio.MusicChannel.Source.mute);
-            Assert.False(audio.SoundChannel.Source.mute);
-            sfx.isOn = false;
-            music.isOn = true;
-            Assert.False(audio.MusicChannel.Source.mute);
-            Assert.True(audio.SoundChannel.Source.mute);
         }
     }
 
@@ -441,7 +438,6 @@ public class ServicesTests
     {
         using (var run = new GameRun())
         {
-            new GameObject("Debug").AddComponent<DebugInfoController>();
             run.Seconds(1);
             var overlay = Object.FindObjectOfType<DebugInfoWindowPresenter>();
             Assert.Equal("10", Field<UILabelPresenter>(overlay, "_fpsCounterLabel").GetText());

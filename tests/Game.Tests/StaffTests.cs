@@ -229,7 +229,7 @@ public class StaffTests
     }
 
     [Fact]
-    public void TheStaffWindowOfABuildingSlotPostsACrewMemberThereReplacesHimAndRemovesHim()
+    public void TheStaffWindowSortsItsCrewAndFromABuildingSlotPostsACrewMemberThereReplacesHimAndRemovesHim()
     {
         using (var run = new GameRun())
         {
@@ -241,6 +241,12 @@ public class StaffTests
             Assert.True(Shown(WindowType.StaffWindow));
             Assert.Equal("2/2", Field<Text>(staff, "_employeesCount").text);
             Assert.All(staff.StaffPresenters, row => Assert.True(Visible(row, "_buttonSearch")));
+            // The strength sort: weakest first (employee_4, 3), then, tapped again, strongest first.
+            var strength = Field<SortButtonPresenter[]>(staff, "_sortButtons").Single(b => b.FilterName == FilterType.Strength);
+            Field<Button>(strength, "_button").onClick.Invoke();
+            Assert.Equal(new[] { "employee_4", "employee_3" }, staff.StaffPresenters.Select(r => r.Employee.Human.Id));
+            Field<Button>(strength, "_button").onClick.Invoke();
+            Assert.Equal(new[] { "employee_3", "employee_4" }, staff.StaffPresenters.Select(r => r.Employee.Human.Id));
             Click(staff.StaffPresenters.First(), "_buttonSelect");
             Assert.False(Visible(staff, "_buttonUse"));
 
@@ -348,13 +354,24 @@ public class StaffTests
         using (var run = new GameRun())
         {
             IHuman celebrity = Human("celebrity_2");
-            NotificationCenter.Instance.PostNotification("CelebrityInfoShouldBeOpenedNotification", new Notification(celebrity.GetPresenter()));
+            int cards = 0, requests = 0;
+            NotificationCenter.Instance.AddObserver(n => cards++, "CelebrityInfoShouldBeOpenedNotification");
+            Action<BillingTransaction[], string> requested = (t, e) => requests++;
+            Billing.DidReceiveTransactionInfoEvent += requested;
+            // The collection's celebrities tab, whose entry of celebrity_2 opens his card.
+            Click(Game.Controller.InGameHUDController, "_collectionButton");
+            var tab = Object.FindObjectOfType<CollectionCollectionTabPresenter>();
+            Field<Toggle>(tab, "_specialsTabToggle").isOn = true;
+            Click(Field<CelebrityCollectionWindowPresenter>(tab, "_celebritySubtab").GetComponentsInChildren<CelebrityItemPresenter>().Single(e => e.Human == celebrity));
+            Assert.Equal(1, cards);
             Assert.True(Shown(WindowType.CardWindow));
             var card = View<CardWindowPresenter>(WindowType.CardWindow);
             Assert.True(Field<GameObject>(card, "_hirePanel").activeSelf);
 
             Click(card, "_hireButton");
             run.Seconds(1);
+            Billing.DidReceiveTransactionInfoEvent -= requested;
+            Assert.Equal(1, requests);
             Assert.Equal("Store unreachable", Alert);
             Answer(false);
             Assert.False(celebrity.Purchased.Value);

@@ -15,6 +15,18 @@ namespace Notifications.Remote
 
         #region implemented members of IRemoteNotificationBroker
 
+        public event Action<string> OnRegisteredForPushNotifications
+        {
+            add { broker.OnRegisteredForPushNotifications += value; }
+            remove { broker.OnRegisteredForPushNotifications -= value; }
+        }
+
+        public event Action<string> OnPushNotificationsReceived
+        {
+            add { broker.OnPushNotificationsReceived += value; }
+            remove { broker.OnPushNotificationsReceived -= value; }
+        }
+
         public void RegisterForNotifications()
         {
             broker.RegisterForNotifications();
