@@ -118,9 +118,44 @@ public static class Scenes
         Resources.Load<GameObject>("_elementPrefab").AddComponent<RectTransform>();
         foreach (CaseAnimatorController cases in canvas.GetComponentsInChildren<CaseAnimatorController>(true))
         {
-            var cards = (System.Collections.Generic.List<Animator>)typeof(CaseAnimatorController)
-                .GetField("_startCardsAnimators", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cases);
-            cards.AddRange(Enumerable.Range(0, 4).Select(i => Placeholders.Create("StartCard" + i, cases.transform).AddComponent<Animator>()));
+            // Four start cards, a button each; hidden reveal cards, one per card of a rarity that a case deals (3 common,
+            // 1 special, 1 rare), each with its presenter, which answers to this controller, and a flight clip that ends
+            // with the event that lands it; the fronts' rarity sprites (3 of each) and the item front's stat slots (4).
+            object field(string name) => typeof(CaseAnimatorController).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(cases);
+            var cards = (System.Collections.Generic.List<Animator>)field("_startCardsAnimators");
+            cards.AddRange(Enumerable.Range(0, 4).Select(i =>
+            {
+                GameObject card = Placeholders.Create("StartCard" + i, cases.transform);
+                card.AddComponent<Button>().onClick.AddListener(() => cases.OnCardClick(i));
+                return card.AddComponent<Animator>();
+            }));
+            var flight = new AnimationClip();
+            flight.AddEvent(new AnimationEvent { functionName = "OnFinishFly", time = 1f });
+            Placeholders.RuntimeOnly.Add(typeof(CaseAnimatorController));
+            Animator reveal(GameObject card)
+            {
+                card.SetActive(false);
+                Set(card.AddComponent<CaseCardPresenter>(), "_caseController", cases);
+                Animator animator = card.GetComponent<Animator>();
+                animator.runtimeAnimatorController = new RuntimeAnimatorController(flight);
+                return animator;
+            }
+            ((System.Collections.Generic.List<Animator>)field("_showCardsAnimatorsCommon"))
+                .AddRange(Enumerable.Range(0, 3).Select(i => reveal(Placeholders.Create("CommonCard" + i, cases.transform))));
+            ((System.Collections.Generic.List<Animator>)field("_showCardsAnimatorsSpecial")).Add(reveal(Placeholders.Create("SpecialCard", cases.transform)));
+            reveal(((Animator)field("_showCardsAnimatorsRare")).gameObject);
+            Placeholders.RuntimeOnly.Remove(typeof(CaseAnimatorController));
+            Placeholders.ArrayLength = 4;
+            ((GameObject)field("_frontImagesItemPrefabs")).GetComponent<ItemDeadDropCardPresenter>();
+            Placeholders.ArrayLength = 0;
+            foreach (string front in new[] { "_frontImagesSeedPrefabs", "_frontImagesItemPrefabs", "_frontImagesPersonPrefabs", "_frontImagesMoneyPrefabs" })
+            {
+                RarityCardPresenter rarity = ((GameObject)field(front)).GetComponent<RarityCardPresenter>();
+                foreach (string sprites in new[] { "_frames", "_backs", "_lanes" })
+                {
+                    Set(rarity, sprites, new System.Collections.Generic.List<Sprite>(new Sprite[3]));
+                }
+            }
         }
         Placeholders.ArrayLength = 4;
         Resources.Load<GameObject>("_itemElementPrefab").GetComponent<ItemCollectionElementPresenter>();

@@ -126,13 +126,16 @@ public class ShopTests
     }
 
     [Fact]
-    public void ACaseTappedInTheDeadDropTabOpensAloneAndClosingItAppliesEachRewardOnce()
+    public void ACaseOpenedInTheDeadDropTabShowsEachTappedCardsRewardAndTheClosingTapCollectsThemOnce()
     {
-        using (new GameRun())
+        using (var run = new GameRun())
         {
             var drops = Game.Controller.User.DeadDrops;
-            drops.AddSuitCases(2, true);
             var window = OpenCollection();
+            window.OpenShopTab(ShopTabType.DeadDrop);
+            NPBinding.Billing.TestOnlySetPaid(PackId);
+            Tap(Field<UIButtonPresenter>(In<ShopDeadDropTabPresenter>(window, t => true), "_commonButton"));
+            run.Seconds(0.5f);
             window.OpenDeadDropTab();
             var rows = window.GetPresenter().GetComponentsInChildren<DeadDropCaseItemPresenter>(true);
             using (var opened = new Posted<DeadDropCaseOpenedMessage>())
@@ -141,35 +144,50 @@ public class ShopTests
                 Tap(rows[1]);
                 Assert.True(opened.All.Single().IsPurchased);
             }
-            Assert.Same(rows[1].SuitCase, drops.Cases.Single());
-            DeadDropCard[] cards = drops.CurrentCase.Cards;
-            Assert.Equal(4, cards.Length);
-
+            var cases = Field<DeadDropCanvasController>(In<CollectionDeadDropTabPresenter>(window, t => true), "_deadDropCanvasController").CaseController;
             var expected = Holdings();
-            foreach (DeadDropCard card in cards)
+            DeadDropCard[] cards = drops.CurrentCase.Cards;
+            for (int i = 0; i < cards.Length; i++)
             {
-                switch (card)
+                string shown = null;
+                switch (cards[i])
                 {
-                    case DeadDropCard<SoftCurrencyReward> coins:
+                    case SoftCurrencyDeadDropCard coins:
                         expected["money"] += coins.Reward.Count;
+                        shown = "+" + coins.Reward.Count + "$";
                         break;
-                    case DeadDropCard<PlantSeedReward> seeds:
+                    case SeedDeadDropCard seeds:
                         expected[seeds.Reward.Strain.StrainName] = expected.GetValueOrDefault(seeds.Reward.Strain.StrainName) + seeds.Reward.Count;
+                        shown = "x" + seeds.Reward.Count;
                         break;
-                    case DeadDropCard<ItemReward> item:
+                    case ItemDeadDropCard item:
                         expected[item.Reward.Item.Id] = expected.GetValueOrDefault(item.Reward.Item.Id) + item.Reward.Count;
+                        shown = item.Reward.Item.Name;
                         break;
-                    case DeadDropCard<CelebrityReward> celebrity:
+                    case CelebrityDeadDropCard celebrity:
                         expected[celebrity.Reward.HumanId] = 1;
+                        shown = celebrity.Reward.Human.DisplayName;
                         break;
                 }
+                Field<List<Animator>>(cases, "_startCardsAnimators")[3 - i].GetComponent<UnityEngine.UI.Button>().onClick.Invoke();
+                run.Seconds(i == 1 ? 0.7f : 2f);
+                Transform front = Field<List<Animator>>(cases, "_showCardsAnimators")[i].GetComponent<ICardPresenter>().FrontImage;
+                Assert.Contains(shown, front.GetComponentsInChildren<UnityEngine.UI.Text>(true).Select(t => t.text));
             }
-            var animator = Field<DeadDropCanvasController>(In<CollectionDeadDropTabPresenter>(window, t => true), "_deadDropCanvasController").CaseController;
-            animator.HideCase();
-            Assert.Equal(expected, Holdings());
-            Assert.Null(drops.CurrentCase);
-            animator.HideCase();
-            Assert.Equal(expected, Holdings());
+            for (int i = 0; i < 2; i++)
+            {
+                Input.SetTouches(new Touch { phase = TouchPhase.Began, position = new Vector2(960, 540) });
+                run.Frames(1);
+                Input.SetTouches(new Touch { phase = TouchPhase.Ended, position = new Vector2(960, 540) });
+                run.Frames(1);
+                System.Threading.Thread.Sleep(250);
+                run.Frames(1);
+                Assert.Equal(expected, Holdings());
+                Assert.Null(drops.CurrentCase);
+                Assert.Equal(2, drops.Cases.Count);
+            }
+            Tap(rows[1]);
+            Assert.Same(rows[1].SuitCase, drops.CurrentCase);
         }
     }
 
