@@ -596,12 +596,16 @@ namespace UnityEngine
             return c;
         }
 
+        /// <summary>
+        /// A routine yielded inside another runs as its own coroutine, as in Unity: stopping it leaves the coroutine that
+        /// waits for it waiting for ever, so both end here.
+        /// </summary>
         internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine, Coroutine coroutine)
         {
             foreach (Coroutine c in _coroutines)
             {
                 if ((object)coroutine != null ? ReferenceEquals(c, coroutine)
-                    : ReferenceEquals(c._owner, owner) && (routine == null || ReferenceEquals(c._routine, routine)))
+                    : ReferenceEquals(c._owner, owner) && (routine == null || c._stack.Contains(routine)))
                 {
                     c._done = true;
                 }

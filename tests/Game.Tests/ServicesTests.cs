@@ -185,8 +185,10 @@ public class ServicesTests
             LevelUp(3);
             run.Seconds(1);
             Assert.True(news.Shown);
-            run.Seconds(10);
-            Assert.False(news.Shown);
+            run.Seconds(7);
+            Assert.True(news.Shown);
+            run.Until(() => !news.Shown, "the news hiding itself", 20);
+            // A tap while it slides out shows it again.
             Click(Hud("_newsButton"));
             run.Seconds(2);
             Assert.True(news.Shown);
