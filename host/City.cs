@@ -16,14 +16,16 @@ public static class City
     {
         { Kind.Manufacture, typeof(GrowHouseBehaviourPresenter) },
         { Kind.Sell, typeof(SellHouseBehaviourPresenter) },
+        { Kind.Warehouse, typeof(WarehouseBehaviourPresenter) },
         { Kind.RadioStation, typeof(RadioStationBehaviourPresenter) }
     };
 
     /// <summary>
     /// The planter prefab's 1-unit box that taps hit and its child with the watering bonus sprites;
     /// each building's view with its id, a 4-unit box behind it (clear of its door and staff) that taps hit and the tap handling of a building (under its
-    /// id), its alerts' point above it, a drop zone on the ground under the box, the behaviour presenter of its kind (a grow house's planters 1.2 units apart), its empty arrays (staff points, places,
-    /// cashboxes...) holding as many as its data ever needs; the game zone of a building with a behaviour, a flat trigger on the ground under
+    /// id), its alerts' point above it, a drop zone on the ground under the box, the behaviour presenter of its kind (a grow house's and a warehouse's
+    /// in its inside view, shown while the player is inside; a grow house's planters 1.2 units apart and its jar places in a row before them, a
+    /// warehouse's jar places), its empty arrays (staff points, places, cashboxes, a warehouse's storage and conveyor places...) holding as many as its data ever needs; the game zone of a building with a behaviour, a flat trigger on the ground under
     /// it and its door (a sell house's hands out customers and sellers, a grow house's names its staff's tree);
     /// its outside spot; a box that taps hit on each alert icon of the alerts' prefab, hidden until shown; the city presenter over them; the pool
     /// of humans, whose prefab holds a 1-unit box, a drag handle in the world, the human's presenter and those that InitPresenters links to it and to its
@@ -42,8 +44,9 @@ public static class City
             var building = data.Buildings[k];
             var levels = data.GetBuildingBehaviour(building)?.Levels ?? new List<BuildingBehaviourType.LevelInfo>();
             data.BuildingsStats.InitialData.MaxContainersData.TryGetValue(building.Type, out int containers);
+            var storage = (building.BehaviourDefaultState as WarehouseBehaviourState)?.Storage;
             Placeholders.ArrayLength = levels.SelectMany(l => l.GetType().GetFields().Select(f => f.GetValue(l))).OfType<int>()
-                .Append(levels.Count).Append(containers).Append(1).Max();
+                .Append(levels.Count).Append(containers).Append(storage == null ? 1 : Math.Max(storage.Capacity, ConveyorState.CreateEmpty().Capacity)).Max();
             GameObject view = Scenes.Hidden(building.Id, city.transform);
             var presenter = view.AddComponent<BuildingPresenter>();
             Scenes.Set(presenter, "_id", building.Id);
@@ -66,11 +69,17 @@ public static class City
             }
             if (Behaviours.TryGetValue(building.Type, out Type behaviour))
             {
-                var part = Placeholders.Create("Behaviour", view.transform).AddComponent(behaviour);
+                bool inside = building.Type == Kind.Manufacture || building.Type == Kind.Warehouse;
+                var part = Placeholders.Create("Behaviour", inside ? Get<GameObject[]>(presenter, "_insideView")[0].transform : view.transform).AddComponent(behaviour);
                 var places = (part as GrowHouseBehaviourPresenter)?.GetType().GetField("_planterPlacesInfo", BindingFlags.Instance | BindingFlags.NonPublic);
                 for (int i = 0; places != null && i < Placeholders.ArrayLength; i++)
                 {
                     ((PlanterPlaceInfo[])places.GetValue(part))[i].PlanterPosition.localPosition = new Vector3(i % 3 - 1, 0, i / 3 - 1) * 1.2f;
+                    Get<PlacesComponent>(part, "_containerPlaces").Places[i].localPosition = new Vector3(0.6f * i - 1.5f, 0, -2.2f);
+                }
+                if (part is WarehouseBehaviourPresenter warehouse)
+                {
+                    JarPlaces(warehouse);
                 }
             }
             if (behaviour != null)
@@ -109,6 +118,52 @@ public static class City
         Scenes.Set(human.GetComponent<DragObjectController>(), "_isObjectIn3DSpace", true);
         Scenes.Set(human.GetComponent<DragObjectController>(), "_isAvatarIn3DSpace", true);
         Placeholders.Create("Humans").AddComponent<HumanPoolPresenter>();
+    }
+
+    /// <summary>
+    /// The jars' prefabs, made before their pools: a jar's delivery overlay, a half-unit box a unit tall that taps hit and
+    /// a drag handle in the world.
+    /// </summary>
+    internal static void Jars()
+    {
+        foreach (string name in new[] { "_containerPrefab", "_conveyorContainerPrefab" })
+        {
+            GameObject jar = Resources.Load<GameObject>(name);
+            jar.AddComponent<WeedContainerDeliveryBehaviour>();
+            var box = jar.AddComponent<BoxCollider>();
+            box.center = new Vector3(0, 0.5f, 0);
+            box.size = new Vector3(0.5f, 1, 0.5f);
+            Scenes.Set(jar.GetComponent<DragObjectController>(), "_isObjectIn3DSpace", true);
+        }
+    }
+
+    /// <summary>
+    /// A warehouse's jar places on the ground before its box, 0.6 units apart in rows a unit apart, the storage's in front
+    /// and each conveyor's behind it: each place holds its slot's number and is a half-unit drop zone on the ground.
+    /// </summary>
+    private static void JarPlaces(WarehouseBehaviourPresenter warehouse)
+    {
+        var rows = Get<ConveyorPresenter[]>(warehouse, "_conveyors").Select(c => Get<ContainerPlace[]>(c, "_places"))
+            .Prepend(Get<ContainerPlace[]>(warehouse, "_storagePlaces")).ToList();
+        for (int row = 0; row < rows.Count; row++)
+        {
+            for (int i = 0; i < rows[row].Length; i++)
+            {
+                ContainerPlace place = rows[row][i];
+                place.transform.localPosition = new Vector3(0.6f * i - 1.5f, 0, row - 3.5f);
+                Scenes.Set(place, "_queuePosition", i);
+                UnityEngine.Object.Destroy(Get<DragAndDropZone>(place, "_dragAndDropZone").gameObject);
+                var zone = place.gameObject.AddComponent<DragAndDropZone>();
+                zone.DropRectBound = null;
+                Scenes.Set(zone, "_groundSize", new Vector2(0.5f, 0.5f));
+                Scenes.Set(place, "_dragAndDropZone", zone);
+            }
+        }
+    }
+
+    private static T Get<T>(object owner, string field)
+    {
+        return (T)owner.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
     }
 
     /// <summary>

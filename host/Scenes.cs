@@ -207,6 +207,7 @@ public static class Scenes
                 .Any(f => (f.IsPublic || f.IsDefined(typeof(SerializeField))) && typeof(Object).IsAssignableFrom(f.FieldType)))
             .Select(t => Hidden(t.Name, null).AddComponent(t)).ToList();
         Set(singletons.OfType<ContainerObjectsPool>().Single(), "_weedContainerPrefab", Resources.Load<GameObject>("_containerPrefab"));
+        City.Jars();
         RewardIconHolder icons = singletons.OfType<AvatarHolderPresenter>().Single().RewardIconHolder;
         Set(icons, "_rewardIcons", new Sprite[3]);
         Set(icons, "_rewardIconPositions", new Vector2[3]);

@@ -30,6 +30,11 @@ public class ConveyorPresenter : MonoBehaviour
         get { return _linkButton.gameObject; }
     }
 
+    public ContainerPlace[] Places
+    {
+        get { return _places; }
+    }
+
     /// <summary>
     /// The presenter that shows the conveyor, or null while none does.
     /// </summary>

@@ -392,6 +392,9 @@ public class GrowHouseBehaviourController : IAlertEventsProvider, IBuildingBehav
         // Cleared before the recompute below so it takes effect once the delivery is running.
         _deliveryUpdateBlocker = false;
         delivery.Finished += OnDeliveringFinished;
+        container.PausedDelivering += delivery.Pause;
+        container.ResumedDelivering += delivery.Resume;
+        container.DeliveredInstantly += delivery.DeliverInstantly;
         UpdateDeliveryState();
 
         RaiseAlertChanged();
@@ -401,6 +404,10 @@ public class GrowHouseBehaviourController : IAlertEventsProvider, IBuildingBehav
     {
         // One-shot handler: detaches itself so each token updates state once.
         token.Finished -= OnDeliveringFinished;
+        var container = (WeedContainerController)token.Source;
+        container.PausedDelivering -= token.Pause;
+        container.ResumedDelivering -= token.Resume;
+        container.DeliveredInstantly -= token.DeliverInstantly;
         UpdateDeliveryState();
     }
 

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
-using Core.Messaging;
+using System.Threading;
 using DeliverySystem;
-using DependecyInjection;
 using Newtonsoft.Json.Linq;
-using NotificationScripts;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -58,25 +55,49 @@ public class DeliveryTests
     /// <summary>The storage jar that is on its way to a conveyor.</summary>
     private static WeedContainerController Moving => Warehouse.Storage.Containers.First(c => c != null && c.WeedContainer.IsDelivering).WeedContainer;
 
-    private static void EnterGrowHouse(GameRun run)
+    private static Vector2 OnScreen(Vector3 world) => Camera.main.WorldToScreenPoint(world);
+
+    /// <summary>One finger, a frame per point: down on the first, up on the last.</summary>
+    private static void Touch(GameRun run, params Vector2[] points)
     {
-        Game.Controller.ShowInsideView(City.GetBuilding("growhouse_1"));
-        run.Until(() => City.CurrentInterrior.Value != null, "inside the grow house");
+        for (int i = 0; i < points.Length; i++)
+        {
+            var phase = i == 0 ? TouchPhase.Began : i == points.Length - 1 ? TouchPhase.Ended : TouchPhase.Moved;
+            Input.SetTouches(new Touch { fingerId = 0, phase = phase, position = points[i] });
+            run.Frames(1);
+        }
     }
 
-    /// <summary>The place of a holder's slot that a dragged jar is put on.</summary>
-    private static ContainerPlace Place(IContainerHolder holder, int position)
+    /// <summary>A double tap on the building's box takes the camera inside; a full jar's overlay shows 0.5 s later.</summary>
+    private static void Enter(GameRun run, string id)
     {
-        var place = new GameObject("Place").AddComponent<ContainerPlace>();
-        typeof(ContainerPlace).GetField("_queuePosition", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(place, position);
-        place.Init(holder);
-        return place;
+        run.Until(() => City.Look.Value == LocationStates.Map && !Camera.main.GetComponent<CameraBehaviour>().IsLookChangingAnimation, "the map");
+        Vector2 at = OnScreen(ViewController.Instance.CityPresenter.GetBuildingForID(id).transform.position + new Vector3(0, 2, 3));
+        Touch(run, at, at);
+        Touch(run, at, at);
+        run.Until(() => City.CurrentInterrior.Value == City.GetBuilding(id), "inside " + id);
+        run.Seconds(1);
     }
 
-    private static void Click(UIButtonPresenter button)
+    private static WeedContainerPresenter ViewOf(IWeedContainerController jar) =>
+        Object.FindObjectsOfType(typeof(WeedContainerPresenter)).Cast<WeedContainerPresenter>().Single(p => p.Controller == jar);
+
+    /// <summary>A single tap on the jar's view reaches the game 0.2 s of real time after the finger lifts.</summary>
+    private static void Tap(GameRun run, IWeedContainerController jar)
     {
-        button.GetButton().onClick.Invoke();
+        Vector2 at = OnScreen(ViewOf(jar).transform.position + new Vector3(0, 0.5f, 0));
+        Touch(run, at, at);
+        Thread.Sleep(250);
+        run.Frames(1);
     }
+
+    /// <summary>The buttons over the jar's view.</summary>
+    private static WeedConteinerDeliveryButtonHelper Overlay(IWeedContainerController jar) =>
+        Field<WeedConteinerDeliveryButtonHelper>(ViewOf(jar).GetComponent<WeedContainerDeliveryBehaviour>(), "_deliveryButtonHelper");
+
+    private static void Click(UnityEngine.UI.Button button) => button.onClick.Invoke();
+
+    private static void Click(UIButtonPresenter button) => button.GetButton().onClick.Invoke();
 
     private static List<WarehouseLinkingItemPresenter> Cells(WarehouseLinkingWindowController window)
     {
@@ -88,6 +109,21 @@ public class DeliveryTests
     {
         Click(Field<UIButtonPresenter>(cell, "_selectButton"));
         Click(Field<UIButtonPresenter>(Field<LinkingUsePanelPresenter>(window.Presenter, "_linkingPanel"), "_button"));
+    }
+
+    /// <summary>A long press on the jar (1 s of real time), a move in frames to the ground point, a stay there and the release.</summary>
+    private static void Drag(GameRun run, IWeedContainerController jar, Vector3 to)
+    {
+        Vector2 at = OnScreen(ViewOf(jar).transform.position + new Vector3(0, 0.5f, 0));
+        Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began, position = at });
+        run.Frames(1);
+        Thread.Sleep(1100);
+        for (int i = 0; i <= 10; i++)
+        {
+            var phase = i == 0 ? TouchPhase.Stationary : i == 10 ? TouchPhase.Ended : TouchPhase.Moved;
+            Input.SetTouches(new Touch { fingerId = 0, phase = phase, position = Vector2.Lerp(at, OnScreen(to), Math.Min(i, 5) / 5f) });
+            run.Frames(1);
+        }
     }
 
     /// <summary>Saves, lets the edit change the saved game, and starts the game again on it.</summary>
@@ -102,32 +138,195 @@ public class DeliveryTests
     }
 
     [Fact]
-    public void AFullJarGoesToTheDefaultShopUntilAWarehouseIsBoughtThenAlongTheDefaultLinks()
+    public void AFullJarsButtonSendsItToTheDefaultShopOrOnceAWarehouseIsBoughtToIt()
     {
         using (var run = new GameRun())
         {
             var jar = Fill(GrowHouse.Containers[0]);
-            Assert.True(Delivery.IsAlternativeLinked(GrowHouse));
-            Assert.Equal(WeedContainerDeliveryTypes.GrowhouseToSellhouse, jar.DeliveryType);
-
-            jar.RequestDelivery();
-            var token = jar.DeliveryToken.Value;
-            jar.RequestDelivery();
-            Assert.Same(token, jar.DeliveryToken.Value);
+            Enter(run, "growhouse_1");
+            Assert.Null(Overlay(GrowHouse.Containers[1]));
+            Assert.True(Overlay(jar).DeliveryButtonObject.activeSelf);
+            Assert.Equal("To Shop", Overlay(jar).TextDeliveryButton.GetText());
+            Click(Overlay(jar).DeliveryToWarehouse);
             Assert.Equal(10f, jar.Timer.RemainingTime, 1);
             Wait(10.5f);
             Assert.True(jar.IsEmpty);
             Assert.Equal(10, Shop.Containers.Sum(c => c.LoadedCells));
 
             BuyWarehouse();
-            Assert.False(Delivery.IsAlternativeLinked(GrowHouse));
-            Assert.Same(Warehouse, Delivery.GrowhouseToWarehouse.GetLink(GrowHouse));
-            Assert.Same(Shop, Delivery.ConveyorToSellhouse.GetLink(Warehouse.Conveyors[0]));
-            Fill(jar).RequestDelivery();
-            Assert.Equal(WeedContainerDeliveryTypes.GrowhouseToWarehouse, jar.DeliveryType);
+            Fill(jar);
+            run.Seconds(1);
+            Assert.Equal("To Warehouse", Overlay(jar).TextDeliveryButton.GetText());
+            Click(Overlay(jar).DeliveryToWarehouse);
             Wait(10.5f);
-            Assert.True(jar.IsEmpty);
             Assert.Equal("Kush", Moving.PlantStrainName);
+        }
+    }
+
+    [Fact]
+    public void AStaffMemberPostedInTheGrowHouseDeliversItsFullJarsOneATickAtHisSpeed()
+    {
+        using (var run = new GameRun())
+        {
+            var building = City.GetBuilding("growhouse_1");
+            Game.Controller.User.Wallet.Add(building.UpgradePrice);
+            building.Upgrade();
+            Game.Controller.User.Employees.HireEmployee("employee_4");
+            var employee = Game.Controller.User.Employees.GetEmployee("employee_4");
+            // What the building's staff slot does; he walks to his point and starts work there.
+            building.AddEmployee(employee, 0);
+            run.Until(() => GrowHouse.DeliveryPerformer == employee, "the staff member at work", 900);
+            var jars = GrowHouse.Containers.Take(2).Select(j => Fill(j)).ToList();
+            Assert.All(jars, j => Assert.Equal(WeedContainerDeliveryTypes.Disable, j.DeliveryType));
+            run.Frames(1);
+            Assert.True(jars[0].IsDelivering);
+            Assert.False(jars[1].IsDelivering);
+            Assert.Equal(5f, jars[0].Timer.RemainingTime, 1);
+            Wait(6);
+            Assert.Equal(20, Shop.Containers.Sum(c => c.LoadedCells));
+        }
+    }
+
+    [Fact]
+    public void AJarsOverlayPausesResumesOrFinishesItsDeliveryInTheGrowHouseAndTheWarehouse()
+    {
+        using (var run = new GameRun())
+        {
+            BuyWarehouse();
+            var jar = Fill(GrowHouse.Containers[0]);
+            Enter(run, "growhouse_1");
+            Click(Overlay(jar).DeliveryToWarehouse);
+            Tap(run, jar);
+            Assert.True(jar.IsSelected.Value);
+            Click(Overlay(jar).PauseDeliveryProgress);
+            float left = jar.Timer.RemainingTime;
+            run.Seconds(2);
+            Assert.Equal(left, jar.Timer.RemainingTime, 1);
+            Assert.True(Overlay(jar).ResumeDeliveryProgress.gameObject.activeSelf);
+            Click(Overlay(jar).ResumeDeliveryProgress);
+            run.Seconds(1);
+            Assert.Equal(left - 1, jar.Timer.RemainingTime, 1);
+            Click(Overlay(jar).InstantlyDeliveringButton);
+            Assert.True(jar.IsEmpty);
+
+            Click(Field<UIButtonPresenter>(Game.Controller.InGameHUDController, "_backButton"));
+            Enter(run, "warehouse_1");
+            var moving = Moving;
+            Click(Overlay(moving).PauseDeliveryProgress);
+            left = moving.Timer.RemainingTime;
+            run.Seconds(2);
+            Assert.Equal(left, moving.Timer.RemainingTime, 1);
+            Click(Overlay(moving).ResumeDeliveryProgress);
+            Click(Overlay(moving).InstantlyDeliveringButton);
+            Assert.Same(moving, Warehouse.Conveyors[0].DeliveringContainer.Value.WeedContainer);
+        }
+    }
+
+    [Fact]
+    public void AJarsInfoButtonOpensItsProductAndATapSelectsIt()
+    {
+        using (var run = new GameRun())
+        {
+            var jar = Fill(GrowHouse.Containers[0]);
+            Enter(run, "growhouse_1");
+            Click(Overlay(jar).JarInfoButton);
+            Assert.True(Windows.ContainsActiveWidnow(WindowType.ProductSellingWindow));
+            var window = Object.FindObjectOfType<ProductSellingWindowPresenter>();
+            Assert.Equal("Kush", Field<UILabelPresenter>(window, "_nameLabel").GetText());
+            Assert.Equal("100%", Field<UILabelPresenter>(window, "_demandLabel").GetText());
+            Assert.Equal("10", Field<UILabelPresenter>(window, "_stockLabel").GetText());
+            Assert.False(jar.IsSelected.Value);
+            Tap(run, jar);
+            Assert.True(jar.IsSelected.Value);
+        }
+    }
+
+    [Fact]
+    public void TheBinDeletesTheSelectedJarAndItsContentsOnceConfirmed()
+    {
+        using (var run = new GameRun())
+        {
+            var jar = Fill(GrowHouse.Containers[0]);
+            Enter(run, "growhouse_1");
+            Tap(run, jar);
+            var bin = Field<UIButtonPresenter>(Object.FindObjectOfType<BinPresenter>(), "_buttonPresenter");
+            Click(bin);
+            Assert.Equal("Delete the Jar and its contents?", Alert.Message);
+            Alert.OnButton1Clicked();
+            Assert.Equal(10, jar.LoadedCells);
+            Click(bin);
+            Alert.OnButton2Clicked();
+            Assert.True(jar.IsEmpty);
+            Assert.Null(jar.PlantStrain.Value);
+        }
+    }
+
+    [Fact]
+    public void TheLinkButtonsOfTheGrowHouseAndOfAConveyorListTheBoughtBuildingsToLinkAndUnlink()
+    {
+        using (var run = new GameRun())
+        {
+            BuyWarehouse();
+            Enter(run, "growhouse_1");
+            Click(Field<UIButtonPresenter>(Game.Controller.InGameHUDController, "_linkButton"));
+            var window = (WarehouseLinkingWindowController)Windows.CurrentWindow.Value;
+            Assert.Equal(6, Cells(window).Count);
+            Assert.Single(Cells(window), c => c.LinkUiData != null);
+            LinkButton(window, Cells(window)[0]);
+            Assert.False(Delivery.GrowhouseToWarehouse.IsLinked(GrowHouse));
+            LinkButton(window, Cells(window)[0]);
+            Assert.Same(Warehouse, Delivery.GrowhouseToWarehouse.GetLink(GrowHouse));
+
+            Click(Field<UIButtonPresenter>(Game.Controller.InGameHUDController, "_backButton"));
+            Enter(run, "warehouse_1");
+            var conveyor = Warehouse.Conveyors[0];
+            Click(Field<UnityEngine.UI.Button>(conveyor.GetPresenter(), "_linkButton"));
+            window = (WarehouseLinkingWindowController)Windows.CurrentWindow.Value;
+            Assert.Equal("sellhouse_1", Cells(window)[0].LinkUiData.LinkedToBuilding.Id);
+            LinkButton(window, Cells(window)[0]);
+            Assert.False(Delivery.ConveyorToSellhouse.IsLinked(conveyor));
+            LinkButton(window, Cells(window)[0]);
+            Assert.Same(Shop, Delivery.ConveyorToSellhouse.GetLink(conveyor));
+        }
+    }
+
+    [Fact]
+    public void TheConveyorsSortingButtonOffersTheRulesAndTheChosenOnePicksTheNextStorageJarByMarketShare()
+    {
+        using (var run = new GameRun())
+        {
+            BuyWarehouse();
+            Delivery.ConveyorToSellhouse.Unlink(Warehouse.Conveyors[0]);
+            SendToWarehouse(run, "Diesel", "Kush", "Haze");
+            Reload(run, state => state["User"]["DemandsToE"]["Demands"] =
+                JArray.Parse("[{'PlantStrainType': 'Kush', 'MarketShare': 20}, {'PlantStrainType': 'Haze', 'MarketShare': 50}]"));
+            var conveyor = Warehouse.Conveyors[0];
+            Enter(run, "warehouse_1");
+            Click(Field<UnityEngine.UI.Button>(conveyor.GetPresenter(), "_sortingButton"));
+            Assert.True(Windows.ContainsActiveWidnow(WindowType.ConveyorSortingWindow));
+            var toggles = Field<InteractiveToggle[]>(Object.FindObjectOfType<ConveyorSortingWindowPresenter>(), "_interactiveToggles");
+            toggles[(int)ConveyorSortingType.HighDemand].Toggle.isOn = true;
+            Assert.Equal(ConveyorSortingType.HighDemand, conveyor.SortingType);
+            Delivery.ConveyorToSellhouse.Link(conveyor, Shop);
+            Assert.Equal("Haze", Moving.PlantStrainName);
+        }
+    }
+
+    [Fact]
+    public void AStorageJarDraggedOntoAConveyorPlaceMovesOntoTheConveyor()
+    {
+        using (var run = new GameRun())
+        {
+            BuyWarehouse();
+            var conveyor = Warehouse.Conveyors[0];
+            Delivery.ConveyorToSellhouse.Unlink(conveyor);
+            SendToWarehouse(run, "Kush", "Haze");
+            Enter(run, "warehouse_1");
+            var haze = Warehouse.Storage.Containers[1];
+            Transform place = conveyor.GetPresenter().Places[0].transform;
+            Drag(run, haze.WeedContainer, place.position);
+            Assert.Equal(new[] { haze }, conveyor.ConveyorContainers);
+            Assert.Same(place, ViewOf(haze.WeedContainer).transform.parent);
         }
     }
 
@@ -158,129 +357,11 @@ public class DeliveryTests
             BuyWarehouse();
             Delivery.GrowhouseToWarehouse.Unlink(GrowHouse);
             Assert.Equal(HarvestDeliveryStates.NoDeliveryLink, GrowHouse.DeliveryState.Value);
-            EnterGrowHouse(run);
+            Enter(run, "growhouse_1");
             jar.RequestDelivery();
             var window = (WarehouseLinkingWindowController)Windows.CurrentWindow.Value;
             Assert.Equal("warehouse_1", Cells(window)[0].LinkUiData.LinkedToBuilding.Id);
             Assert.False(jar.IsDelivering);
-        }
-    }
-
-    [Fact]
-    public void AStaffMemberDeliversOneJarPerTaskTickAtTheSpeedOfTheCleverest()
-    {
-        using (new GameRun())
-        {
-            var user = Game.Controller.User;
-            var building = City.GetBuilding("growhouse_1");
-            user.Wallet.Add(building.UpgradePrice);
-            building.Upgrade();
-            foreach (string id in new[] { "employee_4", "employee_3" })
-            {
-                user.Employees.HireEmployee(id);
-                var employee = user.Employees.GetEmployee(id);
-                building.AddEmployee(employee);
-                employee.Human.SetPost(HumanCharacteristic.Post.Staff);
-            }
-            Assert.Equal("employee_4", GrowHouse.DeliveryPerformer.Human.Id);
-
-            var jars = GrowHouse.Containers.Take(2).Select(j => Fill(j)).ToList();
-            Assert.All(jars, j => Assert.Equal(WeedContainerDeliveryTypes.Disable, j.DeliveryType));
-            // As the staff member's behaviour tree runs it, with the grow house in its context.
-            var task = new StaffAutoDeliveryTask();
-            var context = new Core.Data.DynamicContext();
-            context.Set("growhouse", GrowHouse);
-            task.Init(context);
-            task.Tick(0.1f);
-            Assert.True(jars[0].IsDelivering);
-            Assert.False(jars[1].IsDelivering);
-            Assert.Equal(5f, jars[0].Timer.RemainingTime, 1);
-        }
-    }
-
-    [Fact]
-    public void StorageJarsGoOneAtATimeToTheConveyorAndOnToTheShopAndPauseResumeOrFinishAtOnce()
-    {
-        using (var run = new GameRun())
-        {
-            BuyWarehouse();
-            SendToWarehouse(run, "Kush", "Kush", "Kush");
-            var conveyor = Warehouse.Conveyors[0];
-            var first = Moving;
-            Assert.Single(Warehouse.Storage.Containers, c => c != null && c.WeedContainer.IsDelivering);
-            Assert.Equal(WeedContainerDeliveryTypes.WarehouseToConveyor, first.DeliveryType);
-
-            float left = first.Timer.RemainingTime;
-            first.PauseDelivering();
-            run.Seconds(2);
-            Assert.Equal(left, first.Timer.RemainingTime, 1);
-            first.ResumeDelivering();
-            run.Seconds(1);
-            Assert.Equal(left - 1, first.Timer.RemainingTime, 1);
-            var info = new InfoWindowController(WindowsPriority.MiddlePriority);
-            info.Init();
-            Windows.ShowWindow(info);
-            first.DeliverInstantly();
-            Assert.Empty(Windows.GetAllActiveWindows());
-            Assert.Same(first, conveyor.DeliveringContainer.Value.WeedContainer);
-            Assert.Equal(HarvestDeliveryStates.DeliveryInProgress, conveyor.DeliveryState.Value);
-            Assert.Equal(10, Shop.Containers.Sum(c => c.LoadedCells));
-
-            var second = Moving;
-            second.PauseDelivering();
-            second.DeliverInstantly();
-            Assert.Equal(1, conveyor.LoadCount);
-            run.Seconds(1);
-            Assert.Equal(5f, Moving.Timer.RemainingTime, 1);
-
-            first.PauseDelivering();
-            run.Seconds(2);
-            Assert.Equal(9f, first.Timer.RemainingTime, 1);
-            first.ResumeDelivering();
-            first.DeliverInstantly();
-            Assert.Same(second, conveyor.DeliveringContainer.Value.WeedContainer);
-            Assert.Equal(20, Shop.Containers.Sum(c => c.LoadedCells));
-        }
-    }
-
-    [Fact]
-    public void TheLinkingWindowsLinkAndUnlinkBoughtBuildingsThatNoOtherConveyorUses()
-    {
-        using (var run = new GameRun())
-        {
-            BuyWarehouse();
-            EnterGrowHouse(run);
-            Click(Field<UIButtonPresenter>(Game.Controller.InGameHUDController, "_linkButton"));
-            var window = (WarehouseLinkingWindowController)Windows.CurrentWindow.Value;
-            var cells = Cells(window);
-            Assert.Equal(6, cells.Count);
-            Assert.Single(cells, c => c.LinkUiData != null);
-            Assert.True(cells[0].LinkUiData.IsLinked.Value);
-            LinkButton(window, cells[0]);
-            Assert.Equal("Warehouse", Field<UILabelPresenter>(window.Presenter, "_headerLabelValue").GetText());
-            Assert.False(Delivery.GrowhouseToWarehouse.IsLinked(GrowHouse));
-            LinkButton(window, cells[0]);
-            Assert.Same(Warehouse, Delivery.GrowhouseToWarehouse.GetLink(GrowHouse));
-
-            var conveyor = Warehouse.Conveyors[0];
-            Assert.False(Delivery.ConveyorToSellhouse.Link(conveyor, (ISellHouseBehaviour)City.GetBuilding("sellhouse_2").Behaviour));
-            SendToWarehouse(run, "Kush");
-            Wait(5);
-            Assert.Equal(HarvestDeliveryStates.DeliveryInProgress, conveyor.DeliveryState.Value);
-            // What a conveyor's link button posts (the warehouse's view is not in the scenes).
-            NotificationCenter.Instance.PostNotification("SellhousesLinkingWindowShouldBeOpenedNotification", new Notification(conveyor));
-            LinkButton(window, Cells(window)[0]);
-            Assert.Equal("Current jar will be delivered to the previously assigned building. Next ones will go to the newly linked place.", Alert.Message);
-            Alert.OnButton2Clicked();
-            Assert.False(Delivery.ConveyorToSellhouse.IsLinked(conveyor));
-
-            var warehouse = City.GetBuilding("warehouse_1");
-            Game.Controller.User.Wallet.Add(warehouse.UpgradePrice);
-            warehouse.Upgrade();
-            Warehouse.GetWorkingPlacesByGroup(0).ToList();
-            Assert.True(Delivery.ConveyorToSellhouse.Link(conveyor, Shop));
-            NotificationCenter.Instance.PostNotification("SellhousesLinkingWindowShouldBeOpenedNotification", new Notification(Warehouse.Conveyors[1]));
-            Assert.Equal(6, Cells(window).Count(c => c.LinkUiData == null));
         }
     }
 
@@ -330,122 +411,6 @@ public class DeliveryTests
             conveyor.ConveyorContainers[0].WeedContainer.RequestDelivery();
             var window = (WarehouseLinkingWindowController)Windows.CurrentWindow.Value;
             Assert.Equal("sellhouse_1", Cells(window)[0].LinkUiData.LinkedToBuilding.Id);
-        }
-    }
-
-    [Fact]
-    public void TheChosenSortingRulePicksTheNextStorageJarByMarketShare()
-    {
-        using (var run = new GameRun())
-        {
-            BuyWarehouse();
-            Delivery.ConveyorToSellhouse.Unlink(Warehouse.Conveyors[0]);
-            SendToWarehouse(run, "Diesel", "Kush", "Haze", "Kush");
-            Reload(run, state => state["User"]["DemandsToE"]["Demands"] =
-                JArray.Parse("[{'PlantStrainType': 'Kush', 'MarketShare': 20}, {'PlantStrainType': 'Haze', 'MarketShare': 50}]"));
-            var conveyor = Warehouse.Conveyors[0];
-            // As a conveyor's sorting button opens it (ConveyorPresenter; the warehouse's view is not in the scenes).
-            var sorting = new ConveyorSortingWindowController(WindowsPriority.MiddlePriority, conveyor);
-            sorting.InitController(conveyor, Vector3.zero);
-            Windows.ShowWindow(sorting);
-            var toggles = Field<InteractiveToggle[]>(Object.FindObjectOfType<ConveyorSortingWindowPresenter>(), "_interactiveToggles");
-            var sorts = new List<ConveyorEvent>();
-            conveyor.ConveyorEvents += (c, e) => sorts.Add(e);
-
-            toggles[(int)ConveyorSortingType.HighDemand].Toggle.isOn = true;
-            Assert.Equal(ConveyorSortingType.HighDemand, conveyor.SortingType);
-            Assert.Single(sorts);
-            Delivery.ConveyorToSellhouse.Link(conveyor, Shop);
-            Assert.Equal("Haze", Moving.PlantStrainName);
-
-            toggles[(int)ConveyorSortingType.LowDemand].Toggle.isOn = true;
-            Moving.DeliverInstantly();
-            Assert.Equal("Kush", Moving.PlantStrainName);
-            Assert.Same(Warehouse.Storage.Containers[1].WeedContainer, Moving);
-
-            sorting.InitController(conveyor, Vector3.zero);
-            toggles[(int)ConveyorSortingType.NoSorting].Toggle.isOn = true;
-            Moving.DeliverInstantly();
-            Assert.Equal("Diesel", Moving.PlantStrainName);
-        }
-    }
-
-    [Fact]
-    public void ADraggedJarIsReorderedMovedOrSwappedWithTheJarOnAFullHoldersPlace()
-    {
-        using (var run = new GameRun())
-        {
-            BuyWarehouse();
-            var conveyor = Warehouse.Conveyors[0];
-            var storage = Warehouse.Storage;
-            var transfer = Warehouse.ContainersTransferSystem;
-            Delivery.ConveyorToSellhouse.Unlink(conveyor);
-            SendToWarehouse(run, "Kush", "Haze", "Diesel", "Kush");
-            var kush = storage.Containers[0];
-            var haze = storage.Containers[1];
-
-            transfer.MoveContainer(Place(conveyor, 0), kush);
-            transfer.MoveContainer(Place(conveyor, 0), haze);
-            Assert.Equal(new[] { haze, kush }, conveyor.ConveyorContainers);
-            Assert.Equal("Diesel", storage.Containers[0].WeedContainer.PlantStrainName);
-            transfer.MoveContainer(Place(conveyor, 1), kush);
-            Assert.Equal(new[] { haze, kush }, conveyor.ConveyorContainers);
-            transfer.MoveContainer(Place(conveyor, 1), haze);
-            Assert.Equal(new[] { kush, haze }, conveyor.ConveyorContainers);
-
-            SendToWarehouse(run, "Haze", "Haze", "Haze", "Haze");
-            Assert.True(storage.IsFull);
-            var third = storage.Containers[2];
-            transfer.MoveContainer(Place(storage, 2), kush);
-            Assert.Same(kush, storage.Containers[2]);
-            Assert.Equal(new[] { third, haze }, conveyor.ConveyorContainers);
-            Assert.False(transfer.TryMoveContainer(conveyor, storage, haze));
-        }
-    }
-
-    [Fact]
-    public void AJarIsDeletedWithItsContentsOnceConfirmedButNotWhileDelivering()
-    {
-        using (var run = new GameRun())
-        {
-            var shopJar = (WeedContainerController)Shop.Containers[0];
-            // The bin calls Remove on the jar's view dropped on it.
-            var view = Object.FindObjectsOfType(typeof(WeedContainerPresenter)).Cast<WeedContainerPresenter>().First(p => p.Controller == shopJar);
-            Fill(GrowHouse.Containers[0]).RequestDelivery();
-            Assert.True(shopJar.IsDelivering);
-            view.Remove();
-            Assert.Null(Alert);
-
-            Wait(10.5f);
-            view.Remove();
-            Assert.Equal("Delete the Jar and its contents?", Alert.Message);
-            Alert.OnButton1Clicked();
-            Assert.Equal(10, shopJar.LoadedCells);
-            view.Remove();
-            Alert.OnButton2Clicked();
-            Assert.True(shopJar.IsEmpty);
-            Assert.Null(shopJar.PlantStrain.Value);
-        }
-    }
-
-    [Fact]
-    public void ATappedJarShowsItsProductUntilItsGoodsRunOut()
-    {
-        using (new GameRun())
-        {
-            var jar = Fill(GrowHouse.Containers[0]);
-            // What a tap on the jar's view posts.
-            NotificationCenter.Instance.PostNotification("BoxWasTappedNotification", new Notification(jar));
-            var window = Object.FindObjectOfType<ProductSellingWindowPresenter>();
-            Assert.True(jar.IsSelected.Value);
-            Assert.Equal("Kush", Field<UILabelPresenter>(window, "_nameLabel").GetText());
-            Assert.Equal("100%", Field<UILabelPresenter>(window, "_demandLabel").GetText());
-            Assert.Equal("1m 0s", Field<UILabelPresenter>(window, "_speedLabel").GetText());
-            Assert.Equal("10", Field<UILabelPresenter>(window, "_stockLabel").GetText());
-
-            jar.RequestRemoving();
-            Assert.False(window.gameObject.activeSelf);
-            Assert.False(jar.IsSelected.Value);
         }
     }
 

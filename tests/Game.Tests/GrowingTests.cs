@@ -17,7 +17,7 @@ public class GrowingTests
     private static IPlantingController Planting => Game.Controller.User.Planting;
 
     private static GrowHouseBehaviourPresenter House =>
-        ViewController.Instance.CityPresenter.GetBuildingForID("growhouse_1").GetComponentInChildren<GrowHouseBehaviourPresenter>();
+        ViewController.Instance.CityPresenter.GetBuildingForID("growhouse_1").GetComponentInChildren<GrowHouseBehaviourPresenter>(true);
 
     private static PlanterPresenter Planter(int i) => House.Planters[i];
 

@@ -32,7 +32,7 @@ public class ProgressTests
     private static void OpenQuests() => Click(Field<UIButtonPresenter>(Object.FindObjectOfType<InGameHUDController>(), "_questsButton"));
 
     private static IPlanterController Planter() => ViewController.Instance.CityPresenter.GetBuildingForID("growhouse_1")
-        .GetComponentInChildren<GrowHouseBehaviourPresenter>().Planters[0].Controller;
+        .GetComponentInChildren<GrowHouseBehaviourPresenter>(true).Planters[0].Controller;
 
     [Fact]
     public void TheQuestsButtonShowsACardPerQuestOfTheThreeKeptFromTheUnlockedPrototypes()

@@ -29,7 +29,7 @@ public class ServicesTests
     private static IBuildingController Building(string id) => ViewController.Instance.CityPresenter.GetBuildingForID(id).Controller;
 
     private static PlanterPresenter Planter => ViewController.Instance.CityPresenter.GetBuildingForID("growhouse_1")
-        .GetComponentInChildren<GrowHouseBehaviourPresenter>().Planters[0];
+        .GetComponentInChildren<GrowHouseBehaviourPresenter>(true).Planters[0];
 
     private static RemoteNotificationsPermissionsPopup Popup => Object.FindObjectOfType<RemoteNotificationsPermissionsPopup>();
 
