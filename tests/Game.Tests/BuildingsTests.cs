@@ -222,11 +222,11 @@ public class BuildingsTests
             Assert.False(Field<UIButtonPresenter>(window, "_reachLevelButton").gameObject.activeSelf);
             Click(Field<UIButtonPresenter>(window, "_buyButton"));
             Assert.False(Building("warehouse_1").IsBought.Value);
-            Assert.Equal(150f, wallet.Currency.Value);
+            Assert.Equal(350f, wallet.Currency.Value);
             Assert.Equal("Not enough money!", Find<AlertWindowPresenter>().Message);
             Find<AlertWindowPresenter>().OnButton1Clicked();
 
-            wallet.Add(250);
+            wallet.Add(50);
             run.Seconds(1);
             Tap(run, On("warehouse_1"));
             Click(Field<UIButtonPresenter>(window, "_buyButton"));
@@ -280,6 +280,7 @@ public class BuildingsTests
         {
             var growhouse = Building("growhouse_1");
             var wallet = Game.Controller.User.Wallet;
+            wallet.TrySubtract(200);
             Tap(run, On("growhouse_1"));
             var slots = Field<BuildingLevelItemPresenter[]>(Find<BuildingInfoWindowPresenter>(), "_unlockedContents");
             Func<int, string> state = i => Field<GameObject>(slots[i], "_stateUnlock").activeSelf ? "Unlock"

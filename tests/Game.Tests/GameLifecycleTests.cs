@@ -54,7 +54,7 @@ public class GameLifecycleTests
             Assert.False(File.Exists(SaveFile));
 
             run.Until(() => Game.Running.Value, "Game.Running after the reset");
-            Assert.Equal(150f, Game.Controller.User.Wallet.Currency.Value);
+            Assert.Equal(350f, Game.Controller.User.Wallet.Currency.Value);
             Assert.True(Game.Controller.User.Humans.GetHuman("celebrity_2").Purchased.Value);
         }
     }
@@ -85,7 +85,7 @@ public class GameLifecycleTests
             Game.Dispose();
 
             run.Restart();
-            Assert.Equal(650f, Game.Controller.User.Wallet.Currency.Value);
+            Assert.Equal(850f, Game.Controller.User.Wallet.Currency.Value);
         }
     }
 }

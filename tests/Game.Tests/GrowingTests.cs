@@ -98,7 +98,7 @@ public class GrowingTests
             var plant = Planter(1).Controller.CurrentPlant;
             Assert.Equal("Haze", plant.Strain.StrainName);
             Assert.Null(Planting.GetSeed("Haze"));
-            Assert.Equal(1, SeedsOf("Kush"));
+            Assert.Equal(3, SeedsOf("Kush"));
             Assert.NotNull(Planter(1).CurrentPlant);
             Assert.True(Shown(WindowType.PlantGrowProcessWindow));
             Assert.Equal("Haze", started.All.Single().StrainName);
@@ -107,7 +107,7 @@ public class GrowingTests
             Planter(1).AddNewPlantStrain(Planting.GetStrain("Kush"));
             Assert.Equal("The planter is busy!", Alert());
             Assert.Same(plant, Planter(1).Controller.CurrentPlant);
-            Assert.Equal(1, SeedsOf("Kush"));
+            Assert.Equal(3, SeedsOf("Kush"));
 
             Planter(0).AddNewPlantStrain(Planting.GetStrain("Haze"));
             Assert.Null(Planter(0).Controller.CurrentPlant);
@@ -141,15 +141,15 @@ public class GrowingTests
             var buy = Field<UIButtonPresenter>(card, "_buyButton");
             Click(buy);
             Click(buy);
-            Assert.Equal(130f, Game.Controller.User.Wallet.Currency.Value);
-            Assert.Equal(2, SeedsOf("Kush"));
-            Assert.Equal("2", Field<UILabelPresenter>(card, "_seedCountInStock").GetText());
+            Assert.Equal(330f, Game.Controller.User.Wallet.Currency.Value);
+            Assert.Equal(4, SeedsOf("Kush"));
+            Assert.Equal("4", Field<UILabelPresenter>(card, "_seedCountInStock").GetText());
             Assert.Equal(2, bought.All.Count);
 
-            Game.Controller.User.Wallet.TrySubtract(125);
+            Game.Controller.User.Wallet.TrySubtract(325);
             Click(buy);
             Assert.Equal(5f, Game.Controller.User.Wallet.Currency.Value);
-            Assert.Equal(2, SeedsOf("Kush"));
+            Assert.Equal(4, SeedsOf("Kush"));
             Assert.Equal(2, bought.All.Count);
 
             Game.Controller.User.Experience.ClaimLevel(4);
@@ -227,7 +227,7 @@ public class GrowingTests
             Assert.Equal("Kush", jar.PlantStrain.Value.StrainName);
             Assert.Equal(4, grown.All.Single().Amount);
             Assert.Equal(10, Game.Controller.User.Experience.CurrentExperience.Value);
-            Assert.Equal(seedDrops.All.Count, SeedsOf("Kush"));
+            Assert.Equal(2 + seedDrops.All.Count, SeedsOf("Kush"));
         }
     }
 
@@ -290,7 +290,7 @@ public class GrowingTests
 
             run.Until(() => planter.CurrentPlant != first, "the harvest at the plant's end", 600);
             Assert.Equal("Kush", planter.CurrentPlant.Strain.StrainName);
-            Assert.Null(Planting.GetSeed("Kush"));
+            Assert.Equal(2, SeedsOf("Kush"));
             Assert.Equal(5, House.Controller.Containers[0].ReservedCells); // 4, and 1 for the staff member's intelligence
 
             Click(toggle);
@@ -318,12 +318,12 @@ public class GrowingTests
             planter.Autoplanting.Set(true);
             planter.Plant();
             Assert.Equal(Behaviour.NodeState.Failed, task.Tick(0.1f));
-            Assert.Equal(0, SeedsOf("Kush"));
+            Assert.Equal(2, SeedsOf("Kush"));
             planter.RemoveCurrentPlant();
             Planting.AddSeed(Planting.GetStrain("Kush"), 1);
             Assert.Equal(Behaviour.NodeState.Succeed, task.Tick(0.1f));
             Assert.Equal("Kush", planter.CurrentPlant.Strain.StrainName);
-            Assert.Equal(0, SeedsOf("Kush"));
+            Assert.Equal(2, SeedsOf("Kush"));
         }
     }
 

@@ -97,12 +97,12 @@ public class SellingTests
             Assert.Same(Strain("Kush"), refused.All.Single().Strain);
             run.Until(() => first.Behaviour is CitizenHumanBehaviour, "the customer leaving", 50);
             Assert.False(cashbox.Queue.Contains(first));
-            Assert.Equal(150f, Wallet);
+            Assert.Equal(350f, Wallet);
 
             Stock(Shop, "Kush", 10);
             run.Until(() => trades.Contains(TradeResults.Success), "a sale", 3000);
             int sold = 10 - Shop.GetGoods(Strain("Kush")).Count;
-            Assert.Equal(150f + Strain("Kush").GetPriceForDemand(sold), Wallet);
+            Assert.Equal(350f + Strain("Kush").GetPriceForDemand(sold), Wallet);
             Assert.Equal(TradeResults.Success, served.All.Single().Result);
         }
     }
@@ -139,9 +139,9 @@ public class SellingTests
                 Click(Field<UIButtonPresenter>(TakeOver(run, progress, cashbox), "_tradingButtonYes"));
             }
             int sold = 10 - Shop.GetGoods(Strain("Kush")).Count;
-            Assert.Equal(150f, Wallet);
-            run.Until(() => Wallet > 150f, "the coins flying to the wallet", 50);
-            Assert.Equal(150f + Strain("Kush").GetPriceForDemand(sold), Wallet);
+            Assert.Equal(350f, Wallet);
+            run.Until(() => Wallet > 350f, "the coins flying to the wallet", 50);
+            Assert.Equal(350f + Strain("Kush").GetPriceForDemand(sold), Wallet);
         }
     }
 
@@ -280,20 +280,20 @@ public class SellingTests
             NotificationCenter.Instance.AddObserver(refused, "SoftCurrencyNotEnoughNotification");
             var planting = Game.Controller.User.Planting;
             Text label = Field<Text>(Game.Controller.InGameHUDController, "_currencyLabel");
-            Assert.Equal("150", label.text);
+            Assert.Equal("350", label.text);
 
             planting.BuySeed(Strain("Kush"), 5);
-            Assert.Equal(100f, Wallet);
+            Assert.Equal(300f, Wallet);
             Assert.Equal(-50, updates.All.Single().Count);
-            Assert.Equal("100", label.text);
+            Assert.Equal("300", label.text);
 
-            planting.BuySeed(Strain("Kush"), 11);
-            Assert.Equal(100f, Wallet);
-            Assert.Equal(5, planting.GetSeed("Kush").Count.Value);
+            planting.BuySeed(Strain("Kush"), 31);
+            Assert.Equal(300f, Wallet);
+            Assert.Equal(7, planting.GetSeed("Kush").Count.Value);
             Assert.Equal(1, refusals);
             Assert.Throws<ArgumentException>(() => Game.Controller.User.Wallet.Buy(Strain("Kush"), 0));
 
-            planting.BuySeed(Strain("Kush"), 10);
+            planting.BuySeed(Strain("Kush"), 30);
             Assert.Equal(0f, Wallet);
             Assert.Single(ended.All);
             Assert.Empty(back.All);

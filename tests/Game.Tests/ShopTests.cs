@@ -322,7 +322,7 @@ public class ShopTests
                 Assert.Equal(ItemBoughtMessage.eType.Outfit, bought.All.Single().Type);
             }
             var cap = user.Inventory.GetItemType("item_cap");
-            Assert.Equal(120f, user.Wallet.Currency.Value);
+            Assert.Equal(320f, user.Wallet.Currency.Value);
             Assert.Equal(1, user.Inventory.GetItem(cap).Count.Value);
             Assert.False(cap.IsNew.Value);
             Assert.DoesNotContain(user.Inventory.BuyableItems, b => b.Type.Rarity != Rarity.Common);
@@ -332,7 +332,7 @@ public class ShopTests
             Tap(In<ItemsItemPresenter>(window, i => i.BuyableItem?.Type.Id == "item_bat"));
             Assert.False(Shown(WindowType.ItemCardWindow));
 
-            Assert.True(user.Wallet.TrySubtract(60f));
+            Assert.True(user.Wallet.TrySubtract(260f));
             window.OpenShopTab(ShopTabType.Equipment);
             Tap(In<ItemsItemPresenter>(window, i => i.BuyableItem?.Type.Id == "item_lamp"));
             Tap(buy);

@@ -105,7 +105,7 @@ public class StaffTests
             User.Wallet.Add(300);
 
             Hire(run, "employee_3");
-            Assert.Equal(160f, User.Wallet.Currency.Value);
+            Assert.Equal(360f, User.Wallet.Currency.Value);
             Assert.Equal(HumanCharacteristic.Post.Crew, local.Post.Value);
             Assert.Same(local, User.Employees.Employees.Single().Human);
             Assert.Equal(1, User.Employees.TeamSize.Value);
@@ -137,10 +137,11 @@ public class StaffTests
     {
         using (var run = new GameRun())
         {
+            User.Wallet.TrySubtract(100);
             Hire(run, "employee_3");
             Assert.Equal("Not enough money!", Alert);
             Answer(false);
-            Assert.Equal(150f, User.Wallet.Currency.Value);
+            Assert.Equal(250f, User.Wallet.Currency.Value);
             Assert.Equal(HumanCharacteristic.Post.Local, Human("employee_3").Post.Value);
 
             User.Wallet.Add(1000);
@@ -155,7 +156,7 @@ public class StaffTests
             Assert.Equal(2, User.Employees.MaxTeamSize.Value);
             Hire(run, "employee_5");
             Assert.StartsWith("Your crew is full (2/2).", Alert);
-            Assert.Equal(1150f - 290 - 350, User.Wallet.Currency.Value);
+            Assert.Equal(1250f - 290 - 350, User.Wallet.Currency.Value);
             Assert.Equal(2, User.Employees.Employees.Count);
         }
     }

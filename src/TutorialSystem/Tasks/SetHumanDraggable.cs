@@ -1,6 +1,7 @@
 using System;
 using Behaviour;
 using Core;
+using Core.Data;
 
 namespace TutorialSystem.Tasks
 {
@@ -22,7 +23,7 @@ namespace TutorialSystem.Tasks
         /// </summary>
         protected override void OnStart()
         {
-            var presenter = MonoSingleton<ViewController>.Instance.HumanPoolPresenter.GetActiveHumanForID(HumanKey);
+            var presenter = MonoSingleton<ViewController>.Instance.HumanPoolPresenter.GetActiveHumanForID(Context.EvaluateKey(HumanKey));
             presenter.DragController.IsInteractive.Set(IsDraggable, false);
             presenter.SetDraggable(IsDraggable);
             SetState(NodeState.Succeed);
