@@ -28,21 +28,10 @@ public class BuildingsTests
 
     private static void Click(UIButtonPresenter button) => button.GetButton().onClick.Invoke();
 
-    /// <summary>One finger, a frame per point: down on the first, up on the last.</summary>
-    private static void Touch(GameRun run, params Vector2[] points)
-    {
-        for (int i = 0; i < points.Length; i++)
-        {
-            var phase = i == 0 ? TouchPhase.Began : i == points.Length - 1 ? TouchPhase.Ended : TouchPhase.Moved;
-            Input.SetTouches(new Touch { fingerId = 0, phase = phase, position = points[i] });
-            run.Frames(1);
-        }
-    }
-
     /// <summary>A single tap reaches the game 0.2 s of real time after the finger lifts.</summary>
     private static void Tap(GameRun run, Vector2 at)
     {
-        Touch(run, at, at);
+        run.Touch(at, at);
         Thread.Sleep(250);
         run.Frames(1);
     }
@@ -112,16 +101,16 @@ public class BuildingsTests
     {
         using (var run = new GameRun())
         {
-            Touch(run, On("jail_1"), On("jail_1"));
-            Touch(run, On("jail_1"), On("jail_1"));
-            Touch(run, On("warehouse_1"), On("warehouse_1"));
-            Touch(run, On("warehouse_1"), On("warehouse_1"));
+            run.Touch(On("jail_1"), On("jail_1"));
+            run.Touch(On("jail_1"), On("jail_1"));
+            run.Touch(On("warehouse_1"), On("warehouse_1"));
+            run.Touch(On("warehouse_1"), On("warehouse_1"));
             run.Seconds(1);
             Assert.Equal(LocationStates.Map, Game.Controller.City.Look.Value);
             Assert.Null(Game.Controller.SelectedItem.Value);
 
-            Touch(run, On("growhouse_1"), On("growhouse_1"));
-            Touch(run, On("growhouse_1"), On("growhouse_1"));
+            run.Touch(On("growhouse_1"), On("growhouse_1"));
+            run.Touch(On("growhouse_1"), On("growhouse_1"));
             run.Seconds(1);
             Assert.Same(Building("growhouse_1"), Game.Controller.City.CurrentInterrior.Value);
         }
@@ -136,7 +125,7 @@ public class BuildingsTests
             foreach (Action deselect in new Action[]
             {
                 () => Tap(run, ground),
-                () => Touch(run, ground, ground + new Vector2(30, 0), ground + new Vector2(60, 0)),
+                () => run.Touch(ground, ground + new Vector2(30, 0), ground + new Vector2(60, 0)),
                 () => Pinch(run, 400, 500, 600)
             })
             {
@@ -158,11 +147,11 @@ public class BuildingsTests
             var camera = Camera.main;
             var start = camera.transform.position;
             var from = new Vector2(960, 540);
-            Touch(run, from, from + new Vector2(30, 0), from + new Vector2(330, 0), from + new Vector2(330, 0));
+            run.Touch(from, from + new Vector2(30, 0), from + new Vector2(330, 0), from + new Vector2(330, 0));
             Assert.InRange(start.x - camera.transform.position.x, 300 * 30f / 1080 - 0.01f, 300 * 30f / 1080 + 0.01f);
 
             // Panning 3000 px stops where the view's edge meets the edge of the area (x = -60).
-            Touch(run, Enumerable.Range(0, 12).Select(i => from + new Vector2(i * 300, 0)).ToArray());
+            run.Touch(Enumerable.Range(0, 12).Select(i => from + new Vector2(i * 300, 0)).ToArray());
             run.Seconds(1);
             Assert.InRange(camera.transform.position.x, -60 + camera.orthographicSize * camera.aspect - 0.1f, start.x);
 
@@ -379,19 +368,19 @@ public class BuildingsTests
             InputManager.Instance.OnDoubleTap += g => taps.Add("double");
             InputManager.Instance.OnSwipeStart += g => taps.Add("swipe");
             var at = new Vector2(960, 200);
-            Touch(run, at, at + new Vector2(20, 0), at + new Vector2(20, 10));
+            run.Touch(at, at + new Vector2(20, 0), at + new Vector2(20, 10));
             Thread.Sleep(250);
             run.Frames(1);
-            Touch(run, at, at + new Vector2(26, 0), at + new Vector2(26, 0));
+            run.Touch(at, at + new Vector2(26, 0), at + new Vector2(26, 0));
             Assert.Equal(new[] { "tap", "swipe" }, taps);
 
             taps.Clear();
-            Touch(run, at, at);
-            Touch(run, at + new Vector2(40, 0), at + new Vector2(40, 0));
+            run.Touch(at, at);
+            run.Touch(at + new Vector2(40, 0), at + new Vector2(40, 0));
             Thread.Sleep(250);
             run.Frames(1);
-            Touch(run, at, at);
-            Touch(run, at + new Vector2(39, 0), at + new Vector2(39, 0));
+            run.Touch(at, at);
+            run.Touch(at + new Vector2(39, 0), at + new Vector2(39, 0));
             Thread.Sleep(250);
             run.Frames(1);
             Assert.Equal(new[] { "tap", "tap", "double" }, taps);
@@ -413,8 +402,8 @@ public class BuildingsTests
             Game.Interaction.DisableAllEnd();
             Game.Interaction.DisableDoubleTap(new[] { "growhouse_1" });
             run.Seconds(1);
-            Touch(run, On("growhouse_1"), On("growhouse_1"));
-            Touch(run, On("growhouse_1"), On("growhouse_1"));
+            run.Touch(On("growhouse_1"), On("growhouse_1"));
+            run.Touch(On("growhouse_1"), On("growhouse_1"));
             run.Seconds(1);
             Assert.Equal(LocationStates.Map, Game.Controller.City.Look.Value);
             Tap(run, On("growhouse_1"));

@@ -57,24 +57,13 @@ public class DeliveryTests
 
     private static Vector2 OnScreen(Vector3 world) => Camera.main.WorldToScreenPoint(world);
 
-    /// <summary>One finger, a frame per point: down on the first, up on the last.</summary>
-    private static void Touch(GameRun run, params Vector2[] points)
-    {
-        for (int i = 0; i < points.Length; i++)
-        {
-            var phase = i == 0 ? TouchPhase.Began : i == points.Length - 1 ? TouchPhase.Ended : TouchPhase.Moved;
-            Input.SetTouches(new Touch { fingerId = 0, phase = phase, position = points[i] });
-            run.Frames(1);
-        }
-    }
-
     /// <summary>A double tap on the building's box takes the camera inside; a full jar's overlay shows 0.5 s later.</summary>
     private static void Enter(GameRun run, string id)
     {
         run.Until(() => City.Look.Value == LocationStates.Map && !Camera.main.GetComponent<CameraBehaviour>().IsLookChangingAnimation, "the map");
         Vector2 at = OnScreen(ViewController.Instance.CityPresenter.GetBuildingForID(id).transform.position + new Vector3(0, 2, 3));
-        Touch(run, at, at);
-        Touch(run, at, at);
+        run.Touch(at, at);
+        run.Touch(at, at);
         run.Until(() => City.CurrentInterrior.Value == City.GetBuilding(id), "inside " + id);
         run.Seconds(1);
     }
@@ -86,7 +75,7 @@ public class DeliveryTests
     private static void Tap(GameRun run, IWeedContainerController jar)
     {
         Vector2 at = OnScreen(ViewOf(jar).transform.position + new Vector3(0, 0.5f, 0));
-        Touch(run, at, at);
+        run.Touch(at, at);
         Thread.Sleep(250);
         run.Frames(1);
     }

@@ -49,6 +49,17 @@ public sealed class GameRun : IDisposable
         Frames((int)Math.Ceiling(seconds / FrameLength));
     }
 
+    /// <summary>One finger, a frame per point: down on the first, up on the last.</summary>
+    public void Touch(params Vector2[] points)
+    {
+        for (int i = 0; i < points.Length; i++)
+        {
+            var phase = i == 0 ? TouchPhase.Began : i == points.Length - 1 ? TouchPhase.Ended : TouchPhase.Moved;
+            Input.SetTouches(new UnityEngine.Touch { fingerId = 0, phase = phase, position = points[i] });
+            Frames(1);
+        }
+    }
+
     /// <summary>Runs frames until the condition holds; fails after maxFrames.</summary>
     public void Until(Func<bool> condition, string what, int maxFrames = MaxBootFrames)
     {
