@@ -404,6 +404,7 @@ public class CelebrityCollectionWindowPresenter : UIDataViewPresenter
 
     private void FoundHumans_CollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
     {
+        SetChanged();
         UpdateState();
     }
 }

@@ -279,10 +279,21 @@ public class EmployeesController : IDeInitializable, IEmployeesController, ICont
         return true;
     }
 
+    /// <summary>
+    /// Price scales with the hours left of a 2-hour stay, counting the current partial hour as a
+    /// whole one. With 1 h 30 min left, delta = 2 - 2 = 0 and the full price is asked; with 30 min
+    /// left, delta = 1 and the price is halved.
+    /// </summary>
     public int GetRedemptionPrice(IHuman human) {
         // The price list is indexed by the current player level, so it needs an entry for every
         // reachable level.
-        return Game.Controller.StaticData.Recon.Redemption.Prices[Game.Controller.User.Experience.CurrentLevel.Value];
+        var priceValue = Game.Controller.StaticData.Recon.Redemption.Prices[Game.Controller.User.Experience.CurrentLevel.Value];
+        HospitalBehaviourController bHospital = GetHospitalBehaviour(human);
+        long exitTime = bHospital != null ? bHospital.GetExitTime(human) : GetPoliceBehaviour(human).GetExitTime(human);
+        var timeSpan = TimeSpan.FromTicks(exitTime - DateTime.Now.Ticks);
+        var hours = 2f;
+        var delta = hours - (timeSpan.Hours + 1);
+        return (int)(priceValue / (hours / (hours - delta)));
     }
 
     public bool ContainsEmployee(string humanId) {

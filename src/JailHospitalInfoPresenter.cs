@@ -124,18 +124,9 @@ public class JailHospitalInfoPresenter : ViewPresenter
         return -1;
     }
 
-    /// <summary>
-    /// Price scales with the hours left, counting the current partial hour as a whole one. With 1 h
-    /// 30 min left, delta = 2 - 2 = 0 and the full price is shown; with 30 min left, delta = 1 and
-    /// the price is halved.
-    /// </summary>
     private void UpdatePrice()
     {
-        var priceValue = Game.Controller.User.Employees.GetRedemptionPrice(_human);
-        var timeSpan = TimeSpan.FromSeconds(_timer.RemainingTime);
-        var hours = 2f;
-        var delta = hours - (timeSpan.Hours + 1);
-        Price = priceValue / (hours / (hours - delta));
+        Price = Game.Controller.User.Employees.GetRedemptionPrice(_human);
         _priceText.text = Price.ToString();
     }
 

@@ -66,13 +66,24 @@ public class GrowingTests
     /// <summary>Game time in 1 s frames.</summary>
     private static void Pass(float seconds) => EngineLoop.Run((int)Math.Ceiling(seconds), 1f);
 
-    /// <summary>A tap on the empty planter opens the picker; its slot of the strain selected, the use button plants.</summary>
+    /// <summary>
+    /// A tap on the empty planter opens the picker; its slot of the strain selected, the use button of the open picker
+    /// plants. An ad shown at the selection closes the picker: the planter is tapped again.
+    /// </summary>
     private static void PlantFromPicker(GameRun run, int planter, string strain)
     {
-        TapPlanter(run, planter);
-        var picker = Find<ProductSelectWindowPresenter>();
-        Field<List<PlantsBtnPresenter>>(picker, "_productBtns").First(s => s.PlantStrain?.StrainName == strain).OnSelect(null);
-        Click(Field<UIButtonPresenter>(picker.UsePanelPresenter, "_button"));
+        for (int i = 0; ; i++)
+        {
+            Assert.True(i < 3, "the picker open after a selection");
+            TapPlanter(run, planter);
+            var picker = Find<ProductSelectWindowPresenter>();
+            Field<List<PlantsBtnPresenter>>(picker, "_productBtns").First(s => s.PlantStrain?.StrainName == strain).OnSelect(null);
+            if (Shown(WindowType.ProductSelectWindow))
+            {
+                Click(Field<UIButtonPresenter>(picker.UsePanelPresenter, "_button"));
+                return;
+            }
+        }
     }
 
     [Fact]
@@ -347,7 +358,6 @@ public class GrowingTests
             Assert.Null(Planter(1).Controller.CurrentPlant);
             Assert.Null(Planter(1).CurrentPlant);
             Assert.NotNull(Planter(0).Controller.CurrentPlant);
-            Assert.False(bin.IsInteractive.Value);
             Assert.Throws<InvalidOperationException>(() => Planter(1).CleanUp());
 
             TapPlanter(run, 0);

@@ -275,6 +275,7 @@ public class ReconTests
             Assert.Equal("1/1", Field<Text>(window, "_employeesCount").text);
             run.Frames(1);
 
+            Assert.Equal("100", Field<Text>(Object.FindObjectOfType<JailHospitalInfoPresenter>(), "_priceText").text);
             var wallet = Game.Controller.User.Wallet;
             wallet.TrySubtract(wallet.Currency.Value - 99);
             ClickRow("_payOutBtn");
@@ -284,6 +285,7 @@ public class ReconTests
 
             wallet.Add(1);
             ClickRow("_buttonSelect");
+            Assert.Equal("$100", Field<Text>(Object.FindObjectOfType<PayPanelPresenter>(), "_priceText").text);
             Click<PayPanelPresenter>("_button");
             Assert.Equal(HumanCharacteristic.Post.Crew, human.Post.Value);
             Assert.Equal(0f, wallet.Currency.Value);

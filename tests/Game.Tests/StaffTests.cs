@@ -334,10 +334,21 @@ public class StaffTests
         {
             var selected = new Posted<SelectCelebrityMessage>();
             IHuman celebrity = Human("celebrity_2");
+            Click(Game.Controller.InGameHUDController, "_collectionButton");
+            var tab = Object.FindObjectOfType<CollectionCollectionTabPresenter>();
+            Field<Toggle>(tab, "_specialsTabToggle").isOn = true;
+            var celebrities = Field<CelebrityCollectionWindowPresenter>(tab, "_celebritySubtab");
+            Assert.Equal("0/1", Field<UILabelPresenter>(celebrities, "_counters").GetText());
+            Object.FindObjectOfType<CollectionWindowPresenter>().HideCollectionWindow();
             run.Until(() => celebrity.Enabled.Value, "a celebrity in the city", 300);
 
             Tap(run, celebrity);
             Assert.True(celebrity.Found.Value);
+            Click(Game.Controller.InGameHUDController, "_collectionButton");
+            Assert.Equal("1/1", Field<UILabelPresenter>(celebrities, "_counters").GetText());
+            var entry = celebrities.GetComponentsInChildren<CelebrityItemPresenter>().Single(e => e.Human == celebrity);
+            Assert.True(Field<GameObject>(entry, "_openedStateObj").activeSelf);
+            Object.FindObjectOfType<CollectionWindowPresenter>().HideCollectionWindow();
             run.Until(() => User.Experience.CurrentExperience.Value > 0, "the pickup's experience", 100);
             Assert.Equal(50, User.Experience.CurrentExperience.Value);
 

@@ -87,14 +87,22 @@ public class TutorialTests
 
     private static PlanterPresenter Planter(int i) => House.GetComponentInChildren<GrowHouseBehaviourPresenter>(true).Planters[i];
 
-    /// <summary>A tap on the empty planter, the Kush slot of its picker, its use button.</summary>
+    /// <summary>A tap on the empty planter, the Kush slot of its picker, its use button; again while an ad closes the picker.</summary>
     private static void Plant(GameRun run, int planter)
     {
-        Tap(run, Planter(planter).transform.position + Vector3.up * 0.5f);
-        var picker = Find<ProductSelectWindowPresenter>();
-        Field<List<PlantsBtnPresenter>>(picker, "_productBtns").First(s => s.PlantStrain?.StrainName == "Kush").OnSelect(null);
-        Click(Field<UIButtonPresenter>(picker.UsePanelPresenter, "_button"));
-        run.Frames(2);
+        for (int i = 0; ; i++)
+        {
+            Assert.True(i < 3, "the picker open after a selection");
+            Tap(run, Planter(planter).transform.position + Vector3.up * 0.5f);
+            var picker = Find<ProductSelectWindowPresenter>();
+            Field<List<PlantsBtnPresenter>>(picker, "_productBtns").First(s => s.PlantStrain?.StrainName == "Kush").OnSelect(null);
+            if (WindowsPool.Instance.ContainsActiveWidnow(WindowType.ProductSelectWindow))
+            {
+                Click(Field<UIButtonPresenter>(picker.UsePanelPresenter, "_button"));
+                run.Frames(2);
+                return;
+            }
+        }
     }
 
     private static UnityEngine.UI.Button HarvestButton(int planter)
