@@ -22,10 +22,10 @@ public static class City
 
     /// <summary>
     /// The planter prefab's 1-unit box that taps hit and its child with the watering bonus sprites;
-    /// each building's view with its id, a 4-unit box behind it (clear of its door and staff) that taps hit and the tap handling of a building (under its
-    /// id), its alerts' point above it, a drop zone on the ground under the box, the behaviour presenter of its kind (a grow house's and a warehouse's
+    /// each building's view with its id, its body: a 4-unit box behind it (clear of its door and staff) that taps hit and the tap handling of a building (under its
+    /// id); its alerts' point above it, a drop zone on the ground under the box, the behaviour presenter of its kind (a grow house's and a warehouse's
     /// in its inside view, shown while the player is inside; a grow house's planters 1.2 units apart and its jar places in a row before them, a
-    /// warehouse's jar places), its empty arrays (staff points, places, cashboxes, a warehouse's storage and conveyor places...) holding as many as its data ever needs; the game zone of a building with a behaviour, a flat trigger on the ground under
+    /// sell house's jar places in that row clear of its staff, a warehouse's jar places), its empty arrays (staff points, places, cashboxes, a warehouse's storage and conveyor places...) holding as many as its data ever needs; the game zone of a building with a behaviour, a flat trigger on the ground under
     /// it and its door (a sell house's hands out customers and sellers, a grow house's names its staff's tree);
     /// its outside spot; a box that taps hit on each alert icon of the alerts' prefab, hidden until shown; the city presenter over them; the pool
     /// of humans, whose prefab holds a 1-unit box, a drag handle in the world, the human's presenter and those that InitPresenters links to it and to its
@@ -51,7 +51,8 @@ public static class City
             var presenter = view.AddComponent<BuildingPresenter>();
             Scenes.Set(presenter, "_id", building.Id);
             view.transform.position = new Vector3(-21 + 6 * k, 0, 6);
-            var box = view.AddComponent<BoxCollider>();
+            GameObject body = Placeholders.Create("Body", view.transform);
+            var box = body.AddComponent<BoxCollider>();
             box.center = new Vector3(0, 2, 3);
             box.size = new Vector3(4, 4, 4);
             Scenes.Set(presenter, "_outsideColliders", new Collider[] { box });
@@ -60,7 +61,7 @@ public static class City
             drop.DropRectBound = null;
             drop.transform.localPosition = new Vector3(0, 0, 3);
             Scenes.Set(drop, "_groundSize", new Vector2(4, 4));
-            var tap = view.AddComponent<InteractiveComponent>();
+            var tap = body.AddComponent<InteractiveComponent>();
             Scenes.Set(tap, "_id", building.Id);
             Scenes.Set(tap, "_interactionControllerType", InteractiveComponent.InteractionControllerType.Building);
             foreach (Waypoint door in presenter.OutsidePoints ?? Enumerable.Empty<Waypoint>())
@@ -72,9 +73,12 @@ public static class City
                 bool inside = building.Type == Kind.Manufacture || building.Type == Kind.Warehouse;
                 var part = Placeholders.Create("Behaviour", inside ? Get<GameObject[]>(presenter, "_insideView")[0].transform : view.transform).AddComponent(behaviour);
                 var places = (part as GrowHouseBehaviourPresenter)?.GetType().GetField("_planterPlacesInfo", BindingFlags.Instance | BindingFlags.NonPublic);
-                for (int i = 0; places != null && i < Placeholders.ArrayLength; i++)
+                for (int i = 0; (places != null || part is SellHouseBehaviourPresenter) && i < Placeholders.ArrayLength; i++)
                 {
-                    ((PlanterPlaceInfo[])places.GetValue(part))[i].PlanterPosition.localPosition = new Vector3(i % 3 - 1, 0, i / 3 - 1) * 1.2f;
+                    if (places != null)
+                    {
+                        ((PlanterPlaceInfo[])places.GetValue(part))[i].PlanterPosition.localPosition = new Vector3(i % 3 - 1, 0, i / 3 - 1) * 1.2f;
+                    }
                     Get<PlacesComponent>(part, "_containerPlaces").Places[i].localPosition = new Vector3(0.6f * i - 1.5f, 0, -2.2f);
                 }
                 if (part is WarehouseBehaviourPresenter warehouse)
@@ -122,8 +126,8 @@ public static class City
     }
 
     /// <summary>
-    /// The city's billboard on a building's side, whose presenters link it (a 1.5-unit box that taps hit and its
-    /// interactive component with the billboard's controller), named as the ads' rule names it.
+    /// The city's billboard on a building's side, beside its body, whose presenters link it (a 1.5-unit box that taps hit
+    /// and its interactive component with the billboard's controller), named as the ads' rule names it.
     /// </summary>
     private static void Billboard(Transform building)
     {

@@ -75,8 +75,9 @@ public static class Scenes
     /// (1), the item card's and inventory's stat slots (5), the character card's item slots (clothes, hand item), the
     /// sorting window's toggles (3); the strain picker's seed slots; the linking window's cells; a blank instance of each
     /// asset (ScriptableObject) that a view names, a content in each scroll, a rect to each list and its elements, the
-    /// case opening's four start cards, a collection element's buff slots (4), the shop's and collection's sub-tabs set
-    /// to their category; the camera of the UI; an event system.
+    /// case opening's four start cards, the collection's tab panel on the dead-drop tab's case canvas, a collection
+    /// element's buff slots (4), the shop's and collection's sub-tabs set to their category; the camera of the UI; an
+    /// event system.
     /// </summary>
     private static Transform Canvas()
     {
@@ -102,6 +103,7 @@ public static class Scenes
         SortButtons(canvas.GetComponentInChildren<StaffWindowPresenter>(true));
         SortButtons(canvas.GetComponentInChildren<JailHospitalInfoWindowPresenter>(true));
         LinkingCells(canvas.GetComponentInChildren<WarehouseLinkingWindowPresenter>(true));
+        DeadDropCase(canvas.GetComponentInChildren<CollectionWindowPresenter>(true));
         foreach (MonoBehaviour view in canvas.GetComponentsInChildren<MonoBehaviour>(true))
         {
             foreach (FieldInfo f in view.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
@@ -188,6 +190,15 @@ public static class Scenes
             .GetValue(window)).SetPrefab(slot);
     }
 
+    /// <summary>The collection's tab panel shows an opened case on the dead-drop tab's own case canvas and its controller.</summary>
+    private static void DeadDropCase(CollectionWindowPresenter window)
+    {
+        var canvas = window.GetComponentInChildren<CollectionDeadDropTabPresenter>(true).GetComponentInChildren<DeadDropCanvasController>(true);
+        var tabs = window.GetComponentInChildren<CollectionTabPanelPresenter>(true);
+        Set(tabs, "_deadDropCanvas", canvas.gameObject);
+        Set(tabs, "_caseController", canvas.CaseController);
+    }
+
     /// <summary>The strain picker's six seed slots (its least), each in an element of its scroll.</summary>
     private static void PlantSlots(ProductSelectWindowPresenter window)
     {
@@ -228,11 +239,15 @@ public static class Scenes
         ((UIButtonPresenter)typeof(MentorPresenter).GetField("_tapToContinue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(mentor)).Id = "tutor_tap_to_continue";
     }
 
-    /// <summary>The HUD's queue of quest notifications shows them with the quest reward's slide-in (its control, an abstract field).</summary>
+    /// <summary>
+    /// The HUD's queue of quest notifications shows them with the quest reward's slide-in (its control, an abstract field),
+    /// each for 5 seconds.
+    /// </summary>
     private static void QuestNotification(GameObject hud)
     {
         HUDNotificationsController queue = hud.GetComponentInChildren<HUDNotificationsController>();
         Set(queue, "_control", Placeholders.Create("QuestsRewardNotification", queue.transform).AddComponent<QuestsRewardNotificationControl>());
+        Set(queue, "_showSeconds", 5f);
     }
 
     /// <summary>The pickups' panel, whose templates are inactive, as a template in a scene is: only the pool's copies wake.</summary>

@@ -385,6 +385,22 @@ public class CityLifeTests
     }
 
     [Fact]
+    public void AShopsSellerPressedLongIsDraggedOutOfTheShop()
+    {
+        using (var run = new GameRun())
+        {
+            var employees = Game.Controller.User.Employees;
+            employees.HireEmployee("employee_4");
+            var shop = Game.Controller.City.GetBuilding("sellhouse_1");
+            shop.AddEmployee(employees.GetEmployee("employee_4"));
+            run.Until(() => ((SellHouseBehaviourController)shop.Behaviour).Cashboxes[0].AssignedStaff.Value != null, "the seller at his cashbox", 600);
+
+            Drag(run, employees.GetEmployee("employee_4").Human.GetPresenter(), View("sellhouse_1").GetComponentInChildren<OutsideWaypointZoneController>().transform.position);
+            Assert.False(shop.ContainsEmployee(employees.GetEmployee("employee_4")));
+        }
+    }
+
+    [Fact]
     public void RadioDJsAndHumansOnDutyCannotBeDragged()
     {
         using (new GameRun())
@@ -404,12 +420,12 @@ public class CityLifeTests
     private static GameObject View(string id) => ViewController.Instance.CityPresenter.GetBuildingForID(id).gameObject;
 
     /// <summary>
-    /// A long press on the human (1 s of real time), a wait while the camera zooms out for the drag, a move in frames
-    /// to the ground point and the release there; during is done while the finger is down.
+    /// A long press on the human's upper half (1 s of real time), a wait while the camera zooms out for the drag, a move
+    /// in frames to the ground point and the release there; during is done while the finger is down.
     /// </summary>
     private static void Drag(GameRun run, HumanPresenter human, Vector3 to, Action during = null)
     {
-        Vector2 at = Camera.main.WorldToScreenPoint(human.transform.position);
+        Vector2 at = Camera.main.WorldToScreenPoint(human.transform.position + Vector3.up * 0.3f);
         Input.SetTouches(new Touch { fingerId = 0, phase = TouchPhase.Began, position = at });
         run.Frames(1);
         System.Threading.Thread.Sleep(1100);

@@ -219,6 +219,7 @@ public class ServicesTests
 
             Tap(run, GameObject.Find("billboard_1").transform.position);
             Assert.True(ads.Shown);
+            Assert.Null(Game.Controller.SelectedItem.Value);
             Assert.Equal("City Billboard", banner.Title.GetText());
             run.Seconds(4);
             Post(new SelectBillboardMessage("billboard_1"));
@@ -337,7 +338,7 @@ public class ServicesTests
     }
 
     [Fact]
-    public void HudNotificationsShowOneAtATimeInTheirOrderAndOpeningTheQuestsDropsTheRest()
+    public void HudNotificationsShowOneAtATimeForTheirShowTimeAndATapOnOneOpensTheQuestsAndDropsTheRest()
     {
         using (var run = new GameRun())
         {
@@ -345,9 +346,13 @@ public class ServicesTests
             Func<string> header = () => Field<UILabelPresenter>(notice, "_headerText").GetText();
             Object.FindObjectOfType<QuestsRewardNotificationController>().TestEnqueue(3);
             Assert.Equal("DEMO TEXT #0", header());
-            run.Until(() => header() == "DEMO TEXT #1", "the second notification", 50);
+            run.Seconds(5);
+            Assert.Equal("DEMO TEXT #0", header());
+            run.Until(() => header() == "DEMO TEXT #1", "the second notification", 20);
 
-            Click(Hud("_questsButton"));
+            run.Seconds(4);
+            Click(Field<UIButtonPresenter>(notice, "_backgroundButton"));
+            Assert.True(Shown(WindowType.QuestWindow));
             run.Seconds(3);
             Assert.Equal("DEMO TEXT #1", header());
             Assert.False(notice.Running);

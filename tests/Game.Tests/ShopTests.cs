@@ -192,22 +192,42 @@ public class ShopTests
     }
 
     [Fact]
-    public void ACaseLeftOpenIsStillOpenAfterARestartAndBlocksTheNextUntilClosed()
+    public void ACaseLeftOpenIsShownWithItsCardsAfterAQuitAndRestartAndBlocksTheTabUntilItsClosingTapCollectsItOnce()
     {
         using (var run = new GameRun())
         {
             var drops = Game.Controller.User.DeadDrops;
             drops.AddSuitCases(2);
-            Assert.True(drops.OpenCase(drops.Cases[0]));
+            var window = OpenCollection();
+            window.OpenDeadDropTab();
+            Tap(window.GetPresenter().GetComponentInChildren<DeadDropCaseItemPresenter>(true));
             var cards = drops.CurrentCase.Cards.Select(c => c.ToString()).ToList();
-            Game.SaveState();
+            EngineLoop.Quit();
 
             run.Restart();
             drops = Game.Controller.User.DeadDrops;
             Assert.Equal(cards, drops.CurrentCase.Cards.Select(c => c.ToString()));
-            Assert.False(drops.OpenCase(drops.Cases[0]));
-            drops.CloseCurrentCase();
-            Assert.True(drops.OpenCase(drops.Cases[0]));
+            window = OpenCollection();
+            window.OpenDeadDropTab();
+            var canvas = Field<DeadDropCanvasController>(In<CollectionDeadDropTabPresenter>(window, t => true), "_deadDropCanvasController");
+            Assert.Equal(4, Field<List<Animator>>(canvas.CaseController, "_showCardsAnimators").Count(c => c.gameObject.activeSelf));
+            Assert.True(Field<GameObject>(canvas, "_blocker").activeSelf);
+            run.Seconds(1);
+            var before = Holdings();
+            Dictionary<string, float> collected = null;
+            for (int i = 0; i < 2; i++)
+            {
+                run.Touch(new Vector2(960, 540), new Vector2(960, 540));
+                System.Threading.Thread.Sleep(250);
+                run.Frames(1);
+                collected = collected ?? Holdings();
+                Assert.Equal(collected, Holdings());
+            }
+            Assert.NotEqual(before, collected);
+            Assert.False(Field<GameObject>(canvas, "_blocker").activeSelf);
+            var row = window.GetPresenter().GetComponentInChildren<DeadDropCaseItemPresenter>(true);
+            Tap(row);
+            Assert.Same(row.SuitCase, drops.CurrentCase);
         }
     }
 
