@@ -207,14 +207,15 @@ public class ServicesTests
             Assert.False(Shown(WindowType.InfoWindow));
             Assert.True(ads.Shown);
             Assert.Equal("Grow Supply Co.", banner.Title.GetText());
-            run.Seconds(4);
-            Assert.False(ads.Shown);
-
-            Post(new SelectStrainMessage("Kush"));
             run.Seconds(1);
             Click(banner.BtnClosePresenter);
             Assert.Equal("https://example.com/grow-supply", EngineLoop.OpenedUrls.Last());
             run.Seconds(1);
+            Assert.False(ads.Shown);
+
+            Click(Hud("_infoButton"));
+            Post(new SelectStrainMessage("Kush"));
+            Assert.True(Shown(WindowType.InfoWindow));
             Assert.False(ads.Shown);
 
             Tap(run, GameObject.Find("billboard_1").transform.position);
