@@ -152,11 +152,17 @@ public static class City
 
     /// <summary>
     /// A warehouse's jar places on the ground before its box, 0.6 units apart in rows a unit apart, the storage's in front
-    /// and each conveyor's behind it: each place holds its slot's number and is a half-unit drop zone on the ground.
+    /// and each conveyor's behind it: each place holds its slot's number and is a half-unit drop zone on the ground. A
+    /// conveyor's delivering jar stands before its row's first place.
     /// </summary>
     private static void JarPlaces(WarehouseBehaviourPresenter warehouse)
     {
-        var rows = Get<ConveyorPresenter[]>(warehouse, "_conveyors").Select(c => Get<ContainerPlace[]>(c, "_places"))
+        var conveyors = Get<ConveyorPresenter[]>(warehouse, "_conveyors");
+        for (int row = 1; row <= conveyors.Length; row++)
+        {
+            Get<Transform>(conveyors[row - 1], "_deliveringPlace").localPosition = new Vector3(-2.1f, 0, row - 3.5f);
+        }
+        var rows = conveyors.Select(c => Get<ContainerPlace[]>(c, "_places"))
             .Prepend(Get<ContainerPlace[]>(warehouse, "_storagePlaces")).ToList();
         for (int row = 0; row < rows.Count; row++)
         {

@@ -4,8 +4,9 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// A warehouse conveyor's places and buttons: the link button asks for the shop linking window
-/// and the sorting button opens the sorting window over the conveyor.
+/// A warehouse conveyor's places, the place of the jar it delivers, and its buttons: the link
+/// button asks for the shop linking window and the sorting button opens the sorting window over
+/// the conveyor.
 /// </summary>
 public class ConveyorPresenter : MonoBehaviour
 {
@@ -13,6 +14,9 @@ public class ConveyorPresenter : MonoBehaviour
 
     [SerializeField]
     private ContainerPlace[] _places;
+
+    [SerializeField]
+    private Transform _deliveringPlace;
 
     [SerializeField]
     private Button _linkButton;
@@ -33,6 +37,14 @@ public class ConveyorPresenter : MonoBehaviour
     public ContainerPlace[] Places
     {
         get { return _places; }
+    }
+
+    /// <summary>
+    /// Where the jar that the conveyor delivers to its shop stands.
+    /// </summary>
+    public Transform DeliveringPlace
+    {
+        get { return _deliveringPlace; }
     }
 
     /// <summary>

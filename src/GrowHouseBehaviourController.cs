@@ -294,6 +294,7 @@ public class GrowHouseBehaviourController : IAlertEventsProvider, IBuildingBehav
 		container.SetBuildingType(WeedContainerBuildingTypes.Growhouse);
 		container.SetManualDeliveringType(_deliveryType);
 		container.DeliveryRequested += TryDeliver;
+		container.DeliveryToken.ValueChanged += OnContainerDeliveryTokenAssigned;
 		container.Changed += OnContainerChanged;
 
 		_containers.Add(container);
@@ -391,13 +392,23 @@ public class GrowHouseBehaviourController : IAlertEventsProvider, IBuildingBehav
 
         // Cleared before the recompute below so it takes effect once the delivery is running.
         _deliveryUpdateBlocker = false;
-        delivery.Finished += OnDeliveringFinished;
-        container.PausedDelivering += delivery.Pause;
-        container.ResumedDelivering += delivery.Resume;
-        container.DeliveredInstantly += delivery.DeliverInstantly;
         UpdateDeliveryState();
 
         RaiseAlertChanged();
+    }
+
+    /// <summary>
+    /// The token reaches the jar when its delivery begins or is restored from a save, so both get the jar's pause,
+    /// resume and instant buttons.
+    /// </summary>
+    private void OnContainerDeliveryTokenAssigned(HarvestDeliveryToken token)
+    {
+        if (token == null) return;
+        var container = (WeedContainerController)token.Source;
+        token.Finished += OnDeliveringFinished;
+        container.PausedDelivering += token.Pause;
+        container.ResumedDelivering += token.Resume;
+        container.DeliveredInstantly += token.DeliverInstantly;
     }
 
     private void OnDeliveringFinished(HarvestDeliveryToken token)

@@ -361,7 +361,7 @@ public class StorageController : IAlertEventsProvider, IDeInitializable, IPausab
             var container = _containers[i++];
 
             // An empty slot gets a new default container, reserved for the token before it is
-            // added to the board.
+            // added to the board; a jar left empty by a saved delivery is reserved again.
             if (container == null || (!container.WeedContainer.IsFull && container.WeedContainer.Capacity >= harvest.Amount))
             {
                 if (container == null)
@@ -369,6 +369,10 @@ public class StorageController : IAlertEventsProvider, IDeInitializable, IPausab
                     container = ConveyorContainer.Create(ConveyorContainerState.CreateDefault());
                     container.WeedContainer.Reserve(token);
                     AddContainer(container);
+                }
+                else
+                {
+                    container.WeedContainer.Reserve(token);
                 }
 
                 _reservedContainers[token] = container;

@@ -6,6 +6,7 @@ using System.Collections.Specialized;
 using System.Linq;
 using Core.Audio;
 using DependecyInjection;
+using NotificationScripts;
 using static GameConstants.BuildingAlerts;
 using UnityEngine;
 using BuildingConstants = GameConstants.BuildingConstants;
@@ -117,10 +118,12 @@ public class WarehouseBehaviourController : IAlertEventsProvider, IWarehouseBeha
         _storage.QueueChanged += TryDeliverContainer;
         _deliveryManager.DeliveryStateChange += TryDeliverContainer;
         TryDeliverContainer();
+        NotificationCenter.Instance.AddObserver(HandleBoxTappedEvent, "BoxWasTappedNotification", true);
     }
 
     public void DeInit()
     {
+        NotificationCenter.Instance.RemoveObserver(HandleBoxTappedEvent, "BoxWasTappedNotification");
     }
 
     public BuildingBehaviourState GetState()
@@ -332,6 +335,23 @@ public class WarehouseBehaviourController : IAlertEventsProvider, IWarehouseBeha
         }
 
         return container;
+    }
+
+    /// <summary>
+    /// The notification is observed globally, so only a jar of this warehouse's storage or conveyors, or one that a
+    /// conveyor delivers, becomes selected.
+    /// </summary>
+    private void HandleBoxTappedEvent(Notification notification)
+    {
+        var containers = _storage.ConveyorContainers.Concat(_conveyors.SelectMany(c => c.ConveyorContainers.Append(c.DeliveringContainer.Value)));
+        foreach (var container in containers)
+        {
+            if (container != null && ReferenceEquals(container.WeedContainer, notification.Sender))
+            {
+                container.WeedContainer.Select(true);
+                break;
+            }
+        }
     }
 
     private void BuildingStaff_OnCollectionChanged( object sender, NotifyCollectionChangedEventArgs notifyCollectionChangedEventArgs )

@@ -5,7 +5,8 @@ using UnityEngine;
 /// <summary>
 /// Binds conveyor presenter i to conveyor i of the warehouse, also for conveyors added by a level
 /// up; spare presenters are hidden. The storage places take the storage's slots. While this is
-/// enabled, every jar of the storage and of the conveyors stands on the place of its slot.
+/// enabled, every jar of the storage and of the conveyors stands on the place of its slot, and the
+/// jar that a conveyor delivers on that conveyor's delivering place.
 /// </summary>
 public class WarehouseBehaviourPresenter : BuildingBehaviourPresenter<WarehouseBehaviourController>
 {
@@ -81,7 +82,7 @@ public class WarehouseBehaviourPresenter : BuildingBehaviourPresenter<WarehouseB
         var shown = new List<ConveyorContainer>();
         for (int i = 0; i < Controller.Storage.Containers.Count && i < _storagePlaces.Length; i++)
         {
-            ShowContainer(Controller.Storage.Containers[i], _storagePlaces[i], shown);
+            ShowContainer(Controller.Storage.Containers[i], _storagePlaces[i].transform, shown);
         }
 
         for (int i = 0; i < Controller.Conveyors.Count && i < _conveyors.Length; i++)
@@ -90,8 +91,10 @@ public class WarehouseBehaviourPresenter : BuildingBehaviourPresenter<WarehouseB
             var places = _conveyors[i].Places;
             for (int j = 0; j < slots.Count && j < places.Length; j++)
             {
-                ShowContainer(slots[j] == null ? null : slots[j].Item, places[j], shown);
+                ShowContainer(slots[j] == null ? null : slots[j].Item, places[j].transform, shown);
             }
+
+            ShowContainer(Controller.Conveyors[i].DeliveringContainer.Value, _conveyors[i].DeliveringPlace, shown);
         }
 
         foreach (var container in _shown.Except(shown))
@@ -103,17 +106,17 @@ public class WarehouseBehaviourPresenter : BuildingBehaviourPresenter<WarehouseB
         _shown.AddRange(shown);
     }
 
-    private void ShowContainer(ConveyorContainer container, ContainerPlace place, List<ConveyorContainer> shown)
+    private void ShowContainer(ConveyorContainer container, Transform place, List<ConveyorContainer> shown)
     {
         if (container == null)
         {
             return;
         }
 
-        var presenter = _containers.GetContainer(container) ?? _containers.CreateContainer(container, place.transform);
-        presenter.transform.SetParent(place.transform);
-        presenter.transform.position = place.transform.position;
-        container.Position.Set(place.transform.position, false);
+        var presenter = _containers.GetContainer(container) ?? _containers.CreateContainer(container, place);
+        presenter.transform.SetParent(place);
+        presenter.transform.position = place.position;
+        container.Position.Set(place.position, false);
         shown.Add(container);
     }
 }

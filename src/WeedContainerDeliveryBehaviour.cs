@@ -186,7 +186,8 @@ public class WeedContainerDeliveryBehaviour : BehaviourPresenter<IWeedContainerC
     private void OnSelectedChanged()
     {
         // Board containers refresh at once on every selection change. Conveyors force a refresh
-        // only while delivering. Other building types ignore selection here.
+        // only while delivering, and grow house containers refresh only then. Other building types
+        // ignore selection here.
         switch (_controller.BuildingType) {
         case WeedContainerBuildingTypes.WarehouseBoard:
             UpdateDeliveryRequired(eUpdateMode.ForceWithoutDelay);
@@ -196,6 +197,11 @@ public class WeedContainerDeliveryBehaviour : BehaviourPresenter<IWeedContainerC
 				UpdateDeliveryRequired(eUpdateMode.ForceWithoutDelay);
 			} else {
 				UpdateDeliveryRequired(eUpdateMode.DefaultWithoutDelay);
+			}
+            break;
+		case WeedContainerBuildingTypes.Growhouse:
+			if (_controller.IsDelivering) {
+				UpdateDeliveryRequired(eUpdateMode.ForceWithoutDelay);
 			}
             break;
         }

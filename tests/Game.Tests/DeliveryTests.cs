@@ -127,7 +127,7 @@ public class DeliveryTests
     }
 
     [Fact]
-    public void AFullJarsButtonSendsItToTheDefaultShopOrOnceAWarehouseIsBoughtToIt()
+    public void AFullJarsButtonSendsItToTheShopOrAWarehouseWhereATappedJarsDeliverNowPutsItOnAConveyorAndAJarQueuedOnAPausedConveyorResumesIt()
     {
         using (var run = new GameRun())
         {
@@ -144,11 +144,33 @@ public class DeliveryTests
 
             BuyWarehouse();
             Fill(jar);
+            var haze = Fill(GrowHouse.Containers[1], "Haze");
             run.Seconds(1);
             Assert.Equal("To Warehouse", Overlay(jar).TextDeliveryButton.GetText());
             Click(Overlay(jar).DeliveryToWarehouse);
+            Click(Overlay(haze).DeliveryToWarehouse);
             Wait(10.5f);
             Assert.Equal("Kush", Moving.PlantStrainName);
+
+            Click(Field<UIButtonPresenter>(Game.Controller.InGameHUDController, "_backButton"));
+            Enter(run, "warehouse_1");
+            haze = Warehouse.Storage.Containers[1].WeedContainer;
+            Tap(run, haze);
+            Assert.True(Overlay(haze).DeliveryNowButton.activeInHierarchy);
+            Click(Overlay(haze).ButtonDeliveryNow);
+            Assert.Same(haze, Warehouse.Conveyors[0].DeliveringContainer.Value.WeedContainer);
+
+            var kush = Moving;
+            Tap(run, haze);
+            Click(Overlay(haze).PauseDeliveryProgress);
+            Tap(run, kush);
+            Click(Overlay(kush).InstantlyDeliveringButton);
+            Tap(run, haze);
+            Click(Overlay(haze).InstantlyDeliveringButton);
+            Tap(run, kush);
+            Assert.True(Overlay(kush).DeliveryPausedConveyor.activeInHierarchy);
+            Click(Overlay(kush).ResumeDeliveryConveyor);
+            Assert.Same(kush, Warehouse.Conveyors[0].DeliveringContainer.Value.WeedContainer);
         }
     }
 
@@ -177,7 +199,7 @@ public class DeliveryTests
     }
 
     [Fact]
-    public void AJarsOverlayPausesResumesOrFinishesItsDeliveryInTheGrowHouseAndTheWarehouse()
+    public void AJarsOverlayPausesResumesOrFinishesItsDeliveryInTheGrowHouseAlsoAfterARestartAndTheWarehouseAndOnTheConveyor()
     {
         using (var run = new GameRun())
         {
@@ -191,6 +213,11 @@ public class DeliveryTests
             float left = jar.Timer.RemainingTime;
             run.Seconds(2);
             Assert.Equal(left, jar.Timer.RemainingTime, 1);
+            EngineLoop.Quit();
+            run.Restart();
+            jar = (WeedContainerController)GrowHouse.Containers[0];
+            Enter(run, "growhouse_1");
+            Tap(run, jar);
             Assert.True(Overlay(jar).ResumeDeliveryProgress.gameObject.activeSelf);
             Click(Overlay(jar).ResumeDeliveryProgress);
             run.Seconds(1);
@@ -201,6 +228,8 @@ public class DeliveryTests
             Click(Field<UIButtonPresenter>(Game.Controller.InGameHUDController, "_backButton"));
             Enter(run, "warehouse_1");
             var moving = Moving;
+            Tap(run, moving);
+            Assert.True(Overlay(moving).PauseDeliveryProgress.gameObject.activeInHierarchy);
             Click(Overlay(moving).PauseDeliveryProgress);
             left = moving.Timer.RemainingTime;
             run.Seconds(2);
@@ -208,6 +237,19 @@ public class DeliveryTests
             Click(Overlay(moving).ResumeDeliveryProgress);
             Click(Overlay(moving).InstantlyDeliveringButton);
             Assert.Same(moving, Warehouse.Conveyors[0].DeliveringContainer.Value.WeedContainer);
+            Tap(run, moving);
+            Assert.True(Overlay(moving).PauseDeliveryProgress.gameObject.activeInHierarchy);
+            Assert.True(Overlay(moving).InstantlyDeliveringButton.gameObject.activeInHierarchy);
+            Click(Overlay(moving).PauseDeliveryProgress);
+            left = moving.Timer.RemainingTime;
+            run.Seconds(2);
+            Assert.Equal(left, moving.Timer.RemainingTime, 1);
+            Assert.True(Overlay(moving).ResumeDeliveryProgress.gameObject.activeInHierarchy);
+            Click(Overlay(moving).ResumeDeliveryProgress);
+            run.Seconds(1);
+            Assert.Equal(left - 1, moving.Timer.RemainingTime, 1);
+            Click(Overlay(moving).InstantlyDeliveringButton);
+            Assert.Equal(10, Shop.Containers.Sum(c => c.LoadedCells));
         }
     }
 
