@@ -190,13 +190,17 @@ public static class Scenes
             .GetValue(window)).SetPrefab(slot);
     }
 
-    /// <summary>The collection's tab panel shows an opened case on the dead-drop tab's own case canvas and its controller.</summary>
+    /// <summary>
+    /// The collection's tab panel shows an opened case on the dead-drop tab's own case canvas and its controller; the window
+    /// closes that canvas when it hides.
+    /// </summary>
     private static void DeadDropCase(CollectionWindowPresenter window)
     {
         var canvas = window.GetComponentInChildren<CollectionDeadDropTabPresenter>(true).GetComponentInChildren<DeadDropCanvasController>(true);
         var tabs = window.GetComponentInChildren<CollectionTabPanelPresenter>(true);
         Set(tabs, "_deadDropCanvas", canvas.gameObject);
         Set(tabs, "_caseController", canvas.CaseController);
+        Set(window, "_deadDropCanvas", canvas);
     }
 
     /// <summary>The strain picker's six seed slots (its least), each in an element of its scroll.</summary>
