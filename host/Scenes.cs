@@ -75,9 +75,9 @@ public static class Scenes
     /// (1), the item card's and inventory's stat slots (5), the character card's item slots (clothes, hand item), the
     /// sorting window's toggles (3); the strain picker's seed slots; the linking window's cells; a blank instance of each
     /// asset (ScriptableObject) that a view names, a content in each scroll, a rect to each list and its elements, the
-    /// case opening's four start cards, the collection's tab panel on the dead-drop tab's case canvas, a collection
-    /// element's buff slots (4), the shop's and collection's sub-tabs set to their category; the camera of the UI; an
-    /// event system.
+    /// case opening's four start cards, the collection's tab panel on the dead-drop tab's case canvas, the close buttons of
+    /// the collection, quest, info, item, seed and person card windows, a collection element's buff slots (4), the
+    /// shop's and collection's sub-tabs set to their category; the camera of the UI; an event system.
     /// </summary>
     private static Transform Canvas()
     {
@@ -104,6 +104,12 @@ public static class Scenes
         SortButtons(canvas.GetComponentInChildren<JailHospitalInfoWindowPresenter>(true));
         LinkingCells(canvas.GetComponentInChildren<WarehouseLinkingWindowPresenter>(true));
         DeadDropCase(canvas.GetComponentInChildren<CollectionWindowPresenter>(true));
+        CloseButton<CollectionWindowPresenter>(canvas, w => w.HideCollectionWindow());
+        CloseButton<QuestWindowPresenter>(canvas, w => w.HideQuestWindow());
+        CloseButton<InfoWindowPresenter>(canvas, w => w.HideWindow());
+        CloseButton<ItemCardWindowPresenter>(canvas, w => w.HideCardWindow());
+        CloseButton<SeedCardWindowPresenter>(canvas, w => w.HideSeedCardWindow());
+        CloseButton<CardWindowPresenter>(canvas, w => w.HideOnTap());
         foreach (MonoBehaviour view in canvas.GetComponentsInChildren<MonoBehaviour>(true))
         {
             foreach (FieldInfo f in view.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
@@ -175,6 +181,13 @@ public static class Scenes
         }
         Placeholders.Create("EventSystem").AddComponent<EventSystem>();
         return canvas.transform;
+    }
+
+    /// <summary>A window's close button ("CloseButton"; the person's card's is the card, which a tap closes), whose click calls its handler.</summary>
+    private static void CloseButton<T>(GameObject canvas, Action<T> handler) where T : Component
+    {
+        T window = canvas.GetComponentInChildren<T>(true);
+        Placeholders.Create("CloseButton", window.transform).AddComponent<Button>().onClick.AddListener(() => handler(window));
     }
 
     /// <summary>The linking window's scroll element: a cell (its presenter, which is its select button) in a slot.</summary>

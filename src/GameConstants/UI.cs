@@ -1,20 +1,20 @@
 namespace GameConstants
 {
     /// <summary>
-    /// Links are left empty: the game opens no address off the machine.
+    /// Links are placeholder addresses (example.com), as the banners' data has.
     /// </summary>
     public static class UI
     {
         public static class GreetingWindow
         {
-            public const string WatchTutorialURL = "";
+            public const string WatchTutorialURL = "https://example.com/tutorial";
         }
 
         public static class InfoWindow
         {
-            public const string InfoWindowPrivacyPolicyURL = "";
-            public const string InfoWindowTermOfUseURL = "";
-            public const string InfoWindowCustomerCareURL = "";
+            public const string InfoWindowPrivacyPolicyURL = "https://example.com/privacy";
+            public const string InfoWindowTermOfUseURL = "https://example.com/terms";
+            public const string InfoWindowCustomerCareURL = "https://example.com/support";
         }
 
         public static class CollectionWindow

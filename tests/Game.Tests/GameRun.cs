@@ -60,6 +60,14 @@ public sealed class GameRun : IDisposable
         }
     }
 
+    /// <summary>Presses the window's close button, which must be on screen.</summary>
+    public static void Close(Component window)
+    {
+        var button = window.transform.Find("CloseButton").GetComponent<UnityEngine.UI.Button>();
+        Assert.True(button.isActiveAndEnabled, window.name + "'s close button is not on screen");
+        button.onClick.Invoke();
+    }
+
     /// <summary>Runs frames until the condition holds; fails after maxFrames.</summary>
     public void Until(Func<bool> condition, string what, int maxFrames = MaxBootFrames)
     {

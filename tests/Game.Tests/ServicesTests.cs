@@ -181,7 +181,7 @@ public class ServicesTests
             Assert.False(news.Shown);
             Assert.Contains("Haze", news.Message);
 
-            Object.FindObjectOfType<CollectionWindowPresenter>().HideCollectionWindow();
+            GameRun.Close(Object.FindObjectOfType<CollectionWindowPresenter>());
             LevelUp(3);
             run.Seconds(1);
             Assert.True(news.Shown);
@@ -382,8 +382,10 @@ public class ServicesTests
             run.Seconds(1);
             Assert.Equal(start, label.color);
 
+            Field<Button>(window, "_privacyPolicy").onClick.Invoke();
             Field<Button>(window, "_termOfUse").onClick.Invoke();
-            Assert.Equal(GameConstants.UI.InfoWindow.InfoWindowTermOfUseURL, EngineLoop.OpenedUrls.Last());
+            Field<Button>(window, "_customerCare").onClick.Invoke();
+            Assert.Equal(new[] { "https://example.com/privacy", "https://example.com/terms", "https://example.com/support" }, EngineLoop.OpenedUrls.TakeLast(3));
             Field<Button>(window, "_resetGameBtn").onClick.Invoke();
             var alert = Object.FindObjectOfType<AlertWindowPresenter>();
             Assert.StartsWith("Are you sure you want to delete your progress", alert.Message);
@@ -393,7 +395,7 @@ public class ServicesTests
             Field<Button>(window, "_watchTutorial").onClick.Invoke();
             Assert.False(Shown(WindowType.InfoWindow));
             Assert.Single(watched.All);
-            Assert.Equal(GameConstants.UI.GreetingWindow.WatchTutorialURL, EngineLoop.OpenedUrls.Last());
+            Assert.Equal("https://example.com/tutorial", EngineLoop.OpenedUrls.Last());
             Assert.True(Game.Running.Value);
         }
     }

@@ -310,10 +310,10 @@ public class ShopTests
             Assert.Equal(CollectionTabType.Items, window.CurrentCollectionTab.Value);
 
             window.GetPresenter().IsInteractive.Set(false);
-            window.GetPresenter().HideCollectionWindow();
+            GameRun.Close(window.GetPresenter());
             Assert.True(window.IsActive());
             window.GetPresenter().IsInteractive.Set(true);
-            window.GetPresenter().HideCollectionWindow();
+            GameRun.Close(window.GetPresenter());
             Assert.False(window.IsActive());
             Assert.False(ViewController.Instance.IsBannersBlocked.Value);
             Assert.True(Field<bool>(Game.Controller.Camera, "_isZoomEnabled"));
@@ -322,6 +322,41 @@ public class ShopTests
             Assert.True(window.IsActive());
             Assert.Equal(TabType.Shop, window.CurrentTab.Value);
             Assert.Equal(ShopTabType.Seeds, window.CurrentShopTab.Value);
+        }
+    }
+
+    [Fact]
+    public void EachWindowThatTheHudOrTheCollectionOpensClosesByItsCloseButton()
+    {
+        using (new GameRun())
+        {
+            Tap(HudButton("_questsButton"));
+            Assert.True(Shown(WindowType.QuestWindow));
+            GameRun.Close(Object.FindObjectOfType<QuestWindowPresenter>());
+            Assert.False(Shown(WindowType.QuestWindow));
+            Tap(HudButton("_infoButton"));
+            Assert.True(Shown(WindowType.InfoWindow));
+            GameRun.Close(Object.FindObjectOfType<InfoWindowPresenter>());
+            Assert.False(Shown(WindowType.InfoWindow));
+
+            var window = OpenCollection();
+            window.OpenShopTab(ShopTabType.Seeds);
+            Tap(In<SeedItemPresenter>(window, i => i.PlantStrainInfo?.StrainName == "Kush"));
+            Assert.True(Shown(WindowType.SeedCardWindow));
+            GameRun.Close(Object.FindObjectOfType<SeedCardWindowPresenter>());
+            Assert.False(Shown(WindowType.SeedCardWindow));
+            window.OpenShopTab(ShopTabType.Outfits);
+            Tap(In<ItemsItemPresenter>(window, i => i.BuyableItem?.Type.Id == "item_cap"));
+            Assert.True(Shown(WindowType.ItemCardWindow));
+            GameRun.Close(Object.FindObjectOfType<ItemCardWindowPresenter>());
+            Assert.False(Shown(WindowType.ItemCardWindow));
+            window.OpenCollectionTab(CollectionTabType.Specials);
+            Tap(In<CelebrityItemPresenter>(window, e => e.Human?.Id == "celebrity_2"));
+            Assert.True(Shown(WindowType.CardWindow));
+            GameRun.Close(Object.FindObjectOfType<CardWindowPresenter>());
+            Assert.False(Shown(WindowType.CardWindow));
+            GameRun.Close(window.GetPresenter());
+            Assert.False(window.IsActive());
         }
     }
 
@@ -347,7 +382,7 @@ public class ShopTests
             Assert.False(cap.IsNew.Value);
             Assert.DoesNotContain(user.Inventory.BuyableItems, b => b.Type.Rarity != Rarity.Common);
 
-            Pool.HideWindowsWithTypes(WindowType.ItemCardWindow);
+            GameRun.Close(Object.FindObjectOfType<ItemCardWindowPresenter>());
             window.OpenShopTab(ShopTabType.Items);
             Tap(In<ItemsItemPresenter>(window, i => i.BuyableItem?.Type.Id == "item_bat"));
             Assert.False(Shown(WindowType.ItemCardWindow));

@@ -339,7 +339,7 @@ public class StaffTests
             Field<Toggle>(tab, "_specialsTabToggle").isOn = true;
             var celebrities = Field<CelebrityCollectionWindowPresenter>(tab, "_celebritySubtab");
             Assert.Equal("0/1", Field<UILabelPresenter>(celebrities, "_counters").GetText());
-            Object.FindObjectOfType<CollectionWindowPresenter>().HideCollectionWindow();
+            GameRun.Close(Object.FindObjectOfType<CollectionWindowPresenter>());
             run.Until(() => celebrity.Enabled.Value, "a celebrity in the city", 300);
 
             Tap(run, celebrity);
@@ -348,7 +348,7 @@ public class StaffTests
             Assert.Equal("1/1", Field<UILabelPresenter>(celebrities, "_counters").GetText());
             var entry = celebrities.GetComponentsInChildren<CelebrityItemPresenter>().Single(e => e.Human == celebrity);
             Assert.True(Field<GameObject>(entry, "_openedStateObj").activeSelf);
-            Object.FindObjectOfType<CollectionWindowPresenter>().HideCollectionWindow();
+            GameRun.Close(Object.FindObjectOfType<CollectionWindowPresenter>());
             run.Until(() => User.Experience.CurrentExperience.Value > 0, "the pickup's experience", 100);
             Assert.Equal(50, User.Experience.CurrentExperience.Value);
 
@@ -396,6 +396,11 @@ public class StaffTests
             Assert.Equal(3, User.Employees.MaxTeamSize.Value);
             Assert.True(ViewController.Instance.HumanPoolPresenter.IsHumanActivated(celebrity.GetPresenter()));
             Assert.True(celebrity.Enabled.Value);
+            GameRun.Close(card);
+            Assert.True(Shown(WindowType.CardWindow));
+            Assert.False(Field<GameObject>(card, "_hirePanel").activeSelf);
+            GameRun.Close(card);
+            Assert.False(Shown(WindowType.CardWindow));
             Assert.Throws<InvalidOperationException>(() => celebrity.SetPurchased());
             Assert.Throws<InvalidOperationException>(() => Human("employee_3").SetPurchased());
         }
