@@ -121,6 +121,7 @@ public class AdsBannerManager : MonoSingleton<AdsBannerManager>
 
         System.IO.File.WriteAllBytes(file, texture.EncodeToPNG());
         _dictUrlDates[imgURL] = expDate;
+        Save();
     }
 
     private void RemoveImageFromCache(string imgURL)
