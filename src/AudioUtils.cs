@@ -31,7 +31,7 @@ public class AudioUtils
             i += 4 + chunkSize;
         }
         
-        // Steps over the data chunk's ID and size. All bytes after that are read as samples.
+        // Steps over the data chunk's ID and size. Whole samples after that are read.
         i += 8;
         // Two bytes per sample; stereo is halved to frames. Example: 44100 bytes in stereo give
         // 22050 samples and 11025 frames.
@@ -46,7 +46,7 @@ public class AudioUtils
         float[] right   = channels == 2 ? new float[samples] : null;
 
         int offset = 0;
-        while (i  < wav.Length)
+        while (offset < samples)
         {
             left[offset] = BytesToFloat(wav[i], wav[i + 1]);
             i += 2;
