@@ -161,7 +161,8 @@ namespace Banners
         }
 
         /// <summary>
-        /// Returns the entry with the largest absolute delta, and ties keep the earlier entry. With
+        /// Returns the entry with the largest absolute delta among strains that have a market
+        /// demand, and ties keep the earlier entry. With
         /// the unlock check, only strains whose UnlockLevel equals needStrainLevel qualify. Returns
         /// null when none qualify.
         /// </summary>
@@ -175,6 +176,10 @@ namespace Banners
             Journaling.MarketDemandEntry maxEntry = null;
             foreach (var mde in demandList)
             {
+                if (Game.Controller.User.Demands.MarketDemands.Find(d => d.Strain.StrainName == mde.Strain) == null)
+                {
+                    continue;
+                }
                 if (checkStrainUnlockLevel)
                 {
                     PlantsModels.PlantStrain strainInfo = Game.Controller.User.Planting.GetStrain(mde.Strain);
