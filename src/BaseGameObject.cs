@@ -61,8 +61,8 @@ public class BaseGameObject : GameEntity<BaseGameObject>, IDataOwner {
         // Type.GetType returns null for a name it cannot resolve, and a null type is not handled
         // here.
         var type = Type.GetType(componentName);
-        // An existing component of this type is reused and re-initialised, and each call adds it
-        // to the lists again. An observer added twice gets OnUpdate twice per tick.
+        // An existing component of this type is reused and re-initialised, and is added to the
+        // lists only once.
         var addedComponent = gameObject.GetComponent(type);
         if (addedComponent == null) {
             addedComponent = gameObject.AddComponent(type);
@@ -73,12 +73,14 @@ public class BaseGameObject : GameEntity<BaseGameObject>, IDataOwner {
         if (gameComponent != null) {
             gameComponent.RelatedObject = this;
             gameComponent.Init(componentData);
-            _components.Add(gameComponent);
+            if (!_components.Contains(gameComponent)) {
+                _components.Add(gameComponent);
+            }
         }
 
         var observingComponent = addedComponent as IGameObjectContextObserver;
 
-        if (observingComponent != null) {
+        if (observingComponent != null && !_observingComponents.Contains(observingComponent)) {
             _observingComponents.Add(observingComponent);
         }
     }
