@@ -139,6 +139,11 @@ namespace BassAudio
         {
             if (_setup == false || _stream == 0)
             {
+                if (_stream != 0)
+                {
+                    BASS_StreamFree(_stream);
+                    _stream = 0;
+                }
                 _setup = InitStreamer(_streamURL);
             }
 
@@ -243,9 +248,12 @@ namespace BassAudio
 
             if (state == stream_state.BASS_ACTIVE_STALLED)
             {
-                // The delegate is reassigned and a new sync is registered on every step the
+                // The delegate is created once and a new sync is registered on every step the
                 // channel remains stalled.
-                _syncProc = HandleSyncProc;
+                if (_syncProc == null)
+                {
+                    _syncProc = HandleSyncProc;
+                }
 
                 var res = BASS_ChannelSetSync(_stream, BASSSync.BASS_SYNC_STALL, 0, _syncProc, IntPtr.Zero);
                 if (res == 0)
