@@ -19,7 +19,8 @@ public class BillboardInteractionController : InteractionControllerBase
         _iComponent = iComponent;
         // Uses the serialized component first, then one already on the object, and otherwise adds
         // one.
-        _blinkComponent = _blinkComponent ?? _iComponent.gameObject.GetComponent<BlinkComponent>() ?? _iComponent.gameObject.AddComponent<BlinkComponent>();
+        if (_blinkComponent == null) _blinkComponent = _iComponent.gameObject.GetComponent<BlinkComponent>();
+        if (_blinkComponent == null) _blinkComponent = _iComponent.gameObject.AddComponent<BlinkComponent>();
     }
 
     public override void OnSimpleInteraction()
