@@ -69,6 +69,8 @@ public class BinPresenter : ViewPresenter, IHandleMessage<SelectRamovableObjectM
 	{
 		UnsubscribeOnZoneEvents();
 
+		Messaging.GlobalMessageBus.Unsubscribe<SelectRamovableObjectMessage>(this);
+
 		_buttonPresenter.Command().Clicked -= OnClicked;
 	}
 
