@@ -20,6 +20,7 @@ public class BoxProgress : MonoBehaviour
             // Set before assigning Value, so the setter's own Init call returns immediately
             // instead of recursing.
             _inited = true;
+            _value = -1f;
             Value = 0;
         }
     }
