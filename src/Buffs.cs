@@ -116,9 +116,10 @@ public class Buffs : IEnumerable<KeyValuePair<BuffTypes, float>>, IReadOnlyBuffs
         float buffValue;
         if (values.TryGetValue(buffType, out buffValue))
         {
-            // The buff is truncated to int, so a multiplier of 0.5 becomes 0 and leaves the value
-            // unchanged.
-            ApplyValue(ref originalValue, (int)buffValue, multiply);
+            // The buff is applied as a float and the result is truncated to int.
+            float value = originalValue;
+            ApplyValue(ref value, buffValue, multiply);
+            originalValue = (int)value;
             return true;
         }
         return false;

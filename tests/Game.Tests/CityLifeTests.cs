@@ -206,7 +206,7 @@ public class CityLifeTests
         Assert.Equal(120.2f, price, 3);
         int whole = 10;
         buffs.TryAffectValue(BuffTypes.Item_GrowSpeedBuff, ref whole);
-        Assert.Equal(10, whole);
+        Assert.Equal(12, whole);
 
         var other = new Buffs(new Dictionary<BuffTypes, float> { { BuffTypes.Item_SaleBonus, 1 } });
         buffs.Update(other, false);
