@@ -41,7 +41,8 @@ public class BuildingAlertsSpritesPresenter: MonoBehaviour, IHasIdentifier, IInt
     public static BuildingAlertsSpritesPresenter GetOrCreateAlerts(BuildingPresenter building)
     {
         BuildingAlertsSpritesPresenter result = null;
-        result = building.GetComponent<BuildingAlertsSpritesPresenter>();
+        var existing = BuildingAlertsContainer.ContainerTransform.Find(building.Id + "_AlertSprites");
+        result = existing != null ? existing.GetComponent<BuildingAlertsSpritesPresenter>() : null;
         if (result == null)
         {
             result = new GameObject(building.Id + "_AlertSprites").AddComponent<BuildingAlertsSpritesPresenter>();
@@ -100,6 +101,8 @@ public class BuildingAlertsSpritesPresenter: MonoBehaviour, IHasIdentifier, IInt
 
     protected void OnDestroy()
     {
+        UnsubscribeOnTouchEvents();
+        Game.Interaction.UnRegister(this);
         // The controller is disposed together with this object.
         if (Сontroller != null)
             Сontroller.Dispose();
