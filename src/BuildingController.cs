@@ -305,7 +305,7 @@ public class BuildingController : IBuildingController, ISelectable
         }
         employeesCtrl.Employees.CollectionChanged += OnEmployeesCollectionChanged;
 
-        var calculator = new BuildingsPropertiesCalculator(_type, statsData);
+        var calculator = new BuildingsPropertiesCalculator(_type, _statsData);
         Footfall = calculator.CalculateFootfall();
         Suspicion = calculator.CalculateSuspicion();
         InitialPrice = _type.Price;
