@@ -176,7 +176,7 @@ public class BuildingInteractionController : InteractionControllerBase
         var window = MonoSingleton<WindowsPool>.Instance.GetWindowControllerByType(WindowType.BuildingBuyingInfoWindow) as BuildingBuyingInfoWindowController;
         if (window != null && MonoSingleton<WindowsPool>.Instance.ActiveWindows.Contains(window))
         {
-            Game.Controller.User.Experience.LevelChanged -= Game_Controller_User_Experience_CurrentLevel;
+            Game.Controller.User.Experience.CurrentLevel.ValueChanged -= Game_Controller_User_Experience_CurrentLevel;
             window.UpdateData(_bPresenter.Controller);
         }
     }
@@ -193,7 +193,7 @@ public class BuildingInteractionController : InteractionControllerBase
             }
 
             window.BuildingBuyRequested -= Window_OnBuyingBuildingClicked;
-            Game.Controller.User.Experience.LevelChanged -= Game_Controller_User_Experience_CurrentLevel;
+            Game.Controller.User.Experience.CurrentLevel.ValueChanged -= Game_Controller_User_Experience_CurrentLevel;
         }
     }
 
