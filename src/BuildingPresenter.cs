@@ -407,7 +407,7 @@ public class BuildingPresenter : MonoBehaviour, IHasIdentifier, IInteractable
                 {
                     bool isInteractive = look != GameConstants.BuildingConstants.BuildingLook.None && Game.Controller.IsInteractive.Value;
                     HumanPresenter presenter = MonoSingleton<ViewController>.Instance.HumanPoolPresenter.GetActiveHumanForID(humanId);
-                    if (!presenter.IsDragging.Value)
+                    if (presenter != null && !presenter.IsDragging.Value)
                     {
                         presenter.DragController.IsInteractive.Set(isInteractive, false);
                         presenter.SetDraggable(isInteractive);
@@ -473,6 +473,21 @@ public class BuildingPresenter : MonoBehaviour, IHasIdentifier, IInteractable
     /// </summary>
     void OnDestroy()
     {
+        if (Controller != null)
+        {
+            Controller.Look.ValueChanged -= Look_ValueChanged;
+            Controller.IsBought.ValueChanged -= Controller_IsBought_ValueChanged;
+            Controller.Staff.CollectionChanged -= Staff_CollectionChanged;
+            Controller.IsSelected.ValueChanged -= Controller_IsSelected_ValueChanged;
+            Controller.Level.Detach(LinkStanbyPointsAndWorkplaces);
+            NotificationCenter.Instance.RemoveObserver(HandleHumanDraggedNotification, "HumanWasDraggedNotification");
+            if (_dragAndDropZone != null)
+            {
+                _dragAndDropZone.OnZoneEnterEvent -= HandleOnZoneEnterEvent;
+                _dragAndDropZone.OnZoneStayEvent -= HandleOnZoneStayEvent;
+            }
+        }
+
         if (_alertsPresenter != null && _alertsPresenter.gameObject != null)
         {
             Object.Destroy(_alertsPresenter.gameObject);
