@@ -537,6 +537,7 @@ public class CameraBehaviour : MonoBehaviour, IHasIdentifier, IInteractable
 		// Needs a focused building. It is cleared before the tween so swipes and Update work again
 		// afterwards.
 		var cameraCenter = _house.CenterViewPoint;
+		var leftHouse = _house;
 		_house = null;
 
 		BeforeCameraMove();
@@ -566,7 +567,7 @@ public class CameraBehaviour : MonoBehaviour, IHasIdentifier, IInteractable
 		_animationType = CameraAnimationType.None;
 
 		if (OnShowOutsideTweenCallback != null)
-			OnShowOutsideTweenCallback(_house);
+			OnShowOutsideTweenCallback(leftHouse);
 
 		SetEnableZoom(true);
 
