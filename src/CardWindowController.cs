@@ -32,8 +32,8 @@ public class CardWindowController : BaseWindowController
     {
         _celebrity = celebrity;
 
-        var creator = Game.Controller.User.Humans.GetHuman(_celebrity.name);
-        var active = ViewController.Instance.HumanPoolPresenter.GetActiveHumanForName(_celebrity.name) != null;
+        var creator = _celebrity != null ? Game.Controller.User.Humans.GetHuman(_celebrity.name) : null;
+        var active = _celebrity != null && ViewController.Instance.HumanPoolPresenter.GetActiveHumanForName(_celebrity.name) != null;
 
         // && binds tighter than ||: hire info is wanted for no celebrity, or for one with no post
         // that is not purchased.
@@ -41,7 +41,7 @@ public class CardWindowController : BaseWindowController
 
         // For a found, active celebrity, hire info shows only when LifePoint is 0 or below and the
         // check above holds; LifePoint 3 hides it. Otherwise it always shows.
-        if (creator.Found.Value && active) 
+        if (creator != null && creator.Found.Value && active) 
             _cardWindowPresenter.IsNeedToShowHireInfo = !(creator.LifePoint.Value > 0 || !isNeedToShowHireInfo);
         else 
             _cardWindowPresenter.IsNeedToShowHireInfo = true;
