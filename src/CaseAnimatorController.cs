@@ -69,6 +69,11 @@ public class CaseAnimatorController : MonoBehaviour
     private int _commonCardsReturned;
     private int _specialCardsReturned;
 
+    void Awake()
+    {
+        _startCardsPos = _startCardsAnimators[0].transform.position;
+    }
+
     void Start()
     {
         // Home position all start cards return to; at least one start card must be assigned.
@@ -354,6 +359,7 @@ public class CaseAnimatorController : MonoBehaviour
         CardFlyAnimFinish.Invoke(_currentCurtIndex);
 
         _isAnyCardFlying = false;
+        if (_openedCards == 4) WaitForClick();
     }
 
     private void OnCardAnimationFinish(int index)
