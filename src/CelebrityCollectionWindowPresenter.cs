@@ -23,6 +23,7 @@ public class CelebrityCollectionWindowPresenter : UIDataViewPresenter
     [SerializeField] private Image _newBadgeImage;
     [SerializeField] private bool _isNeedToUseNewTagOnCard;
     [SerializeField] private UIButtonCommand.OnClickedHandler _clickHandler;
+    private Dictionary<CelebrityItemPresenter, UIButtonCommand.OnClickedHandler> _clickHandlers = new Dictionary<CelebrityItemPresenter, UIButtonCommand.OnClickedHandler>();
 
     private int celebrityCollectionCount = 0;
     private int foundCelebritiesCollectionCount = 0;
@@ -214,7 +215,11 @@ public class CelebrityCollectionWindowPresenter : UIDataViewPresenter
     {
         itemPresenter.Command().Clicked += OnClicked;
 
-        _clickHandler = (p) => { OnClicked(itemPresenter); };
+        if (!_clickHandlers.TryGetValue(itemPresenter, out _clickHandler))
+        {
+            _clickHandler = (p) => { OnClicked(itemPresenter); };
+            _clickHandlers[itemPresenter] = _clickHandler;
+        }
 
         itemPresenter.InviteButton.Command().Clicked += _clickHandler;
     }
@@ -223,9 +228,8 @@ public class CelebrityCollectionWindowPresenter : UIDataViewPresenter
     {
         itemPresenter.Command().Clicked -= OnClicked;
 
-        _clickHandler = (p) => { OnClicked(itemPresenter); };
-
-        itemPresenter.InviteButton.Command().Clicked -= _clickHandler;
+        if (_clickHandlers.TryGetValue(itemPresenter, out _clickHandler))
+            itemPresenter.InviteButton.Command().Clicked -= _clickHandler;
     }
 
     /// <summary>
