@@ -45,6 +45,11 @@ public class CelebrityItemPresenter : UIButtonPresenter
         }
 
         SetVisibilityNewBadge(false);
+        if (Human != null)
+        {
+            Human.IsNew.ValueChanged -= Human_IsNew_ValueChanged;
+            Human.IsOpen.ValueChanged -= Human_IsOpen_ValueChanged;
+        }
         Human = celebrity;
         _celebrity = celebrity.GetPresenter();
 
