@@ -32,6 +32,10 @@ public class ChangeItemPrice : TreeNode
 		SetItemPrice(buyableItems);
 
 		var collWindow = MonoSingleton<WindowsPool>.Instance.GetWindowControllerByType(WindowType.CollectionWindow) as CollectionWindowController;
+		if (collWindow == null)
+		{
+			return;
+		}
 		var  collWindowPresenter = collWindow.GetPresenter();
 		var shopEquip = collWindowPresenter.GetItemsShopWindowsPresentersByType(ItemsShopWindowPresenter.eItemType.Equipment);
 		// The shop presenter gets the new price after the model does.
