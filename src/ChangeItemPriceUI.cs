@@ -16,6 +16,11 @@ public class ChangeItemPriceUI : Behaviour.TreeNode
         SetState(Behaviour.NodeState.Running);
 
         var cWController = MonoSingleton<WindowsPool>.Instance.GetWindowControllerByType(WindowType.CollectionWindow) as CollectionWindowController;
+        if (cWController == null)
+        {
+            SetState(Behaviour.NodeState.Succeed);
+            return;
+        }
         var presenter = cWController.GetPresenter();
         // Only the equipment shop presenter of the collection window receives the price.
         var presenterForItemShowing = presenter.GetItemsShopWindowsPresentersByType(ItemsShopWindowPresenter.eItemType.Equipment);
