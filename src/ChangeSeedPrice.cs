@@ -39,7 +39,7 @@ public class ChangeSeedPrice : TreeNode
 
 
 		var seedCardWindow = MonoSingleton<WindowsPool>.Instance.GetWindowControllerByType(WindowType.SeedCardWindow) as SeedCardWindowController;
-		if (seedCardWindow != null) {
+		if (seedCardWindow != null && strain != null) {
 			var plantStrain = Game.Controller.User.Planting.GetStrain(strain.StrainName);
 			seedCardWindow.UpdateSeedInfoData(plantStrain, true);
 		}
