@@ -529,12 +529,15 @@ public class CharacterInfoWindowPresenter : UIDataViewPresenter
 
 		Game.Controller.User.Employees.FireEmployee(_firedHuman.Id);
 
-        UpdatePostView();
-
-		for (int i = 0; i < _items.Length; i++)
+		if (_human == _firedHuman)
 		{
-			_items[i].SetHumanPost(_firedHuman.Post.Value);
-			_items[i].UpdateItem(null);
+			UpdatePostView();
+
+			for (int i = 0; i < _items.Length; i++)
+			{
+				_items[i].SetHumanPost(_firedHuman.Post.Value);
+				_items[i].UpdateItem(null);
+			}
 		}
         
 		_firedHuman = null;
