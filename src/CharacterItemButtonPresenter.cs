@@ -59,11 +59,14 @@ public class CharacterItemButtonPresenter : UIButtonPresenter, IItemOwner, IAvat
     }
 
     /// <summary>
-    /// Unsubscribing first keeps repeated enables from adding the drop handler twice.
+    /// Unsubscribing first keeps repeated enables from adding the drop handler twice. A slot locked
+    /// by an in-use TTL item gets none.
     /// </summary>
     private void OnEnable() {
         UnsubscribeOnZoneEvents();
-        SubscribeOnZoneEvents();
+        if (_dragObject.enabled) {
+            SubscribeOnZoneEvents();
+        }
     }
 
     private void OnDisable() {
@@ -112,7 +115,10 @@ public class CharacterItemButtonPresenter : UIButtonPresenter, IItemOwner, IAvat
     /// stays interactive except for the RadioWorker and None posts.
     /// </summary>
     public void UpdateItem(AppliedItem item) {
+        // The old item's TTL lock goes with it; SetItemWithTTL locks again for a new TTL item.
+        _dragObject.enabled = true;
         if (item != null) {
+            UpdateProgress(false);
             _item = item;
             _emptySlotImg.enabled = false;
             _emptySlotPlusImg.enabled = false;
@@ -145,6 +151,7 @@ public class CharacterItemButtonPresenter : UIButtonPresenter, IItemOwner, IAvat
         if (enable) {
             _progressBarPresenter.Show();
             _labelPresenter.Show();
+            _item.EndedUse -= TTLItemEndUsage;
             _item.EndedUse += TTLItemEndUsage;
             _item.LeftTimeToLive.Bind(Item_TTLChanged);
         } else {
