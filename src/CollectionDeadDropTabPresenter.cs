@@ -52,10 +52,21 @@ public class CollectionDeadDropTabPresenter : UIDataViewPresenter
 
 	private void UpdateScrollItems(object sender, NotifyCollectionChangedEventArgs e)
 	{
-		// On Reset the existing rows and the counter stay as they are. Replace and Move only
+		// On Reset all rows are rebuilt from the current cases. Replace and Move only
 		// refresh the counter.
 		if (e.Action == NotifyCollectionChangedAction.Reset)
 		{
+			for (int i = _caseItemPresenters.Count - 1; i >= 0; i--)
+			{
+				if (_caseItemPresenters[i] != null)
+				{
+					_caseItemPresenters[i].Command().Clicked -= OnClick;
+					Object.Destroy(_caseItemPresenters[i].gameObject);
+				}
+			}
+			_caseItemPresenters.Clear();
+			CreateScrollItems(Game.Controller.User.DeadDrops.Cases);
+			SetupCounter();
 			return;
 		}
 		if (_scrollList == null)
