@@ -76,6 +76,8 @@ public class ContainerDragController
     void SetContainerPlace(ContainerPlace containerPlace)
     {
         _currentContainerPlace = containerPlace;
+        if (_putTimerKey != 0)
+            MonoSingleton<Director>.Instance.Scheduler.UnSchedule(_putTimerKey);
         _putTimerKey = MonoSingleton<Director>.Instance.Scheduler.Schedule(PutContainer, ContainerDropDelay);
     }
 
