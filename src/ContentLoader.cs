@@ -59,6 +59,13 @@ public class ContentLoader
     {
         OriginResourcesCount = 0;
         _zero_manifest = LoadLocalManifest();
+        if (_zero_manifest == null)
+        {
+            _loadingController.Dispose();
+            if(finishCallback != null)
+                finishCallback(false);
+            yield break;
+        }
         Dictionary<string, Core.Data.Model.ResourceData> zeroResources = null;
 
         zeroResources = _zero_manifest.Resources.ToDictionary(r => r.Key, r => r);
