@@ -565,7 +565,8 @@ public class ConveyorController : IAlertEventsProvider, IDeInitializable, IPosit
 
 	public int Add(ConveyorContainer container)
 	{
-		return AddToQueue(container).Position;
+		var slot = AddToQueue(container);
+		return slot == null ? -1 : slot.Position;
 	}
 
 	public void Insert (int position, ConveyorContainer container)
