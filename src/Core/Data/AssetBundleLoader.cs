@@ -25,7 +25,8 @@ namespace Core.Data
             {
                 if (_data != null)
                 {
-                    _assetBundle = AssetBundle.LoadFromMemory(_data);
+                    if (_assetBundle == null)
+                        _assetBundle = AssetBundle.LoadFromMemory(_data);
 
                     string assetName = _resourceData.Key;
                     try
