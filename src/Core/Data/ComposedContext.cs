@@ -62,12 +62,16 @@ namespace Core.Data
         public T Evaluate<T>(string key)
         {
             var result = _context.Evaluate<T>(key);
-            if (result != null)
+            if (result != null && _context.Contains(key))
             {
                 return result;
             }
             foreach (var context in _contexts)
             {
+                if (!context.Contains(key))
+                {
+                    continue;
+                }
                 result = context.Evaluate<T>(key);
                 if (result != null)
                 {
