@@ -156,7 +156,8 @@ namespace Core.Data
                 {
                     // Cached so the last value is still returned when no context is given. The
                     // cast throws if the entry is not a TValue.
-                    _dataRef = (TValue) cntxt.Evaluate(ValueName);
+                    var entry = cntxt.Evaluate(ValueName);
+                    _dataRef = entry == null ? null : (object) (TValue) entry;
                 }
                 result = _dataRef;
             }
