@@ -131,8 +131,8 @@ namespace Core.Data
         }
 
         /// <summary>
-        /// Deletes the item files and the map file but not the in-memory map, so CachedVersion
-        /// keeps reporting the old versions until the map is loaded again.
+        /// Deletes the item files and the map file and empties the in-memory map, so CachedVersion
+        /// reports -1 for every key afterwards.
         /// </summary>
         public void Cleanup()
         {
@@ -157,6 +157,7 @@ namespace Core.Data
             {
                 Debug.LogWarning("Cache data has been not detected!");
             }
+            _cache.Clear();
         }
 
         /// <summary>
