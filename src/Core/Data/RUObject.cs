@@ -67,11 +67,11 @@ namespace Core.Data
         }
 
         /// <summary>
-        /// The loaded asset is owned by the resource and destroyed on dispose.
+        /// The loaded asset is owned by the resource and unloaded on dispose.
         /// </summary>
         public static RUObject Create(string key, AssetBundle assetBundle, string assetName)
         {
-            return new DUObject(key, assetBundle.LoadAsset(assetName));
+            return new RUObject(key, assetBundle.LoadAsset(assetName));
         }
 
         #region Private Implementation
