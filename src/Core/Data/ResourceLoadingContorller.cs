@@ -195,7 +195,7 @@ namespace Core.Data
             // Finished means nothing is loading after the refill, so failures never leave the loop
             // running.
             finished = _loadingQueue.Count == 0;
-            if (finished)
+            if (finished && _running)
             {
                 Stop();
             }
@@ -386,6 +386,7 @@ namespace Core.Data
             }
 
             //按depend顺序排序
+            graph.ForEach(n => n.Visitors = 0);
             var result = new List<LoadingNode>();
             for (var i = 0; i < graph.Count; i++)
             {
@@ -400,10 +401,11 @@ namespace Core.Data
         /// </summary>
         private static void AddLoadingNode(List<LoadingNode> result, LoadingNode node)
         {
-            if (result.Contains(node))
+            if (result.Contains(node) || node.Visitors > 0)
             {
                 return;
             }
+            node.Visitors++;
             for (var i = 0; i < node.Dependencies.Count; i++)
             {
                 var dep = node.Dependencies[i];
