@@ -110,7 +110,7 @@ public class CrossRoad
 			{
 				suspicion |= state.Suspicion;
 			}
-			if (state.Priority > 0)
+			if (state.Priority > 0 && state.Priority != float.MaxValue)
 			{
 				priorityTotalWeight += state.Priority;
 			}
