@@ -70,4 +70,12 @@ public class CurrencyPanelPresenter : UIDataViewPresenter
     {
         Game.Controller.User.Wallet.Currency.Changed -= StartScaleAnimation;
     }
+
+    private void OnDestroy()
+    {
+        if (Game.Controller != null)
+        {
+            RemoveNotificationObservers();
+        }
+    }
 }
