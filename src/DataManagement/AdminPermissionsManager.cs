@@ -8,8 +8,6 @@ namespace DataManagement
 {
     public class AdminPermissionsDataProvider : TitleDataProvider<PFUsersData>
     {
-        PFUserPermissionsData _defaultUser = new PFUserPermissionsData { UserName = "admin", Password = "<default-admin-password>", Permissions = new[] { PlayFabUserPermissions.SendPushNotifications, PlayFabUserPermissions.UploadContent } };
-
         public AdminPermissionsDataProvider() : base("adminPermissions")
         {
             
@@ -21,10 +19,12 @@ namespace DataManagement
             {
                 if (users == null)
                 {
-                    //if failed to load users, leave default
-                    users = new PFUsersData();
-                    users.UsersPermissions.Add(_defaultUser);
-                    Set(users, null, null);
+                    //if failed to load users, deny access
+                    if (error != null)
+                    {
+                        error("Failed to load users permissions");
+                    }
+                    return;
                 }
 
                 PFUserPermissionsData user = null; bool passOk = false;
