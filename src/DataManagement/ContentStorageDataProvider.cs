@@ -104,7 +104,19 @@ namespace DataManagement
 
             UnityEngine.Debug.Log("Starting HTTP PUT...");
 
-            HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+            HttpWebResponse httpWebResponse;
+            try
+            {
+                httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse();
+            }
+            catch (WebException ex)
+            {
+                if (!(ex.Response is HttpWebResponse))
+                {
+                    throw;
+                }
+                httpWebResponse = (HttpWebResponse)ex.Response;
+            }
             if (httpWebResponse.StatusCode == HttpStatusCode.OK)
             {
                 UnityEngine.Debug.Log("...HTTP PUT Successful");
@@ -122,6 +134,7 @@ namespace DataManagement
                     errorCallback(logMessage);
                 }
             }
+            httpWebResponse.Close();
         }
 
         protected void GetDownloadFileURL(string path, Action<string> urlResultCallback, ErrorResultHandler errorCallback)
