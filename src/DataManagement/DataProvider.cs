@@ -48,7 +48,7 @@ namespace DataManagement
                 webRequest = new WWW(url);
             }
 
-            yield return webRequest;
+            yield return null;
 
             float timer = 0f;
             while (!webRequest.isDone && timer < GameConstants.Network.RequestTimeout)
