@@ -59,7 +59,7 @@ namespace DataManagement
         {
             SetTitleDataRequest updateRequest = new SetTitleDataRequest();
             updateRequest.Key = titleKey;
-            updateRequest.Value = Serialization.Serializer.SerializeToString(value).Replace(" ", string.Empty);
+            updateRequest.Value = Serialization.Serializer.SerializeToString(value);
 
             TryLogin((loggedIn, loginError) =>
             {
