@@ -24,9 +24,9 @@ public class DistributedConnection : RoadConnection
 
 	public override RoadConnectionState GetPriorityRoute(int totalWeight, int totalAgents)
 	{
-		// Integer math truncates before the multiply by 100; e.g. 2 agents, weight total 10, 5
+		// Float math keeps the fraction before the multiply by 100; e.g. 2 agents, weight total 10, 5
 		// agents gives 2*10/5*100 = 400.
-		float agentsRate = totalAgents > 0 ? (AgentsEntryCount * totalWeight / totalAgents * 100) : 0;
+		float agentsRate = totalAgents > 0 ? ((float)AgentsEntryCount * totalWeight / totalAgents * 100) : 0;
 		return new RoadConnectionState()
 		{
 			Connection = this,
