@@ -196,6 +196,7 @@ public class DragObjectController : MonoBehaviour, IHasIdentifier, IInteractable
 
         Game.Interaction.UnRegister(this);
         UnsubscribeOnTouchEvents(true);
+        UnsubscribeOnCameraVisionTestEvents();
     }
 
     private void SubscribeOnTouchEvents()
@@ -286,7 +287,7 @@ public class DragObjectController : MonoBehaviour, IHasIdentifier, IInteractable
         _startMoveOffset = Vector2.zero;
         _isDragCanceled = false;
 
-        if (_isTouchInRect)
+        if (_isTouchInRect && _allowDragDirection == eDirection.Both)
         {
             DelayedDrag();
         }
@@ -309,6 +310,10 @@ public class DragObjectController : MonoBehaviour, IHasIdentifier, IInteractable
             else if (IsRectContainTouch(gesture))
             {
                 _startMoveOffset += gesture.Position - _startTouchPosition;
+                if (_startMoveOffset != Vector2.zero)
+                {
+                    DelayedDrag();
+                }
             }
         }
     }
