@@ -157,6 +157,9 @@ public class ExpandableMenuPresenter : ViewPresenter
 			AnimateMenuExpand(false);
 			return;
 		}
+		LeanTween.cancel(base.gameObject);
+		_scaledPecent = 0f;
+		_expandedPercent = 0f;
 		_background.SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, _backgroundHiddenWidth);
 		_background.SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, _backgroundHiddenHeight);
 		_background.anchoredPosition = new Vector3(_background.anchoredPosition.x, 0f);
