@@ -44,6 +44,10 @@ namespace GameRolesBehaviourSystem
 		public void Activate()
 		{
 			_humanPresenter.HumanMovementComponent.StopMove();
+			if (_activeBehaviour == null)
+			{
+				StartRandomBehaviour();
+			}
 		}
 
 		public void Deactivate()
@@ -79,6 +83,11 @@ namespace GameRolesBehaviourSystem
 		/// </summary>
 		private void StartRandomBehaviour(IHumanBehaviour oldBehaviour = null)
 		{
+			if (_stateBehaviours == null)
+			{
+				return;
+			}
+
 			var newBehaviour = _stateBehaviours.RandomBehaviour();
 
 			StartBehaviour(newBehaviour);
