@@ -231,14 +231,17 @@ namespace Gameplay.Infrastructure.Cities.Controllers
                 hasttoCheck |= GameConstants.BuildingConstants.BuildingType.Sell;
             }
 
-            // This is an equality test against the combined flags, not a bit test. Example: with
-            // both defaults missing it matches only a type equal to Manufacture | Sell.
+            // Each sell or manufacture building whose flag is set in the combined flags gets the
+            // handler. Example: with both defaults missing it matches both Manufacture and Sell.
             if (hasttoCheck != GameConstants.BuildingConstants.BuildingType.None)
             {
                 for (int i = 0; i < Buildings.Count; i++)
                 {
                     var buildng = Buildings[i];
-                    if (buildng.Type.Type == hasttoCheck)
+                    var btype = buildng.Type.Type;
+                    if ((btype == GameConstants.BuildingConstants.BuildingType.Manufacture ||
+                         btype == GameConstants.BuildingConstants.BuildingType.Sell) &&
+                        (hasttoCheck & btype) == btype)
                     {
                         buildng.IsBought.SChanged += B_IsBought_SChanged;
                     }
