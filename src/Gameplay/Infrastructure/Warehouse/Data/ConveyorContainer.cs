@@ -74,7 +74,9 @@ using UnityEngine;
 
         public void DeInit()
         {
-
+            WeedContainer.DeliveryRequested -= Controller_DeliveryRequested;
+            WeedContainer.RemovingRequested -= Controller_RemovingRequested;
+            WeedContainer.Changed -= Controller_Changed;
         }
 
         public ConveyorContainerState GetState()
