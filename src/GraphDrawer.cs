@@ -288,8 +288,11 @@ public class GraphDrawer : MonoBehaviour {
 	// Maps the value from on range to another.
 	// See: https://www.arduino.cc/reference/en/language/functions/math/map/
 	float MapValue (float min1, float max1, float min2, float max2, float value) {
-		// When max1 equals min1, for example when all values are equal, this is 0 by 0 and gives
-		// NaN.
+		// When max1 equals min1, for example when all values are equal, the middle of the target
+		// range is used.
+		if (max1 == min1) {
+			return (min2 + max2) / 2f;
+		}
 		return min2 + (value - min1) / (max1 - min1) * (max2 - min2);
 	}
 	#endregion
@@ -316,7 +319,10 @@ public class GraphDrawer : MonoBehaviour {
 		// Get maximum and minimum data values.
 		float min, max;
 		// This needs at least one value and _dividerCount.x of 1 or more. Otherwise the buffer is
-		// empty and this index throws.
+		// empty and no points are added.
+		if (_workingDotValues.Count == 0) {
+			return;
+		}
 		min = max = _workingDotValues [0];
 		for (int i = 0; i < _workingDotValues.Count; i++) {
 			if (_workingDotValues [i] < min) {
