@@ -142,6 +142,7 @@ public class GrowHouseBehaviourController : IAlertEventsProvider, IBuildingBehav
 
     public void DeInit()
     {
+        if (GoodsHolder == null) return;
         GoodsHolder.OnGoodsInfoChangedEvent -= GoodsHolder_OnGoodsInfoChangedEvent;
         GoodsHolder.OnPanelVisibilityChangedEvent -= GoodsHolder_OnPanelVisibilityChangedEvent;
 
@@ -449,7 +450,8 @@ public class GrowHouseBehaviourController : IAlertEventsProvider, IBuildingBehav
     private void ShowTargetFullStorageAlert()
     {
         var title = "Warning";
-        var message = _deliveryType == WeedContainerDeliveryTypes.GrowhouseToWarehouse
+        var deliveryController = DependencyResolver<ICityDeliveryController>.Resolve();
+        var message = !deliveryController.IsAlternativeLinked(this)
             ? "The storage in Warehouse is full!"
             : "The storage in Shop is full!";
 
@@ -457,9 +459,8 @@ public class GrowHouseBehaviourController : IAlertEventsProvider, IBuildingBehav
         BaseAlertController.AlertType type = BaseAlertController.AlertType.BtnOk;
         angryAlert.ShowAlert(title, message, null, null, type);
 
-        var deliveryController = DependencyResolver<ICityDeliveryController>.Resolve();
         IBuildingBehaviour building;
-        if (_deliveryType == WeedContainerDeliveryTypes.GrowhouseToWarehouse)
+        if (!deliveryController.IsAlternativeLinked(this))
         {
             building = deliveryController.GrowhouseToWarehouse.GetLink(this);
         }
@@ -524,7 +525,7 @@ public class GrowHouseBehaviourController : IAlertEventsProvider, IBuildingBehav
             case BuildingGoodsHolder.GoodsDirection.Previous:
                 for (int i = currentIndex - 1; i >= 0; i--)
                     newList.Add(_containers[i]);
-                for (int i = _containers.Count - 1; i >= currentIndex; i--)
+                for (int i = _containers.Count - 1; i >= Math.Max(currentIndex, 0); i--)
                     newList.Add(_containers[i]);
                 break;
         }
