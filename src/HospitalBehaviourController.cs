@@ -31,6 +31,8 @@ public class HospitalBehaviourController : IAlertEventsProvider, IBuildingBehavi
 		// Records are cleared before restoring so that a second Init does not hit duplicate keys
 		// in AddHuman.
 		this._records.Clear();
+		this._humans.Clear();
+		this._alertProviders.Clear();
 		if (state == null)
 		{
 			return;
