@@ -361,6 +361,12 @@ public class HumanAnimationComponent : BehaviourPresenter<HumanPresenter>, ISpin
             if (state != null)
             {
                 state.Dispose();
+
+                if (GameConstants.Human.IsNeedHideHandItem(state.Info.Type))
+                {
+                    var suitComponent = _human.GetComponentInChildren<HumanSuitComponent>();
+                    suitComponent.HandItemEnabled = true;
+                }
             }
         }
 
