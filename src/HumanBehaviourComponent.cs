@@ -133,6 +133,15 @@ public class HumanBehaviourComponent : BehaviourPresenter<HumanPresenter>
             _humanPresenter.OnPostUpdatedEvent -= HumanPresenter_OnPostUpdated;
             _humanPresenter.OnPostUpdatedEvent += HumanPresenter_OnPostUpdated;
         }
+
+        if (_activeBehaviour != null)
+        {
+            _activeBehaviour.OnFinished -= ActiveBehaviour_Ended;
+            _activeBehaviour.OnFailed -= ActiveBehaviour_Ended;
+            _activeBehaviour.OnFinished += ActiveBehaviour_Ended;
+            _activeBehaviour.OnFailed += ActiveBehaviour_Ended;
+            _activeBehaviour.Activate();
+        }
     }
 
     private void OnDisable()
@@ -194,7 +203,7 @@ public class HumanBehaviourComponent : BehaviourPresenter<HumanPresenter>
 
     private IHumanBehaviour GetBehaviourForHuman(HumanPresenter humanPresenter, GameZone gameZone)
     {
-        if (humanPresenter == null && humanPresenter.Controller.Enabled.Value)
+        if (humanPresenter == null || !humanPresenter.Controller.Enabled.Value)
         {
             return null;
         }
