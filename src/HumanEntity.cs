@@ -639,7 +639,7 @@ public partial class HumanEntity
 	public void Resume()
 	{
 		// Items resume their use before OnResume listeners run.
-		for (int i = 0; i < Items.Count; i++)
+		for (int i = Items.Count - 1; i >= 0; i--)
 		{
 			var itemToEnforce = Items[i];
 
