@@ -167,6 +167,7 @@ public class HumanMovementComponent : BehaviourPresenter<HumanPresenter>
         }
         else
         {
+            StopMove();
             OnPathEnded();
         }
     }
@@ -327,8 +328,8 @@ public class HumanMovementComponent : BehaviourPresenter<HumanPresenter>
             LastTargetWaypoint.Set(_targetWaypoint.Value);
         }
 
-        _human.Waypoint.Set(null);
         _targetWaypoint.Set(null);
+        _human.Waypoint.Set(null);
         var parameters = new Hashtable();
         var notification = new Notification(this, parameters);
         _human.InnerNotificationManager.PostNotification("WaypointEndedNotification", notification);
