@@ -163,6 +163,7 @@ public class HumanPoolPresenter : MonoBehaviour
         }
         else
         {
+            _inactiveHumans.Remove(human);
             _controller.DestroyHuman(human.Controller);
             Destroy(human.gameObject);
         }
@@ -220,10 +221,10 @@ public class HumanPoolPresenter : MonoBehaviour
     private void Clear()
     {
         for (var i = 0; i < _activeHumans.Count; i++)
-            Destroy(_activeHumans[i]);
+            Destroy(_activeHumans[i].gameObject);
 
         for (var i = 0; i < _inactiveHumans.Count; i++)
-            Destroy(_inactiveHumans[i]);
+            Destroy(_inactiveHumans[i].gameObject);
 
         _activeHumans.Clear();
         _inactiveHumans.Clear();
