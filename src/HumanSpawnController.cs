@@ -401,6 +401,8 @@ public class HumanSpawnController
         while (ViewController.Instance.HumanPoolPresenter.GetActiveCustomers().Count < Game.Controller.StaticData.Humans.GeneratedCitizensCount * 0.3f)
         {
             HumanPresenter h = ViewController.Instance.HumanPoolPresenter.ActivateHuman(HumanCharacteristic.Recognition.Common, (humPresenter) => { return humPresenter.Controller.Post.Value == HumanCharacteristic.Post.None; });
+            if (h == null)
+                break;
             Game.Controller.User.Humans.RecalculateHumanStats(h.Controller);
             Vector3 startPoint = Game.Controller.City.SpawnDestroyController.GetNextSpawnGameZone().CenterPosition;
             CitizenCrossRoadBehaviour behaviour = new CitizenCrossRoadBehaviour();
