@@ -110,6 +110,7 @@ public class HumanSuitComponent : BehaviourPresenter<IHuman>, ISpineOptimizable
         {
             _slots.Clear();
         }
+        _handItemSlots = null;
     }
 
     protected void OnDestroy()
@@ -167,8 +168,8 @@ public class HumanSuitComponent : BehaviourPresenter<IHuman>, ISpineOptimizable
             return;
         }
 
-        // Hand-item slots are resolved by name once, and missing slots are skipped. A null name
-        // list leaves this null, so the next call retries.
+        // Hand-item slots are resolved by name once per skeleton, and missing slots are skipped. A
+        // null name list leaves this null, so the next call retries.
         if(_handItemSlots == null)
         {
             var slotNames = Game.GetStaticDataSafe().PeopleStaticData.SuitHolder.HandItemsSlots;
