@@ -109,7 +109,7 @@ namespace HumanUtilities
             }
             if (value == RightFront)
             {
-                return Vector3.forward;
+                return Vector3.right;
             }
             if (value == RightBack)
             {
