@@ -195,6 +195,7 @@ public class InGameHUDController : RootPanelController
 			if (employeesController.Reconers[i].Behaviour is GameRolesBehaviourSystem.CrewReconBehaviour crewReconBehaviour)
 			{
 				crewReconBehaviour.TheState.SChanged -= OnReconStateChange;
+				crewReconBehaviour.EndReconState.SChanged -= OnEndReconStateChanged;
 			}
 		}
 		if (_progressPanelController != null)
@@ -541,6 +542,10 @@ public class InGameHUDController : RootPanelController
 	/// </summary>
 	private void UpdateReconAlertButtonView()
 	{
+		if (_reconAlertedFinishedHumans.Count == 0)
+		{
+			_isCollectTutorialStarted = false;
+		}
 		_reconAlertButton.IsInteractive.Set(value: false);
 		EmployeesController employeesController = Game.Controller.User.Employees as EmployeesController;
 		if (employeesController != null && employeesController.Reconers.Count > 0)
@@ -612,7 +617,10 @@ public class InGameHUDController : RootPanelController
 					{
 						_reconAlertedInTroubleHumans.Remove(human);
 					}
-					_reconAlertedInJailHospitalHumans.Add(human);
+					if (!_reconAlertedInJailHospitalHumans.Contains(human))
+					{
+						_reconAlertedInJailHospitalHumans.Add(human);
+					}
 				}
 				else if (human.Post.Value == HumanCharacteristic.Post.Recon && human.Behaviour is GameRolesBehaviourSystem.CrewReconBehaviour crewReconBehaviour && (crewReconBehaviour.TheState.Value == GameRolesBehaviourSystem.CrewReconBehaviour.ReconStates.PreJail || crewReconBehaviour.TheState.Value == GameRolesBehaviourSystem.CrewReconBehaviour.ReconStates.PreHospital))
 				{
