@@ -56,6 +56,9 @@ public class InGameState : State
         GameStateMachine gsm = (GameStateMachine)_stateMachine;
         gsm.OnLevelWasLoadedEvent -= OnLevelWasLoaded;
 
+        if (MonoSingleton<Director>.Exists)
+            MonoSingleton<Director>.Instance.Scheduler.UnSchedule(_saveKey);
+
         _loadingUIController = _loadingUIController ?? new LoadingUIController();
         _loadingUIController.ShowLoadingWindow();
 
@@ -143,7 +146,7 @@ public class InGameState : State
 		MonoSingleton<Director>.Instance.StartCoroutine(FinishLoading());
 
         // Saving starts only after a city has loaded, at an interval of 30.
-        MonoSingleton<Director>.Instance.Scheduler.ScheduleUpdate(SaveGameState, kSaveFrequency);
+        _saveKey = MonoSingleton<Director>.Instance.Scheduler.ScheduleUpdate(SaveGameState, kSaveFrequency);
     }
 
     #endregion
@@ -193,6 +196,7 @@ public class InGameState : State
     }
 
 	private float kSaveFrequency = 30.0f;
+	private uint _saveKey;
 	private void SaveGameState()
 	{
 		Game.SaveState();
