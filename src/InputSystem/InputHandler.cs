@@ -80,7 +80,7 @@ namespace InputSystem
         {
             // Switching to another host destroys the handler on the previous one, so at most one
             // static host is kept.
-            if (_gameObject && _gameObject != gameObjectToAttach)
+            if (_gameObject && gameObjectToAttach && _gameObject != gameObjectToAttach)
             {
                 InputHandler ih = _gameObject.GetComponent<InputHandler>();
                 DestroyImmediate(ih);
