@@ -345,8 +345,18 @@ namespace InputSystem
 					else
 					{
 						FinishGesture(_inputState.DelayedGesture);
-						_simpleTapCoroutine = StartCoroutine(ExecuteDelayedGesture(_inputState.DelayedGesture, 0.2f));
-						_inputState.DelayedGesture = _inputState.ActiveGesture;
+						_inputState.DelayedGesture = null;
+						if (_simpleTapRecognizer.TryRecognize(_inputState, touchInfo, out activeGesture))
+						{
+							if (activeTouchInfo.UITouch)
+							{
+								activeGesture.UITouch = activeTouchInfo.UITouch;
+								activeGesture.Target = activeTouchInfo.UItarget;
+							}
+
+							_simpleTapCoroutine = StartCoroutine(ExecuteDelayedGesture(activeGesture, 0.2f));
+							_inputState.DelayedGesture = activeGesture;
+						}
 					}
 				}
 				else if (_simpleTapRecognizer.TryRecognize(_inputState, touchInfo, out activeGesture))
