@@ -4,8 +4,9 @@ using UnityEngine;
 namespace InputSystem
 {
     /// <summary>
-    /// Tracks at most MaxActiveTouches fingers by id. A finger's first frame raises only the start
-    /// event, and its end frame raises the end event before the entry is removed.
+    /// Tracks at most MaxActiveTouches fingers by id. A finger's first frame raises the start
+    /// event, and its end frame (which may be that same frame) raises the end event before the
+    /// entry is removed.
     /// </summary>
     public class TouchInputHandler : InputHandler
     {
@@ -33,6 +34,11 @@ namespace InputSystem
             {
                 _activeTouches.Add(fingerId, new TouchInfo(fingerId, touch.position));
                 RaiseTouchStartEvent(_activeTouches[fingerId]);
+                if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
+                {
+                    RaiseTouchEndEvent(_activeTouches[fingerId]);
+                    _activeTouches.Remove(fingerId);
+                }
             }
             else
             {
