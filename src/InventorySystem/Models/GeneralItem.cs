@@ -112,9 +112,9 @@ namespace InventorySystem.Models
                 data[buff.Key.ToString()] = buff.Value.ToString();
             }
 
-            // The remaining time is saved, and on load it becomes StartTimeToLive, so a reloaded
-            // item counts down from that value.
-            data["ttl"] = TimeToLive.Value.ToString();
+            // The starting lifetime is saved, and on load it becomes StartTimeToLive, so a reloaded
+            // item counts down from its saved start time.
+            data["ttl"] = StartTimeToLive.ToString();
             data["iconPath"] = _iconPath;
 
             if (!string.IsNullOrEmpty(OutfitItemConfig))
@@ -219,6 +219,7 @@ namespace InventorySystem.Models
         public void Read(Dictionary<string, object> data)
         {
             _startTime = DateTime.Parse((string) data["startTime"]);
+            _using = _startTime != DateTime.MinValue;
             _endime = _startTime.AddSeconds(StartTimeToLive);
             ContinueUse();
         }
