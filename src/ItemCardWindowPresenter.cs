@@ -332,7 +332,7 @@ public class ItemCardWindowPresenter : UIDataViewPresenter, IHasIdentifier, IInt
 
         // Null when the type is not among the buyable items. The buy button and stock count are
         // then hidden.
-        _item = inventory.BuyableItems.DefaultIfEmpty(null).FirstOrDefault(i => i.Type == item);
+        _item = inventory.BuyableItems.DefaultIfEmpty(null).FirstOrDefault(i => i != null && i.Type == item);
         _buyButton.transform.gameObject.SetActive(_item != null);
         _countInStockParent.SetActive(_item != null);
     }
