@@ -226,6 +226,7 @@ public class JailHospitalInfoWindowPresenter : UIDataViewPresenter
         UnsubscibeFromButtonsEvents();
 
         _selectedHuman = _selectedStaffInfoPresenter ? _selectedStaffInfoPresenter.Human : null;
+        _selectedStaffInfoPresenter = null;
         // Children are destroyed in reverse order so the remaining child indices stay valid while
         // the loop runs.
         for (var i = _container.transform.childCount - 1; i >= 0; i--) {
