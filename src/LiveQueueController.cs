@@ -255,11 +255,12 @@ public class LiveQueueController<TItem>
     {
         var slot = _slots.FirstOrDefault();
 
-        if (slot != null)
+        if (slot != null && !slot.IsEmpty)
         {
             --_count;
 
             var item = slot.Item;
+            _slots[0] = null;
             slot.Dispose();
             UpdateState();
 
