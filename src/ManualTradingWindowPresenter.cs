@@ -128,6 +128,9 @@ public class ManualTradingWindowPresenter : UIDataViewPresenter
     private PlantStrain _currentPlantStrain;
     private int _indexOfPlantStrain;
 
+    private readonly Dictionary<UIButtonCommand.OnClickedHandler, List<UIButtonCommand.OnClickedHandler>> _sureButtonWrappers =
+        new Dictionary<UIButtonCommand.OnClickedHandler, List<UIButtonCommand.OnClickedHandler>>();
+
     public ManualTradingState CurrentState
     {
         get { return _currentState; }
@@ -280,7 +283,7 @@ public class ManualTradingWindowPresenter : UIDataViewPresenter
     {
         // The sure button gets a wrapper that calls the handler and then OnSureButtonClicked. The
         // yes button gets the handler itself.
-        _sureButton.Command().Clicked += delegate 
+        UIButtonCommand.OnClickedHandler wrapper = delegate 
         {
             handler(_sureButton);
 
@@ -289,12 +292,31 @@ public class ManualTradingWindowPresenter : UIDataViewPresenter
                 OnSureButtonClicked();
             }
         };
+        List<UIButtonCommand.OnClickedHandler> wrappers;
+        if (!_sureButtonWrappers.TryGetValue(handler, out wrappers))
+        {
+            wrappers = new List<UIButtonCommand.OnClickedHandler>();
+            _sureButtonWrappers[handler] = wrappers;
+        }
+        wrappers.Add(wrapper);
+        _sureButton.Command().Clicked += wrapper;
         _tradingButtonYes.Command().Clicked += handler;
     }
 
     public void UnsubscribeNextButton(UIButtonCommand.OnClickedHandler handler)
     {
         _sureButton.Command().Clicked -= handler;
+        List<UIButtonCommand.OnClickedHandler> wrappers;
+        if (_sureButtonWrappers.TryGetValue(handler, out wrappers) && wrappers.Count > 0)
+        {
+            var wrapper = wrappers[wrappers.Count - 1];
+            wrappers.RemoveAt(wrappers.Count - 1);
+            if (wrappers.Count == 0)
+            {
+                _sureButtonWrappers.Remove(handler);
+            }
+            _sureButton.Command().Clicked -= wrapper;
+        }
         _tradingButtonYes.Command().Clicked -= handler;
     }
 
