@@ -76,5 +76,7 @@ namespace UnityEngine
         }
 
         public bool isDone => false;
+
+        public int time => -1;
     }
 }
