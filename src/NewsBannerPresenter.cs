@@ -19,6 +19,10 @@ public class NewsBannerPresenter : BaseBannerPresenter<NewsBannerController>
 
     protected void OnDestroy()
     {
+        if (Game.Controller != null)
+        {
+            UnsubscribeGameTime();
+        }
         if (BtnClosePresenter)
         {
             BtnClosePresenter.Command().Clicked -= OnBtnCloseClicked;
