@@ -63,6 +63,11 @@ namespace UnityEngine
             return (a - b).magnitude;
         }
 
+        public static Vector3 ClampMagnitude(Vector3 vector, float maxLength)
+        {
+            return vector.sqrMagnitude > maxLength * maxLength ? vector.normalized * maxLength : vector;
+        }
+
         public static float SqrMagnitude(Vector3 vector)
         {
             return vector.sqrMagnitude;

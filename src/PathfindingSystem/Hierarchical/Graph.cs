@@ -77,9 +77,9 @@ namespace PathfindingSystem.Hierarchical
             {
                 if (node.IsGraph)
                 {
-                    // Takes the point at radius distance from the center toward the inner graph's
+                    // Takes the point at most radius distance from the center toward the inner graph's
                     // position, and searches that graph only if the point lies inside it.
-                    Vector3 innerGraphPoint = (node.InnerGraph.GetNode().WorldPosition - center).normalized*radius +
+                    Vector3 innerGraphPoint = Vector3.ClampMagnitude(node.InnerGraph.GetNode().WorldPosition - center, radius) +
                                               center;
                     if (node.InnerGraph.ContainsPosition(innerGraphPoint))
                         result.AddRange(node.InnerGraph.GetNodesInRadius(center, radius));
