@@ -160,8 +160,8 @@ namespace PathfindingSystem.Hierarchical
             int x = Mathf.RoundToInt(localPosition.x/CellSize);
             int y = Mathf.RoundToInt(localPosition.z/CellSize);
 
-            // Radius in whole cells; a radius under half a cell gives 0, and then divider is
-            // infinite.
+            // Radius in whole cells; a radius under half a cell gives 0, and then only the
+            // centre cell is considered.
             int dist = Mathf.RoundToInt(radius/CellSize);
             int startIndexX = x - dist;
             startIndexX = startIndexX < 0 ? 0 : startIndexX;
@@ -172,7 +172,7 @@ namespace PathfindingSystem.Hierarchical
             int endIndexY = y + dist;
             endIndexY = endIndexY >= _ySize ? _ySize - 1 : endIndexY;
 
-            float divider = 1.0f/dist;
+            float divider = dist > 0 ? 1.0f/dist : 0f;
 
             if(startIndexX > _xSize || endIndexX < 0 || startIndexY > _ySize || endIndexY < 0)
                 return result;
