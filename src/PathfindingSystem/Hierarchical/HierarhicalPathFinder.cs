@@ -52,6 +52,7 @@ namespace PathfindingSystem.Hierarchical {
             //для которого локально вложенного графа был найден глобальный путь 
             Node localStart = start;
             while (startNode.IsGraph) {
+                localStart = start;
                 //Получение последней ноды длы которой мы не строили внутренний путь 
                 while (localStart.ParentNode != startNode) {
                     localStart = localStart.ParentNode;
