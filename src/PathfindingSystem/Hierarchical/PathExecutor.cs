@@ -112,7 +112,7 @@ namespace PathfindingSystem.Hierarchical
         [Obsolete]
         public void StartPath(Vector3 startPosition, Vector3 endPosition, Action onPathCalculated)
         {
-            StartPath(startPosition, new ExactPositionWaypointController(_pathfindingSystem, endPosition), onPathCalculated);
+            _corotineExecutor.StartCoroutine(StartPathCoroutine(startPosition, new ExactPositionWaypointController(_pathfindingSystem, endPosition), onPathCalculated));
         }
 
         protected void StartPath(Vector3 startPosition, WaypointController destinationWaypoint, Action onPathCalculated, bool highPriority = false)
