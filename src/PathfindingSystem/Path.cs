@@ -81,7 +81,8 @@ namespace PathfindingSystem {
                     // resume after the replaced range.
                     previousPathIdx = indexTo + 1;
                 }
-                else if (previousPathIdx < _pathNodes.Length) {
+                else if (Math.Max(previousPathIdx, indexTo + 1) < _pathNodes.Length) {
+                    previousPathIdx = Math.Max(previousPathIdx, indexTo + 1);
                     pathNodes[currentPathIdx] = _pathNodes[previousPathIdx];
                     previousPathIdx++;
                 }
