@@ -75,6 +75,8 @@ namespace PeopleEditor
 			
 			//choose pattern
 			var list = dataByRarity.patterns;
+			if (list == null || list.Count == 0)
+				list = new List<StatsPattern> { statsPattern };
 			var index = Random.Range(0, list.Count);
 			var resultPattern = list[index];
 			
