@@ -33,6 +33,7 @@ public class PickersPresenter : UIPanelPresenter
     /// than the delay never repeats.
     /// </summary>
     private uint _extraRisingHandler = 0;
+    private Coroutine _extraRisingCoroutine = null;
 
     private IntProperty _value = new IntProperty();
     private bool _useExtraRising = false;
@@ -59,8 +60,11 @@ public class PickersPresenter : UIPanelPresenter
         if (_shouldUseExtraRising)
              MonoSingleton<Director>.Instance.Scheduler.UnSchedule(_extraRisingHandler);
 
-        StopCoroutine(ExtraRising(true));
-        StopCoroutine(ExtraRising(false));
+        if (_extraRisingCoroutine != null)
+        {
+            StopCoroutine(_extraRisingCoroutine);
+            _extraRisingCoroutine = null;
+        }
     }
 
     public void SetDefaultValue(int defaultValue)
@@ -200,12 +204,12 @@ public class PickersPresenter : UIPanelPresenter
 
     private void StartPlusExtraRising()
     {
-        StartCoroutine(ExtraRising(true));
+        _extraRisingCoroutine = StartCoroutine(ExtraRising(true));
     }
 
     private void StartMinusExtraRising()
     {
-        StartCoroutine(ExtraRising(false));
+        _extraRisingCoroutine = StartCoroutine(ExtraRising(false));
     }
 
     private IEnumerator ExtraRising(bool _useAdding)
