@@ -47,6 +47,8 @@ public class PickupPanelPresenter : MonoBehaviour,
     protected void Awake()
     {
         _pickupXpTemplate.gameObject.SetActive(false);
+        _pickupSeedTemplate.gameObject.SetActive(false);
+        _pickupHarvestTemplate.gameObject.SetActive(false);
 
         // Each pool is prefilled with _poolSize copies parented under this panel.
         ObjectPoolManager.CreatePool(_pickupXpTemplate.gameObject, _poolSize, 30, transform);
