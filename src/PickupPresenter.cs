@@ -172,6 +172,7 @@ public abstract class PickupPresenter : MonoBehaviour, IHandleMessage<GamePauseM
     {
         // Stops the timeout coroutine so PickUp cannot start a second time.
         StopAllCoroutines();
+        LeanTween.cancel(gameObject);
         SetState(eState.PickUp);
     }
 
@@ -254,6 +255,7 @@ public abstract class PickupPresenter : MonoBehaviour, IHandleMessage<GamePauseM
     /// </summary>
     protected virtual void OnEndPickUp()
     {
+        _state = eState.PickUp;
         Reset();
         OnCompleted();
     }
@@ -282,6 +284,7 @@ public abstract class PickupPresenter : MonoBehaviour, IHandleMessage<GamePauseM
     /// </summary>
     private void CityLook_Changed()
     {
+        _state = eState.PickUp;
         Reset();
         OnCompleted();
     }
