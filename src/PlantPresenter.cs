@@ -24,7 +24,8 @@ public class PlantPresenter : MonoBehaviour, IControllable
     public static PlantPresenter Create(IPlant controller)
     {
         var go = new GameObject(controller.Strain.StrainName);
-        var presenter = go.GetComponent<PlantPresenter>() ?? go.AddComponent<PlantPresenter>();
+        var presenter = go.GetComponent<PlantPresenter>();
+        if (presenter == null) presenter = go.AddComponent<PlantPresenter>();
         presenter.Init(controller);
         return presenter;
     }
