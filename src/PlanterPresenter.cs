@@ -222,6 +222,7 @@ public class PlanterPresenter : MonoBehaviour, IHasIdentifier, IRemovableObject,
 
         IsInteractive.ValueChanged -= IsInteractive_ValueChanged;
         IsInteractive.Set(false, false);
+        UnsubscribeOnTouchEvents();
 
         UnsubscribeOnZoneEvents();
     }
