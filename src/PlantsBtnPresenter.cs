@@ -137,6 +137,10 @@ public class PlantsBtnPresenter : UIButtonPresenter, IEventSystemHandler, ISelec
 
 	public void SetPlantStrain(PlantSeed seed)
 	{
+		if (_seed != null)
+		{
+			_seed.Count.Changed -= UpdateCountLabel;
+		}
 		_seed = seed;
 		// A null seed clears the slot, the same as RemovePlantStrain.
 		if (_seed == null)
