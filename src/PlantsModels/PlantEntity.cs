@@ -352,6 +352,13 @@ namespace PlantsModels
         void OnBuffsChanged()
         {
             UpdateSuccessfulBuffs();
+            if (_wateredStates != null)
+            {
+                foreach (var state in _wateredStates)
+                {
+                    _successful.Add(Watering.WateringSuccesfullBonus[state]);
+                }
+            }
         }
 
         void OnBuildingBuffsChanged()
