@@ -158,15 +158,20 @@ namespace PlantsModels
         /// <summary>
         /// Restarts the timer with the rebuffed duration at the same fraction done. Example: 40% of
         /// 600 s, rebuffed to 300 s, restarts at 120 s of 300. A timer that is not running counts
-        /// as fully done.
+        /// as fully done, and a paused one stays paused.
         /// </summary>
         void Buffs_OnChanged()
         {
+            var paused = _gameTimer.IsPaused;
             var progress = _gameTimer.IsRunning ? _gameTimer.Progress : 1.0f;
             var growTime = GetActualGrowDuration(_plant.Strain.GrowTime);
             
             StopTimer();
             StartTimer(growTime, growTime * progress);
+            if (paused)
+            {
+                _gameTimer.Pause();
+            }
         }
         
         /// <summary>
