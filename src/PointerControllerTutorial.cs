@@ -105,9 +105,9 @@ public class PointerControllerTutorial
         LeanTween.move(_presenter.Pointer, _rectTransform.TransformPoint((Vector3)(_rectTransform.rect.center + offset)), flyTime)
             .setOnComplete(OnFlyFinish);
 
-        // Rotate is relative in Unity, so each call adds to the previous rotation, current x and y
-        // Euler angles included.
-        _rectTransform.Rotate(_rectTransform.eulerAngles.x, _rectTransform.eulerAngles.y, angle);
+        // The z angle is set absolutely, keeping the current x and y
+        // Euler angles.
+        _rectTransform.eulerAngles = new Vector3(_rectTransform.eulerAngles.x, _rectTransform.eulerAngles.y, angle);
     }
 
     public void ShowPointerWithFly(RectTransform targetTransform, Vector2 offset, Vector2 startPoint, float flyTime, float angle, float scale)
@@ -133,7 +133,7 @@ public class PointerControllerTutorial
         LeanTween.move(_presenter.Pointer, t.TransformPoint((Vector3)(t.rect.center + offset)), flyTime)
             .setOnComplete(OnFlyFinish);
         
-        _rectTransform.Rotate(_rectTransform.eulerAngles.x, _rectTransform.eulerAngles.y, angle);
+        _rectTransform.eulerAngles = new Vector3(_rectTransform.eulerAngles.x, _rectTransform.eulerAngles.y, angle);
     }
 
     public void ShowPointer(Vector3 targetPos, Vector2 offset, float angle, float scale)
