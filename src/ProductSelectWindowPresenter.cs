@@ -110,6 +110,8 @@ public class ProductSelectWindowPresenter : UIDataViewPresenter
         for (int i = 0; i < _productBtns.Count; i++)
         {
             var button = _productBtns[i].Command();
+            button.Clicked -= OnClicked;
+            button.Selected -= OnSelected;
             button.Clicked += OnClicked;
             button.Selected += OnSelected;
         }
@@ -500,7 +502,7 @@ public class ProductSelectWindowPresenter : UIDataViewPresenter
     }
     /// <summary>
     /// Sizes the grid before it is filled. Example with fewer than 6 strains and 12 slots: remove
-    /// 6. Example with 10 strains: ceil((10 - 6) / 3) = 2, times 3 gives 6, passed to
+    /// 6. Example with 10 strains and 6 slots: ceil((10 - 6) / 3) = 2, times 3 gives 6, passed to
     /// AddPresenters. Example with 7 strains and 12 slots: (12 - 7) / 3 = 1, times 3 gives 3 to
     /// remove. Removal rounds down.
     /// </summary>
@@ -513,7 +515,7 @@ public class ProductSelectWindowPresenter : UIDataViewPresenter
             }
         } else if (strains.Count > _minPresenterCount) {
             if (strains.Count > _productBtns.Count) {
-                int numberOfAddedItems = Mathf.CeilToInt((strains.Count - _minPresenterCount)/(float)_itemsInRow);
+                int numberOfAddedItems = Mathf.CeilToInt((strains.Count - _productBtns.Count)/(float)_itemsInRow);
                 numberOfAddedItems *= _itemsInRow;
                 AddPresenters(numberOfAddedItems);
             } else if(strains.Count < _productBtns.Count) {
