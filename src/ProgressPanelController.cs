@@ -63,7 +63,7 @@ public class ProgressPanelController : RootPanelController
         _uiLevel = _currentLevel;
         _uiExperience = _currentExperience;
 
-        _progressPanelPresenter.SetProgress(experience, nextLevelXp);
+        _progressPanelPresenter.SetProgress(experience, nextLevelXp, false);
         _progressPanelPresenter.SetLevel(level);
     }
 
