@@ -128,12 +128,14 @@ public class QuestItemPresenter : UIPanelPresenter
 
     private void SubscribeAbortButton()
     {
-        _abortButton.Command().Clicked += OnSkipButtonClicked;
+        if (_abortButton)
+            _abortButton.Command().Clicked += OnSkipButtonClicked;
     }
 
     private void UnsubscribeAbortButton()
     {
-        _abortButton.Command().Clicked -= OnSkipButtonClicked;
+        if (_abortButton)
+            _abortButton.Command().Clicked -= OnSkipButtonClicked;
     }
 
     private void SubscribeCloseQuestButton()
