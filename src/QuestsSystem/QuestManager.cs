@@ -574,7 +574,7 @@ namespace QuestsSystem
                 throw new InvalidOperationException("Not Injected");
 
             _staticData = staticData ?? new QuestsStaticData();
-            _currentState.Init(state ?? new UserQuestsState(),staticData);
+            _currentState.Init(state ?? new UserQuestsState(),_staticData);
             UpdateQuestsState();
         }
 
@@ -612,7 +612,7 @@ namespace QuestsSystem
         private void UpdateQuestsState()
         {
                 // while new quests available and need new
-            for (int i = 0; ((_currentState.Count < MaxQuestsCount && _staticData.Prototypes.Count > MaxQuestsCount)
+            for (int i = 0; ((_currentState.Count < MaxQuestsCount && _staticData.Prototypes.Count >= MaxQuestsCount)
                     || (_staticData.Prototypes.Count < MaxQuestsCount && _currentState.Count < _staticData.Prototypes.Count))
                     && i < MaxQuestsCount * _staticData.Prototypes.Count;
                 ++i)
@@ -642,11 +642,10 @@ namespace QuestsSystem
 
             switch (sender.State.Value)
             {
-                // The reward is applied before the refill, and Reward must not be null at this
-                // point.
+                // The reward is applied before the refill, when the quest has one.
                 case QuestStates.Closed:
                     // reward given
-                    sender.Reward.Apply();
+                    if (sender.Reward != null) sender.Reward.Apply();
                     // create new quest
                     UpdateQuestsState();
                     Messaging.GlobalMessageBus.Post(this, new QuestCompletedMessage(sender.Description));
