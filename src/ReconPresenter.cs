@@ -115,6 +115,11 @@ public class ReconPresenter : MonoBehaviour
                 }
             }
 
+            if (count >= _policeTree.Count)
+            {
+                break;
+            }
+
             count *= 2;
         }
 
