@@ -163,9 +163,12 @@ public class SellHouseBehaviourController : IAlertEventsProvider, IBuildingBehav
         _customerTimer.Start(300f);
         _customerTimer.OnTimerEndedEvent += OnTimerFinished;
 
-        // The followed trade is picked once and kept until StopTradingProgress, even if other
+        // The followed trade is picked once and kept while its cashbox still trades, even if other
         // cashboxes start later.
-        if (_closestTrading != null) return;
+        if (_closestTrading != null && (_inAutoTrading.Any(c => c.Trading == _closestTrading) ||
+                                        _inIdleTrading.Any(c => c.Trading == _closestTrading))) return;
+
+        StopTradingProgress();
 
         _closestTrading = GetClosestTrading();
         _closestTrading.StateProgress.ValueChanged += ClosestTrading_Progress_ValueChanged;
@@ -271,6 +274,12 @@ public class SellHouseBehaviourController : IAlertEventsProvider, IBuildingBehav
 
     public void DeInit()
     {
+        StopTradingProgress();
+        _customerTimer.OnTimerEndedEvent -= OnTimerFinished;
+        if (_customerTimer.IsRunning)
+            _customerTimer.Reset();
+
+        Building.Look.ValueChanged -= BuildingLookChanged;
         Building = null;
 
         GoodsHolder.OnGoodsInfoChangedEvent -= GoodsHolder_OnGoodsInfoChangedEvent;
