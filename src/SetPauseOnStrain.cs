@@ -22,7 +22,7 @@ public class SetPauseOnStrain : Behaviour.TreeNode
 
         // An empty planter or a different strain leaves growth untouched, but the node still
         // succeeds.
-        if (_planterController.CurrentPlant != null && _planterController.CurrentPlant.Strain.StrainName == StrainKey)
+        if (_planterController != null && _planterController.CurrentPlant != null && _planterController.CurrentPlant.Strain.StrainName == StrainKey)
         {
             if (Pause)
             {
