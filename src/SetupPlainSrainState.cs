@@ -38,6 +38,9 @@ public class SetupPlainSrainState : TreeNode
 			string stateStr = serializer.SerializeToString(state);
 			Context.Set(WriteStateKey, stateStr);
 
+			string dataStr = serializer.SerializeToString(Game.Controller.StaticData.Plants);
+			Context.Set(WriteDataKey, dataStr);
+
 			data = serializer.DeSerializeFromString<PlantsStaticData>(Context.Evaluate<string>(ReadDataKey));
 		}
 		else
