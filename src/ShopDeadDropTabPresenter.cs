@@ -32,10 +32,12 @@ public class ShopDeadDropTabPresenter : UIDataViewPresenter
 
         // The first pack is selected by default.
         _currentToggle.Set(0, true);
+        _commonButton.Command().Clicked -= OnCommonBuyButtonClicked;
         _commonButton.Command().Clicked += OnCommonBuyButtonClicked;
 
         for (var i = 0; i < _packageToggle.Length; i++)
         {
+            _packageToggle[i].OnToggleValueChangedEvent -= OnToggleValueChangedHandler;
             _packageToggle[i].OnToggleValueChangedEvent += OnToggleValueChangedHandler;
             _packageToggle[i].Init();
         }
