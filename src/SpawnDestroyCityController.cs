@@ -70,7 +70,7 @@ public class SpawnDestroyCityController
                 // without the distance check.
                 if (Game.Controller.City.Look.Value != LocationStates.Interrior
                     || !Game.Controller.Camera.IsInView(SpawnPoints[index].Position)
-                       && Vector3.Distance(SpawnPoints[index].Position, target[j].TargetObject.transform.position) < distance)
+                       && Vector3.Distance(SpawnPoints[index].Position, target[j].TargetObject.transform.position) > maxDistance)
                 {
                     distance = Vector3.Distance(SpawnPoints[index].Position, target[j].TargetObject.transform.position);
                     if (maxDistance < distance)
@@ -81,6 +81,8 @@ public class SpawnDestroyCityController
                 }
             }
         }
+        if (sp == null)
+            return GetNextSpawnGameZone();
         sp.AgentsSpawns++;
         return sp.WaypointController;
     }
