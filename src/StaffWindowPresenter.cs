@@ -261,6 +261,7 @@ public class StaffWindowPresenter : UIDataViewPresenter
         UnsubscibeFromButtonsEvents();
 
         _selectedEmployee = _selectedStaffInfoPresenter ? _selectedStaffInfoPresenter.Employee : null;
+        _selectedStaffInfoPresenter = null;
 
         // Destroy is deferred until the end of the frame, so children are removed in reverse and
         // nothing is looked up by index after this.
@@ -532,7 +533,7 @@ public class StaffWindowPresenter : UIDataViewPresenter
             {
                 foreach (var employee in employees)
                 {
-                    if (_sortedEmployeesInfo[i].Name.Equals(employee.Human.DisplayName))
+                    if (_sortedEmployeesInfo[i].Name.Equals(employee.Human.DisplayName) && !_sortedEmployees.Contains(employee))
                     {
                         _sortedEmployees.Add(employee);
                         break;
