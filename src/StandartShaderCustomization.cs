@@ -108,7 +108,7 @@ public class StandartShaderCustomization : MonoBehaviour
         yield return new WaitForSeconds(waitingTime);
         float time = 0;
         float currentValue = 0;
-        // A duration of zero or less skips the loop and goes straight to black.
+        // A duration of zero or less skips the loop and goes straight to full brightness.
         while (time < duration)
         {
             currentValue = Mathf.Lerp(0f, 1f, time / duration);
@@ -117,9 +117,9 @@ public class StandartShaderCustomization : MonoBehaviour
             time += Time.deltaTime;
             yield return null;
         }
-        // Snaps the emission to black once the loop ends, since the last frame may stop below full
+        // Snaps the emission to full brightness once the loop ends, since the last frame may stop below full
         // brightness.
-        SetColor(color * Mathf.LinearToGammaSpace(0));
+        SetColor(color * Mathf.LinearToGammaSpace(1f));
     }
     
     /// <summary>
