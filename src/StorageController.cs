@@ -132,6 +132,7 @@ public class StorageController : IAlertEventsProvider, IDeInitializable, IPausab
         if (singleEmptyPosition >= 0)
         {
             _containers[singleEmptyPosition] = container;
+            _canReceiveHarvest.Set(HasSpace);
             _alertProviders.Add(container.WeedContainer); 
             // Avoids a duplicate index when the slot was already queued.
             if (!ContainersQueue.Contains(singleEmptyPosition)) ContainersQueue.Add(singleEmptyPosition);
@@ -165,6 +166,7 @@ public class StorageController : IAlertEventsProvider, IDeInitializable, IPausab
         container.WeedContainer.Select(false);
         _alertProviders.Remove(container.WeedContainer);
         _containers[index] = null;
+        _canReceiveHarvest.Set(HasSpace);
         ContainersQueue.Remove(index);
         if (!silent)
         {
