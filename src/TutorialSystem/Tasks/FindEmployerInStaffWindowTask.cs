@@ -28,8 +28,18 @@ namespace TutorialSystem.Tasks
             // Picks the first staff widget whose employee's human Id equals EmployerId. That
             // widget gets InteractionId and is stored under ContextKey.
             var person = personasWidgets.FirstOrDefault(i => i.Employee.Human.Id == EmployerId);
+            if (person == null)
+            {
+                SetState(NodeState.Failed);
+                return;
+            }
 
             var interactableUI = person.GetComponent<InteractionUiComponent>();
+            if (interactableUI == null)
+            {
+                SetState(NodeState.Failed);
+                return;
+            }
             interactableUI.Id = InteractionId;
 
             Context.Set(ContextKey, person);
