@@ -23,6 +23,11 @@ namespace TutorialSystem.Tasks
             SellhouseKey = Context.EvaluateKey(SellhouseKey);
             _delivery = DependencyResolver<ICityDeliveryController>.Resolve();
             var win = MonoSingleton<WindowsPool>.Instance.CurrentWindow.Value as WarehouseLinkingWindowController;
+            if (win == null)
+            {
+                SetState(NodeState.Failed);
+                return;
+            }
             var presenter = win.Presenter;
 
             // Only items with sell-house linking data are candidates. ToArray fixes that set once
@@ -41,6 +46,12 @@ namespace TutorialSystem.Tasks
             else
             {
                 linkItem = items.FirstOrDefault(i => IsUnlinkedWarehouse(i.LinkUiData.SellHousesLinking.BuildingLinkTo));
+            }
+
+            if (linkItem == null)
+            {
+                SetState(NodeState.Failed);
+                return;
             }
 
             var interactableUI = linkItem.GetComponent<InteractionUiComponent>();
