@@ -119,8 +119,8 @@ namespace TutorialSystem.Tasks
         {
             _currTime += dt;
 
-            // The duration check comes first. Only a Time that is positive and passed before the
-            // fly check can hide the pointer through HideOnFinish.
+            // The duration check comes first. Only a positive Time can hide the pointer through
+            // HideOnFinish.
             if (_currTime > Time && State == NodeState.Running && Time > 0f)
             {
                 if (HideOnFinish)
@@ -131,9 +131,9 @@ namespace TutorialSystem.Tasks
                 return SetState(NodeState.Succeed);
             }
 
-            // This also ends the node once elapsed time passes FlyTime. With Time 2 and FlyTime
-            // 0.1, it succeeds after about 0.1 s and the pointer stays shown.
-            if (_currTime > FlyTime && State == NodeState.Running)
+            // When Time is zero or less, the node ends once elapsed time passes FlyTime and
+            // the pointer stays shown.
+            if (_currTime > FlyTime && State == NodeState.Running && Time <= 0f)
             {
                 return SetState(NodeState.Succeed);
             }
