@@ -288,7 +288,7 @@ namespace TutorialSystem
 
 		void SkipAlert_OkHandler ()
 		{
-			 var blockNames = _data.Items.Where (i => i.BlockId == _currentScene.BlockId).Select (i => i.BlockId);
+			 var blockNames = _data.Items.Where (i => i.BlockId == _currentScene.BlockId).Select (i => i.Key);
 			_state.PassedScenes.AddRange (blockNames);
 			  // With the block in SkipedBlocks, UpdateState never activates its other scenes.
 			  _state.SkipedBlocks.Add (_currentScene.BlockId);
