@@ -19,9 +19,9 @@ public class UIInputFieldPresenter : ViewPresenter
     }
 
     /// <summary>
-    /// The field is only filled in Start. Using Text earlier throws a NullReferenceException.
+    /// The field is filled in Awake, so Text can be used right after instantiation.
     /// </summary>
-    void Start()
+    void Awake()
     {
         _inputField = GetComponent<InputField>();
     }
