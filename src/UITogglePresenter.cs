@@ -6,8 +6,8 @@ public class UITogglePresenter : ViewPresenter, IUIToggleCommandReceiver
 {
     private UIToggleCommand _command;
     /// <summary>
-    /// Starts true whatever the Toggle's initial isOn is. So setting true before the first change
-    /// never touches the Toggle.
+    /// Starts true whatever the Toggle's initial isOn is. The setter also compares with the Toggle's
+    /// isOn, so the Toggle is kept in step with this value.
     /// </summary>
     private bool _isSelected = true;
 
@@ -19,7 +19,7 @@ public class UITogglePresenter : ViewPresenter, IUIToggleCommandReceiver
         }
         set
         {
-            if (value != _isSelected)
+            if (value != _isSelected || value != GetComponent<Toggle>().isOn)
             {
                 _isSelected = value;
                    
