@@ -40,6 +40,7 @@ public class UniqueHitsDistributionTable<TData> : DistributionTable<TData>
     {
         base.Clear();
         ResetHitsMap();
+        _availableCount = 0;
     }
 
     protected override bool CanDoHit(int index)
