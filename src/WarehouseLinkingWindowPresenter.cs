@@ -500,7 +500,7 @@ public class WarehouseLinkingWindowPresenter : ViewPresenter
 			    AddPresenters(count);
             }
 		} 
-		else if (dataCount > _minPresenterCount) 
+		else if (dataCount >= _minPresenterCount) 
 		{
 			if (dataCount > _linkingItems.Count) 
 			{
