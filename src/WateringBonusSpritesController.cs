@@ -30,16 +30,19 @@ public class WateringBonusSpritesController
 
 	public void AddBonus()
 	{
+        if (!_wateringBonusWindowPresenter) return;
         _wateringBonusWindowPresenter.AddBonus();
     }
 
 	public void Clean()
 	{
+		if (!_wateringBonusWindowPresenter) return;
 		_wateringBonusWindowPresenter.Clean();
 	}
 
 	public void SetActive(bool active)
 	{
+		if (!_wateringBonusWindowPresenter) return;
 		if (active)
 		{
 			_wateringBonusWindowPresenter.Show();
