@@ -47,10 +47,11 @@ public class WeedContainerDeliveryBehaviour : BehaviourPresenter<IWeedContainerC
 	}
 	public override void Init(IWeedContainerController controller)
 	{
-		_controller = controller;
 		// Unsubscribing first keeps a repeated Init from attaching the handlers twice. Removing a
 		// handler that is not attached does nothing.
 		UnubscribeForContaiberChanged();
+		HideDeliveryButton();
+		_controller = controller;
 		SubscribeForContaiberChanged();
 		UpdateDeliveryRequired(eUpdateMode.DefaultWithDelay);
 	}
@@ -275,6 +276,10 @@ public class WeedContainerDeliveryBehaviour : BehaviourPresenter<IWeedContainerC
 		    else
 		    {
                 // The key is kept so ShowDeliveryButton and OnDisable can cancel the pending show.
+                if (_showDeliveryButtonShedulerKey > 0)
+                {
+                    MonoSingleton<Director>.Instance.Scheduler.UnSchedule(_showDeliveryButtonShedulerKey);
+                }
                 _showDeliveryButtonShedulerKey = MonoSingleton<Director>.Instance.Scheduler.Schedule(ShowDeliveryButton, .5f);
 		    }
 		}
