@@ -136,7 +136,7 @@ public class WeedContainerPresenter : MonoBehaviour, IHasIdentifier, IRemovableO
     private void OnControllerChanged(IWeedContainerController controller)
     {
         UpdateState(true);
-        _dragObject.enabled = !controller.IsDelivering;
+        _dragObject.enabled = !controller.IsDelivering && !controller.IsEmpty;
     }
 
     private void OnSelectedChanged()
@@ -331,6 +331,7 @@ public class WeedContainerPresenter : MonoBehaviour, IHasIdentifier, IRemovableO
             _containerAnimationController.Show(Controller.Reserved.Value ? 0.5f : 1f);
             if (Controller.Reserved.Value)
             {
+                Controller.Reserved.Changed -= DeliveryEnded;
                 Controller.Reserved.Changed += DeliveryEnded;
             }
             _dragObject.enabled = !Controller.IsDelivering;
@@ -443,5 +444,13 @@ public class WeedContainerPresenter : MonoBehaviour, IHasIdentifier, IRemovableO
         IsInteractive.ValueChanged -= IsInteractive_ValueChanged;
         Game.Interaction.UnRegister(this);
         UnsubscribeOnTouchEvents();
+        if (Controller != null)
+        {
+            Controller.PlantStrain.Detach(PlantType_Changed);
+            Controller.Changed -= OnControllerChanged;
+            Controller.IsSelected.Changed -= OnSelectedChanged;
+            Controller.Reserved.Changed -= DeliveryEnded;
+            NotificationCenter.Instance.RemoveObserver(BoxWasTappedNotificationHandler, "BoxWasTappedNotification");
+        }
     }
 }
