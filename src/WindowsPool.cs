@@ -216,9 +216,9 @@ public class WindowsPool : MonoSingleton<WindowsPool>
         {
             if (_activeWindows.Count > 0)
             {
-                // Only priorities above zero qualify, and a tie keeps the earlier active window.
+                // The highest priority wins, and a tie keeps the earlier active window.
                 // Example: active priorities 2, 5, 5 select the second window.
-                var priority = 0;
+                var priority = int.MinValue;
                 for (var i = 0; i < _activeWindows.Count; i++)
                 {
                     if (_activeWindows[i].Priority > priority)
