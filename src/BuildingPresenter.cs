@@ -175,7 +175,8 @@ public class BuildingPresenter : MonoBehaviour, IHasIdentifier, IInteractable
         IsInteractive.ValueChanged += IsInteractive_ValueChanged;
         IsInteractive.Set(true, true);
         Game.Interaction.Register(this);
-        _blinkComponent = _blinkComponent ?? GetComponent<BlinkComponent>() ?? gameObject.AddComponent<BlinkComponent>();
+        if (_blinkComponent == null) _blinkComponent = GetComponent<BlinkComponent>();
+        if (_blinkComponent == null) _blinkComponent = gameObject.AddComponent<BlinkComponent>();
         Controller.IsSelected.ValueChanged += Controller_IsSelected_ValueChanged;
 
         if (_buildingItemsComponent != null && Controller != null)
