@@ -418,6 +418,10 @@ public class ServicesTests
             Assert.Contains("Money", sounds);
             Assert.Contains("Inside_Music", inside);
             Assert.Contains("Inside_Noise", noise);
+
+            // The silent clip with a lone byte after its samples loads the same samples.
+            byte[] wav = File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "Resources", "Audio", "silence.wav"));
+            Assert.Equal(2000, AudioUtils.CreateAudioClip(wav.Append((byte)0).ToArray()).samples);
         }
     }
 
