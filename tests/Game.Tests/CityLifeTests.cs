@@ -229,6 +229,7 @@ public class CityLifeTests
         var inner = new DynamicContext();
         inner.Set("a", "inner a");
         inner.Set("b", "inner b");
+        inner.Set("n", 5);
         var composed = new ComposedContext();
         composed.Add(inner);
         composed.Set("a", "own a");
@@ -236,6 +237,7 @@ public class CityLifeTests
         Assert.Equal(("own a", "inner b"), (composed.Evaluate<string>("a"), composed.Evaluate("b")));
         Assert.False(composed.Contains("c"));
         Assert.Null(composed.Evaluate<string>("c"));
+        Assert.Equal(5, composed.Evaluate<int>("n"));
         Assert.Same(inner, composed.As<DynamicContext>());
     }
 
