@@ -366,6 +366,11 @@ public class ShopTests
         using (new GameRun())
         {
             var user = Game.Controller.User;
+            // A price node run before the collection window exists sets the price, and its restore
+            // run puts the old one back.
+            new ChangeItemPrice { ItemKey = "item_cap", ItemContextKey = "cap_price", Price = 0 }.Start();
+            Assert.Equal(0, user.Inventory.GetItemType("item_cap").Price);
+            new ChangeItemPrice { ItemKey = "item_cap", ItemContextKey = "cap_price", IsReadFromContext = true }.Start();
             var window = OpenCollection();
             window.OpenShopTab(ShopTabType.Outfits);
             Tap(In<ItemsItemPresenter>(window, i => i.BuyableItem?.Type.Id == "item_cap"));
