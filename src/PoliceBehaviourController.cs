@@ -38,9 +38,11 @@ public class PoliceBehaviourController : IAlertEventsProvider, IBuildingBehaviou
     public void Init(PoliceBehaviourState state, IBuildingController building)
     {
         Building = building;
-        // Records are cleared but _humans is not, so calling Init twice would leave humans without
-        // records.
+        // Records, humans and alert providers are cleared, so calling Init twice does not
+        // duplicate them.
         _records.Clear();
+        _humans.Clear();
+        _alertProviders.Clear();
 
         if (state == null) return;
 
