@@ -307,6 +307,19 @@ public class StaffTests
     }
 
     [Fact]
+    public void ARadioDJHiddenAndShownAgainGoesBackToWork()
+    {
+        using (var run = new GameRun())
+        {
+            GameObject dj = Human("employee_1").GetPresenter().gameObject;
+            dj.SetActive(false);
+            dj.SetActive(true);
+            run.Frames(1);
+            Assert.NotNull(Field<IHumanBehaviour>(Human("employee_1").Behaviour, "_activeBehaviour"));
+        }
+    }
+
+    [Fact]
     public void ABuildingTakesAnEmployeeOnceAndNoMoreThanItsCells()
     {
         using (var run = new GameRun())
