@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Behaviour;
 using Core.Data;
 using DependecyInjection;
@@ -91,6 +92,22 @@ public class CityLifeTests
             spawner.Stop();
             run.Seconds(1);
             Assert.Empty(Pool.GetActiveCustomers());
+        }
+    }
+
+    [Fact]
+    public void ACitizenBackFromThePoolWalksAgain()
+    {
+        using (var run = new GameRun())
+        {
+            run.Seconds(2);
+            HumanPresenter walker = Pool.GetActiveCustomers().First(c => c.HumanMovementComponent.IsMoving.Value);
+            Pool.DeactivateHuman(walker);
+            Pool.ActivateHuman(walker);
+            typeof(HumanSpawnController).GetMethod("SpawnCitizen", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(ViewController.Instance.SpawnController, new object[] { walker });
+            Vector3 before = walker.Controller.Position.Value;
+            run.Seconds(2);
+            Assert.NotEqual(before, walker.Controller.Position.Value);
         }
     }
 
