@@ -112,6 +112,20 @@ public class CityLifeTests
     }
 
     [Fact]
+    public void ASpawnerStartsWhenThePoolHasTooFewCitizensForTheCity()
+    {
+        using (new GameRun())
+        {
+            var spawner = ViewController.Instance.SpawnController;
+            spawner.Stop();
+            Game.Controller.StaticData.Humans.GeneratedCitizensCount = 1000;
+            spawner.Start();
+            Assert.NotEmpty(Pool.GetActiveCustomers());
+            spawner.Stop();
+        }
+    }
+
+    [Fact]
     public void TheCalendarCountsDaysWeeksAndMonthsFromGameTimeAndHoldsWhilePaused()
     {
         using (var run = new GameRun())
