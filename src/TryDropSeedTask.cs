@@ -32,7 +32,8 @@ public class TryDropSeedTask : TreeNode
 
 		// Only the first planter is used. The building must have grow-house behaviour.
 		_planterController = growHouse.Planters.FirstOrDefault();
-		_planterController.IsNeedDropSeed = IsNeedDropSeed;
+		if (_planterController != null)
+			_planterController.IsNeedDropSeed = IsNeedDropSeed;
 		
 		SetState(NodeState.Succeed);
 	}
