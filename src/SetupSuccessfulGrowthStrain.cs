@@ -42,8 +42,8 @@ public class SetupSuccessfulGrowthStrain : TreeNode
 		// Only the first planter is used.
 		_planterController = growHouse.Planters.FirstOrDefault();
 		
-		// When the strain name differs, no state is set here.
-		if(_planterController.CurrentPlant.Strain.StrainName == StrainKey)
+		// Without a planter, or when the strain name differs, no state is set here.
+		if(_planterController != null && _planterController.CurrentPlant.Strain.StrainName == StrainKey)
 		{
 			_planterController.CurrentPlant.SetSuccessful(SuccessfulCount);
 			SetState(NodeState.Succeed);
