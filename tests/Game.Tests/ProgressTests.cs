@@ -47,6 +47,12 @@ public class ProgressTests
             Assert.Equal(3, Active<QuestItemPresenter>().Count());
             var bar = Field<UIProgressBarPresenter>(Card(Quest(2)), "_questProgress");
             Assert.Equal("0/200", Field<UILabelPresenter>(bar, "_valueProgress").GetText());
+
+            var three = Quests.GetData().Prototypes.Where(p => p.TypeId != 3 && p.TypeId != 4).ToList();
+            Quests.Init(null, null);
+            Assert.Empty(Quests.States);
+            Quests.Init(null, new QuestsStaticData { Prototypes = three });
+            Assert.Equal(new[] { 1, 2, 5 }, Quests.States.Select(q => q.TypeId).OrderBy(t => t));
         }
     }
 
