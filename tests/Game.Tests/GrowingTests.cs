@@ -426,6 +426,7 @@ public class GrowingTests
             Game.Controller.City.GetBuilding("growhouse_1").AddEmployee(Game.Controller.User.Employees.GetEmployee("employee_3"));
             Game.Controller.City.GetBuilding("growhouse_1").AddItem(inventory.RemoveAndUse(lamp), 0);
             run.Frames(1);
+            Assert.True(Field<SystemDateTimer>(Growth(1), "_gameTimer").IsPaused);
             Assert.Equal(share, Growth(0).GrowProgress.Value, 2);
             Assert.InRange(Growth(0).RemainingTime.Value.TotalSeconds, 42, 43);
             Assert.True(Field<BuffPercentPresenter>(Find<PlantGrowProcessWindowPresenter>(), "_buffPercentPresenter").isActiveAndEnabled);
