@@ -173,6 +173,8 @@ public class CityLifeTests
         Assert.Null(unique.DataHit());
         unique.ResetHitsMap();
         Assert.True(unique.HasAvailableSlots());
+        unique.Clear();
+        Assert.Equal(0, unique.SlotsCount);
 
         var uniform = new UniformDistributionTable<string>();
         uniform.AddSlot(100, "a");
