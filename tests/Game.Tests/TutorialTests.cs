@@ -253,6 +253,7 @@ public class TutorialTests
             Assert.False(menu.isActiveAndEnabled);
             Assert.True(Interactive("sellhouse_1"));
             Assert.Contains("intro_enter_growhouse", Manager.PassedScenes);
+            Assert.Contains("intro_first_harvest", Manager.PassedScenes);
         }
     }
 
