@@ -380,7 +380,7 @@ public class JailHospitalInfoWindowPresenter : UIDataViewPresenter
         {
             foreach (var item in humans)
             {
-                if (_sortedEmployeesInfo[i].Name.Equals(item.DisplayName))
+                if (_sortedEmployeesInfo[i].Name.Equals(item.DisplayName) && !_sortedHumans.Contains(item))
                 {
                     _sortedHumans.Add(item);
                     break;
