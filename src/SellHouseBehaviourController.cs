@@ -754,7 +754,7 @@ public class SellHouseBehaviourController : IAlertEventsProvider, IBuildingBehav
                 {
                     sortedContainers.Add(_containers[i]);
                 }
-                for (int i = _containers.Count - 1; i >= indexOfCurrentContainer; i--)
+                for (int i = _containers.Count - 1; i >= Mathf.Max(indexOfCurrentContainer, 0); i--)
                 {
                     sortedContainers.Add(_containers[i]);
                 }
