@@ -630,7 +630,7 @@ public class BuildingController : IBuildingController, ISelectable
     public void Resume()
     {
         // Only items that have not expired resume their use timer.
-        foreach (var item in Items.EnumerateValues())
+        foreach (var item in Items.EnumerateValues().ToList())
         {
             if (!item.Expired)
                 item.ContinueUse();
