@@ -305,7 +305,7 @@ public class BuildingController : IBuildingController, ISelectable
         }
         employeesCtrl.Employees.CollectionChanged += OnEmployeesCollectionChanged;
 
-        var calculator = new BuildingsPropertiesCalculator(_type, statsData);
+        var calculator = new BuildingsPropertiesCalculator(_type, _statsData);
         Footfall = calculator.CalculateFootfall();
         Suspicion = calculator.CalculateSuspicion();
         InitialPrice = _type.Price;
@@ -630,7 +630,7 @@ public class BuildingController : IBuildingController, ISelectable
     public void Resume()
     {
         // Only items that have not expired resume their use timer.
-        foreach (var item in Items.EnumerateValues())
+        foreach (var item in Items.EnumerateValues().ToList())
         {
             if (!item.Expired)
                 item.ContinueUse();

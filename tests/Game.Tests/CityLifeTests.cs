@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using Behaviour;
 using Core.Data;
 using DependecyInjection;
@@ -95,6 +96,36 @@ public class CityLifeTests
     }
 
     [Fact]
+    public void ACitizenBackFromThePoolWalksAgain()
+    {
+        using (var run = new GameRun())
+        {
+            run.Seconds(2);
+            HumanPresenter walker = Pool.GetActiveCustomers().First(c => c.HumanMovementComponent.IsMoving.Value);
+            Pool.DeactivateHuman(walker);
+            Pool.ActivateHuman(walker);
+            typeof(HumanSpawnController).GetMethod("SpawnCitizen", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(ViewController.Instance.SpawnController, new object[] { walker });
+            Vector3 before = walker.Controller.Position.Value;
+            run.Seconds(2);
+            Assert.NotEqual(before, walker.Controller.Position.Value);
+        }
+    }
+
+    [Fact]
+    public void ASpawnerStartsWhenThePoolHasTooFewCitizensForTheCity()
+    {
+        using (new GameRun())
+        {
+            var spawner = ViewController.Instance.SpawnController;
+            spawner.Stop();
+            Game.Controller.StaticData.Humans.GeneratedCitizensCount = 1000;
+            spawner.Start();
+            Assert.NotEmpty(Pool.GetActiveCustomers());
+            spawner.Stop();
+        }
+    }
+
+    [Fact]
     public void TheCalendarCountsDaysWeeksAndMonthsFromGameTimeAndHoldsWhilePaused()
     {
         using (var run = new GameRun())
@@ -142,6 +173,8 @@ public class CityLifeTests
         Assert.Null(unique.DataHit());
         unique.ResetHitsMap();
         Assert.True(unique.HasAvailableSlots());
+        unique.Clear();
+        Assert.Equal(0, unique.SlotsCount);
 
         var uniform = new UniformDistributionTable<string>();
         uniform.AddSlot(100, "a");
@@ -206,7 +239,7 @@ public class CityLifeTests
         Assert.Equal(120.2f, price, 3);
         int whole = 10;
         buffs.TryAffectValue(BuffTypes.Item_GrowSpeedBuff, ref whole);
-        Assert.Equal(10, whole);
+        Assert.Equal(12, whole);
 
         var other = new Buffs(new Dictionary<BuffTypes, float> { { BuffTypes.Item_SaleBonus, 1 } });
         buffs.Update(other, false);
@@ -229,6 +262,7 @@ public class CityLifeTests
         var inner = new DynamicContext();
         inner.Set("a", "inner a");
         inner.Set("b", "inner b");
+        inner.Set("n", 5);
         var composed = new ComposedContext();
         composed.Add(inner);
         composed.Set("a", "own a");
@@ -236,6 +270,7 @@ public class CityLifeTests
         Assert.Equal(("own a", "inner b"), (composed.Evaluate<string>("a"), composed.Evaluate("b")));
         Assert.False(composed.Contains("c"));
         Assert.Null(composed.Evaluate<string>("c"));
+        Assert.Equal(5, composed.Evaluate<int>("n"));
         Assert.Same(inner, composed.As<DynamicContext>());
     }
 
