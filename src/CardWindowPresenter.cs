@@ -462,8 +462,8 @@ public class CardWindowPresenter : UIDataViewPresenter
     {
         const string title = "Error";
         string message = error;
-        int num = error.Split(new char[] {'"'}).Length - 1;
-        if (num > 1)
+        int quotesCount = error.Split(new char[] {'"'}).Length - 1;
+        if (quotesCount > 1)
         {
             message = GetStringInQuotas(error);
         }
@@ -481,9 +481,9 @@ public class CardWindowPresenter : UIDataViewPresenter
     /// </summary>
     private string GetStringInQuotas(string text)
     {
-        int num = text.IndexOf('"');
-        int num2 = text.LastIndexOf('"');
-        string result = text.Substring(num + 1, num2 - num - 1);
+        int firstQuote = text.IndexOf('"');
+        int lastQuote = text.LastIndexOf('"');
+        string result = text.Substring(firstQuote + 1, lastQuote - firstQuote - 1);
         return result;
     }
 

@@ -404,8 +404,8 @@ public class HumanPresenter : MonoBehaviour, IControllable, IHasIdentifier, IInt
 
 	private void GenerateCelebrityAvatar()
 	{
-		bool flag = _human.Type.Recognition == HumanCharacteristic.Recognition.Celebrity;
-		if (flag)
+		bool isCelebrity = _human.Type.Recognition == HumanCharacteristic.Recognition.Celebrity;
+		if (isCelebrity)
 		{
 			UpdateFullSizeAvatar(cache: true);
 			// A null suit renders the original suit. This gives a baseline image next to the

@@ -30,11 +30,11 @@ public class HumanPriceCalculator
 		{
 			return 0;
 		}
-		int num = GetPriceForStat(_human.Strength.Value);
-		num += GetPriceForStat(_human.Speed.Value);
-		num += GetPriceForStat(_human.Intelligence.Value);
-		num += GetPriceForStat(_human.Charisma.Value);
-		return PriceCeiling.CeilPrice(num);
+		int price = GetPriceForStat(_human.Strength.Value);
+		price += GetPriceForStat(_human.Speed.Value);
+		price += GetPriceForStat(_human.Intelligence.Value);
+		price += GetPriceForStat(_human.Charisma.Value);
+		return PriceCeiling.CeilPrice(price);
 	}
 
 	/// <summary>

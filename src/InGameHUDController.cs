@@ -314,31 +314,31 @@ public class InGameHUDController : RootPanelController
 		}
 		else
 		{
-			bool flag = _reconAlertedInTroubleHumans.Count > 0;
-			bool flag2 = _reconAlertedInJailHospitalHumans.Count > 0;
-			bool flag3 = _reconAlertedFinishedHumans.Count > 0;
-			bool flag4 = true;
-			if (flag)
+			bool hasInTroubleHumans = _reconAlertedInTroubleHumans.Count > 0;
+			bool hasJailHospitalHumans = _reconAlertedInJailHospitalHumans.Count > 0;
+			bool hasFinishedHumans = _reconAlertedFinishedHumans.Count > 0;
+			bool showHint = true;
+			if (hasInTroubleHumans)
 			{
 				_reconAlertedActiveHuman = _reconAlertedInTroubleHumans[0];
 				base.StartCoroutine(ShowReconWindowWithDelay(_reconAlertedInTroubleHumans[0], 2f));
 			}
-			else if (flag2)
+			else if (hasJailHospitalHumans)
 			{
 				_reconAlertedActiveHuman = _reconAlertedInJailHospitalHumans[0];
 				base.StartCoroutine(ShowReconWindowWithDelay(_reconAlertedActiveHuman));
 			}
-			else if (flag3)
+			else if (hasFinishedHumans)
 			{
 				_reconAlertedActiveHuman = _reconAlertedFinishedHumans[0];
 				base.StartCoroutine(ShowReconWindowWithDelay(_reconAlertedFinishedHumans[0]));
 			}
 			else if (Game.Controller.User.Employees is EmployeesController employeesController && employeesController.Reconers[0] is IHuman human)
 			{
-				flag4 = false;
+				showHint = false;
 				base.StartCoroutine(ShowReconWindowWithDelay(human, 0f));
 			}
-			if (flag4)
+			if (showHint)
 			{
 				Game.Controller.FindHumanHint(_reconAlertedActiveHuman, true, true, true);
 			}
@@ -571,10 +571,10 @@ public class InGameHUDController : RootPanelController
 				// while the text shows the total. For example, one human in trouble and one
 				// finished gives the text "2" with no badge.
 				_alertBadge.gameObject.SetActive(_reconAlertedInTroubleHumans.Count > 1 || _reconAlertedFinishedHumans.Count > 1 || _reconAlertedInJailHospitalHumans.Count > 1);
-				int num = _reconAlertedInTroubleHumans.Count + _reconAlertedInJailHospitalHumans.Count + _reconAlertedFinishedHumans.Count;
-				if (num > 0)
+				int alertsCount = _reconAlertedInTroubleHumans.Count + _reconAlertedInJailHospitalHumans.Count + _reconAlertedFinishedHumans.Count;
+				if (alertsCount > 0)
 				{
-					_reconAlertText.text = num.ToString();
+					_reconAlertText.text = alertsCount.ToString();
 				}
 				// The check mark means "only returns to collect". The alert image means someone is
 				// in trouble, jailed or hospitalised.
@@ -750,9 +750,9 @@ public class InGameHUDController : RootPanelController
 	/// </summary>
 	private void UpdateAlertsTotalCount()
 	{
-		int num = _reconAlertedInTroubleHumans.Count + _reconAlertedInJailHospitalHumans.Count + _reconAlertedFinishedHumans.Count;
-		num += Game.Controller.User.Quests.SucceedQuestsCount.Value;
-		_expandableMenuPresenter.AlertsCount = num;
+		int alertsCount = _reconAlertedInTroubleHumans.Count + _reconAlertedInJailHospitalHumans.Count + _reconAlertedFinishedHumans.Count;
+		alertsCount += Game.Controller.User.Quests.SucceedQuestsCount.Value;
+		_expandableMenuPresenter.AlertsCount = alertsCount;
 		_expandableMenuPresenter.ReconAlert = _alertImg.gameObject.activeSelf;
 	}
 

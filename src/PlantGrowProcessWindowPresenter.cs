@@ -116,11 +116,11 @@ public class PlantGrowProcessWindowPresenter : UIDataViewPresenter
 
 	private void OnBuffsUpdated()
 	{
-		float num = _plant.Buffs[GameConstants.BuffTypes.Item_GrowSpeedBuff];
-		if (num > 0f)
+		float growSpeedBuff = _plant.Buffs[GameConstants.BuffTypes.Item_GrowSpeedBuff];
+		if (growSpeedBuff > 0f)
 		{
 			_buffPercentPresenter.Show();
-			_buffPercentPresenter.SetBuffValue(num);
+			_buffPercentPresenter.SetBuffValue(growSpeedBuff);
 		}
 		else
 		{

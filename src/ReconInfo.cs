@@ -82,8 +82,8 @@ public class ReconInfoData
 		{
 			itemName = string.Format("{0} {1}", amount, itemName);
 		}
-		string arg = $"<color=#0079BAFF> {itemName} </color>";
-		string text = string.Format(random, arg);
+		string itemLabel = $"<color=#0079BAFF> {itemName} </color>";
+		string text = string.Format(random, itemLabel);
 		return text;
 	}
 
@@ -105,9 +105,9 @@ public class ReconInfoData
 	{
 		SoftCurrencyItem softCurrencyItem = SoftCurrencyInfos.Find((SoftCurrencyItem i) => amount >= i.From && amount < i.To);
 		string random = GetRandom(softCurrencyItem.Infos);
-		string arg = $"{ReconStaticData.DollarSign}{amount}";
-		string arg2 = $"<color=#0079BAFF> {arg} </color>";
-		string text = string.Format(random, arg2);
+		string amountText = $"{ReconStaticData.DollarSign}{amount}";
+		string amountLabel = $"<color=#0079BAFF> {amountText} </color>";
+		string text = string.Format(random, amountLabel);
 		return text;
 	}
 
@@ -170,10 +170,10 @@ public class ReconInfoData
 		List<string> list = new List<string>(regularPhrases);
 		for (int i = 0; i < usedPhrase.Count; i++)
 		{
-			string text2 = list.FirstOrDefault((string ph) => ph.Equals(usedPhrase[i]));
-			if (text2 != null)
+			string usedRegularPhrase = list.FirstOrDefault((string ph) => ph.Equals(usedPhrase[i]));
+			if (usedRegularPhrase != null)
 			{
-				list.Remove(text2);
+				list.Remove(usedRegularPhrase);
 			}
 		}
 		if (list.Count > 0)

@@ -43,11 +43,11 @@ public class ValuesRange
 
     public float Normalize(int value)
     {
-        float num = this.Clamp(value) - this.Min;
-        float num2 = this.Length;
+        float offset = this.Clamp(value) - this.Min;
+        float length = this.Length;
         // Max never maps to 1: in [0, 3] the value 3 gives 0.75, and a single-value range always
         // gives 0.
-        return num / num2;
+        return offset / length;
     }
 
     public override string ToString()

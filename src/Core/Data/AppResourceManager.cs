@@ -118,8 +118,8 @@ namespace Core.Data
             {
                 if (value is TextAsset && typeof(T).IsAssignableFrom(typeof(string)))
                 {
-                    object value2 = ((TextAsset)value).text;
-                    return (T)value2;
+                    object text = ((TextAsset)value).text;
+                    return (T)text;
                 }
                 else if (IsUObject(value))
                 {
