@@ -101,8 +101,8 @@ public class ContainerAnimationController
         var tweenTime = 1.5f;
 
         // The fade starts from the first renderer's material alpha, or from the first graphic's
-        // alpha when there are no renderers. _toAlpha keeps its default of 0, so the fade ends fully
-        // transparent.
+        // alpha when there are no renderers. _toAlpha keeps its default of 0, so the fade ends
+        // fully transparent.
         _fromAlpha = _renderers.Count > 0
             ? _renderers[0].material.color.a
             : (_colorizables.Count > 0 ? _colorizables[0].color.a : _fromAlpha);

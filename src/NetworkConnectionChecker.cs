@@ -28,7 +28,8 @@ public static class NetworkConnectionChecker
             yield return new WaitForSeconds(0.1f);
         }
 
-        // A completed ping with a valid time counts as connected; a timeout or failure reports false.
+        // A completed ping with a valid time counts as connected; a timeout or failure reports
+        // false.
         if (pingMasterServer.isDone && pingMasterServer.time >= 0)
         {
             if (callback != null) callback(true);

@@ -105,8 +105,7 @@ public class PointerControllerTutorial
         LeanTween.move(_presenter.Pointer, _rectTransform.TransformPoint((Vector3)(_rectTransform.rect.center + offset)), flyTime)
             .setOnComplete(OnFlyFinish);
 
-        // The z angle is set absolutely, keeping the current x and y
-        // Euler angles.
+        // The z angle is set absolutely, keeping the current x and y Euler angles.
         _rectTransform.eulerAngles = new Vector3(_rectTransform.eulerAngles.x, _rectTransform.eulerAngles.y, angle);
     }
 

@@ -117,8 +117,8 @@ public class StandartShaderCustomization : MonoBehaviour
             time += Time.deltaTime;
             yield return null;
         }
-        // Snaps the emission to full brightness once the loop ends, since the last frame may stop below full
-        // brightness.
+        // Snaps the emission to full brightness once the loop ends, since the last frame may stop
+        // below full brightness.
         SetColor(color * Mathf.LinearToGammaSpace(1f));
     }
     

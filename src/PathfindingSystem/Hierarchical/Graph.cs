@@ -77,8 +77,8 @@ namespace PathfindingSystem.Hierarchical
             {
                 if (node.IsGraph)
                 {
-                    // Takes the point at most radius distance from the center toward the inner graph's
-                    // position, and searches that graph only if the point lies inside it.
+                    // Takes the point at most radius distance from the center toward the inner
+                    // graph's position, and searches that graph only if the point lies inside it.
                     Vector3 innerGraphPoint = Vector3.ClampMagnitude(node.InnerGraph.GetNode().WorldPosition - center, radius) +
                                               center;
                     if (node.InnerGraph.ContainsPosition(innerGraphPoint))
