@@ -25,15 +25,14 @@ public class CharacterInfoWindowController : BaseWindowController
     }
 
     /// <summary>
-    /// Unity's implicit bool on the presenter is false for destroyed objects, so selection and the
-    /// click sound run only for a live human.
+    /// Unity's implicit bool on the presenter is false for destroyed objects, so the window update,
+    /// selection and the click sound run only for a live human.
     /// </summary>
     public void SelectHuman(HumanPresenter human)
     {
-        _characterInfoWindowPresenter.UpdateHuman(human.Controller);
-
         if (human)
         {
+            _characterInfoWindowPresenter.UpdateHuman(human.Controller);
             human.Controller.Select(true);
             MonoSingleton<ViewController>.Instance.AudioManager.SoundChannel.Play("Click", false, 0f);
         }

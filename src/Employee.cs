@@ -66,10 +66,12 @@ public class Employee : IEmployee
     }
 
     /// <summary>
-    /// Detaching first means the final post is None and not Crew.
+    /// Detaching first means the final post is None and not Crew. The selection handler is let go,
+    /// so a human hired again is announced by his new employee alone.
     /// </summary>
     public void Fire()
     {
+        _human.IsSelected.Detach(OnSelectedChanged);
         DetachFromWorkingPlace();
         _human.SetPost(HumanCharacteristic.Post.None, false);
     }

@@ -27,15 +27,19 @@ public class HUDNotificationsController : MonoBehaviour
     public void Enqueue(UIData data)
     {
         _queue.Enqueue(data);
-        // Starts at once only if the control is idle; otherwise the item waits until the current
-        // hide calls EnqueueNext.
-        EnqueueNext();
+        // Starts at once only if no item is shown or waiting out its show time; otherwise the item
+        // waits until the current hide calls EnqueueNext.
+        if (!_coroutine.Running)
+        {
+            EnqueueNext();
+        }
     }
 
     public void CancelAll()
     {
-        // Hides without a callback, so no next item is started.
-        _control.Hide(null);
+        // The queue is cleared below, so the hide's EnqueueNext starts only an item enqueued
+        // after this cancel.
+        _control.Hide(EnqueueNext);
         // Stops a pending WaitAndHide.
         _coroutine.StopRunningRoutine();
         _queue.Clear();

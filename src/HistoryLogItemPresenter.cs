@@ -84,7 +84,9 @@ public class HistoryLogItemPresenter : ViewPresenter
 		if (remainingTime > 0)
 		{
 			// The update reschedules itself each tick, so it stops once time reaches zero, the
-			// timer is turned off, or the label rejects the text.
+			// timer is turned off, or the label rejects the text. A pending tick is dropped first,
+			// so a direct call from StartDecisionTimer leaves a single chain.
+			MonoSingleton<Director>.Instance.Scheduler.UnSchedule(_decisionSchedular);
 			_decisionSchedular = MonoSingleton<Director>.Instance.Scheduler.Schedule(OnDecisionTimerUpdate, 0.5f);
 			if (!_historyLogLabel.SetText($"{_historyLogText} {remainingTime:D}s", isUpperCase: false))
 			{

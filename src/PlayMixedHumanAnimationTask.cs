@@ -15,6 +15,9 @@ public class PlayMixedHumanAnimationTask : HumanTask
 	[NonSerialized]
 	private HumanAnimationComponent _animationComponent;
 
+	[NonSerialized]
+	private HumanAnimationComponent.AnimationState _animationState;
+
 	private bool _animationFinished = false;
 
 	public PlayMixedHumanAnimationTask()
@@ -35,8 +38,8 @@ public class PlayMixedHumanAnimationTask : HumanTask
 		// Reset on every start so a rerun waits for its own animation, not the flag from the last
 		// one.
 		_animationFinished = false;
-		var animationState = _animationComponent.AddAnimation(animationType, loop);
-		animationState.Finished += AnimationFinished;
+		_animationState = _animationComponent.AddAnimation(animationType, loop);
+		_animationState.Finished += AnimationFinished;
 	}
 
 	public override NodeState Tick(float deltaTime)
@@ -53,5 +56,18 @@ public class PlayMixedHumanAnimationTask : HumanTask
 	{
 		_animationFinished = true;
 		finishedAnimation.Finished -= AnimationFinished;
+	}
+
+	protected override void OnStop()
+	{
+		// An animation still playing when the task stops is stopped, and its finish no longer
+		// reaches a later run of the task.
+		if (!_animationFinished && _animationState != null)
+		{
+			_animationState.Finished -= AnimationFinished;
+			_animationComponent.StopAnimation(_animationState);
+		}
+
+		base.OnStop();
 	}
 }

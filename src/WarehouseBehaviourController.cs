@@ -123,6 +123,11 @@ public class WarehouseBehaviourController : IAlertEventsProvider, IWarehouseBeha
 
     public void DeInit()
     {
+        Building.Staff.CollectionChanged -= BuildingStaff_OnCollectionChanged;
+        Building.Look.ValueChanged -= BuildingLookChanged;
+        _deliveryController.ConveyorToSellhouse.LinkChanged -= CityDeliveryController_OnLinkChanged;
+        _storage.QueueChanged -= TryDeliverContainer;
+        _deliveryManager.DeliveryStateChange -= TryDeliverContainer;
         NotificationCenter.Instance.RemoveObserver(HandleBoxTappedEvent, "BoxWasTappedNotification");
     }
 

@@ -276,9 +276,8 @@ namespace GameRolesBehaviourSystem
 
 		public long ReconMaxDuration
 		{
-			// The limit grows by the same pause total, so paused time neither advances nor
-			// shortens the recon.
-			get { return TimeSpan.FromSeconds(_data.ReconMaxDuration).Ticks + _totalReconPauseTime; }
+			// ReconDuration already leaves paused time out, so the limit stays as configured.
+			get { return TimeSpan.FromSeconds(_data.ReconMaxDuration).Ticks; }
 		}
 
 
@@ -1396,8 +1395,9 @@ namespace GameRolesBehaviourSystem
 				if (_meReadyToMeeting == false)
 					return false;
 				
-				_behaviour.SetState(ReconStates.Meeting);
+				// The event is applied first, so the meeting reads this event as the last one.
 				_behaviour.ApplyEvent(_next);
+				_behaviour.SetState(ReconStates.Meeting);
 
 				return true;
 			}

@@ -138,7 +138,8 @@ namespace PlantsModels
 
         /// <summary>
         /// Resets yield to the current successful count, which discards any partial harvest. It
-        /// runs only at init and when growth completion changes.
+        /// runs only at init, before a saved yield is restored, and when growth completion
+        /// changes.
         /// </summary>
         void UpdateYield()
         {
@@ -303,6 +304,10 @@ namespace PlantsModels
             InitWatering(state.WateredStates);
 
             UpdateYield();
+            if (state.Yield.HasValue)
+            {
+                _yield.Set(state.Yield.Value, false);
+            }
         }
         
         public void Init(PlantStrain strain, IReadOnlyBuffs buffs)
@@ -340,12 +345,13 @@ namespace PlantsModels
 
         /// <summary>
         /// Adds the watered states to the controller snapshot so that a restore reapplies their
-        /// bonuses.
+        /// bonuses, and the yield left on a ripe plant so that a partial harvest is kept.
         /// </summary>
         public PlantState GetState()
         {
             var state = GrowController.GetState();
             state.WateredStates = _wateredStates.ToList();
+            state.Yield = GrowController.GrowCompleted.Value ? _yield.Value : (int?)null;
             return state;
         }
 

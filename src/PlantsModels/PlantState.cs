@@ -14,5 +14,9 @@ namespace PlantsModels
         /// Progress is a float with no range enforced here.
         /// </summary>
         public float Progress;
+        /// <summary>
+        /// What is left to harvest on a ripe plant; null when the plant was saved before it was ripe.
+        /// </summary>
+        public int? Yield;
     }
 }

@@ -45,6 +45,10 @@ public class CityLifeTests
         Assert.Equal(new[] { a, b, d }, path);
         Assert.Equal(20, length);
 
+        Node deadEnd = Add(graph, 2, 1);
+        Link(graph, a, deadEnd, 1);
+        Assert.Equal(new[] { a, b, d }, new Pathfinder().PathfindAstar(graph, a, d, new ManhattanDistanceHeuristic(d), out length));
+
         graph.Connections.RemoveAll(l => l.ToNode == d);
         Link(graph, b, a, 1);
         Link(graph, c, a, 1);

@@ -269,6 +269,11 @@ public class GrowingTests
             Assert.Single(Object.FindObjectsOfType(typeof(AlertWindowPresenter)).Cast<AlertWindowPresenter>(), a => a.isActiveAndEnabled);
             Assert.True(Planter(1).Controller.CanHarvest());
             Assert.Equal(0, jars[0].FreeCells);
+
+            int rest = Yield(0);
+            Game.SaveState();
+            run.Restart();
+            Assert.Equal(rest, Yield(0));
         }
     }
 
@@ -401,6 +406,8 @@ public class GrowingTests
         System.IO.File.WriteAllText(file, state);
         run.Restart();
     }
+
+    private static int Yield(int planter) => Field<IntProperty>(Planter(planter).Controller.CurrentPlant, "_yield").Value;
 
     private static IPlantGrowController Growth(int planter) => Planter(planter).Controller.CurrentPlant.GrowController;
 

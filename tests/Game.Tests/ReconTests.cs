@@ -192,6 +192,9 @@ public class ReconTests
             Thread.Sleep(500);
             EngineLoop.SendApplicationPause(false);
             Assert.InRange(recon.ReconDuration - duration, -2500000, 2500000);
+
+            Employees.PauseRecon();
+            Assert.Equal(recon.ReconDuration / (float)System.TimeSpan.FromSeconds(Game.Controller.StaticData.Recon.ReconMaxDuration).Ticks, recon.Progress);
         }
     }
 
@@ -301,7 +304,9 @@ public class ReconTests
             ReconStaticData data = Fast();
             data.MeetingPosOutcomeStats.ForEach(s => s.Probability = 0);
             data.JailExitTime = 1;
+            data.ExploringCooldownTimeForMeeting = -1;
             CrewReconBehaviour recon = Meeting(run, ReconEventTypes.MeetTheGang, Hire());
+            Assert.Equal(ReconEventTypes.MeetTheGang, recon.Journal.Entities.Last().Event.Type);
             run.Until(() => recon.TheState.Value == States.PreHospital, "hospital after a lost fight", 50);
             Thread.Sleep(1100);
             Tap(run, recon.Controller);

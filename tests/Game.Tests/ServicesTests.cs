@@ -345,9 +345,13 @@ public class ServicesTests
         {
             var notice = Object.FindObjectOfType<QuestsRewardNotificationControl>();
             Func<string> header = () => Field<UILabelPresenter>(notice, "_headerText").GetText();
-            Object.FindObjectOfType<QuestsRewardNotificationController>().TestEnqueue(3);
+            var quests = Object.FindObjectOfType<QuestsRewardNotificationController>();
+            quests.TestEnqueue(3);
             Assert.Equal("DEMO TEXT #0", header());
-            run.Seconds(5);
+            run.Seconds(1);
+            quests.TestEnqueue(1);
+            Assert.Equal("DEMO TEXT #0", header());
+            run.Seconds(4);
             Assert.Equal("DEMO TEXT #0", header());
             run.Until(() => header() == "DEMO TEXT #1", "the second notification", 20);
 
@@ -357,6 +361,12 @@ public class ServicesTests
             run.Seconds(3);
             Assert.Equal("DEMO TEXT #1", header());
             Assert.False(notice.Running);
+
+            quests.TestEnqueue(1);
+            run.Seconds(1);
+            Click(Field<UIButtonPresenter>(notice, "_backgroundButton"));
+            quests.TestEnqueue(2);
+            run.Until(() => header() == "DEMO TEXT #1", "a notification queued while the cancel hides", 100);
         }
     }
 

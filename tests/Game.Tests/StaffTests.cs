@@ -129,6 +129,12 @@ public class StaffTests
             Assert.Equal(HumanCharacteristic.Post.None, local.Post.Value);
             Assert.Same(local, fired.All.Single().Human);
             Assert.False(Card.gameObject.activeSelf);
+
+            Hire(run, "employee_3");
+            var selected = new Posted<SelectEmployeeMessage>();
+            MonoSingleton<WindowsPool>.Instance.HideAllWindows();
+            Tap(run, local);
+            Assert.Single(selected.All);
         }
     }
 

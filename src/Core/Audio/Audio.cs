@@ -18,6 +18,7 @@ namespace Core.Audio {
         public AudioSource Source { get; set; }
 
         private PlayList _playList;
+        private bool _loopPlayList;
         private bool _fadingOut;
 
         public static AudioChannel Create(string name, GameObject parent, IDynamicContext context) {
@@ -37,6 +38,7 @@ namespace Core.Audio {
         public TrackListener
         Play(PlayList playList, bool loop = false, float fadeInTime = 0) {
             _playList = playList;
+            _loopPlayList = loop;
             return Play(playList.CurrentTrack, fadeInTime);
         }
 
@@ -115,10 +117,14 @@ namespace Core.Audio {
             }
             else if (_playList != null && !_playList.IsDone) {
                 _playList.Next();
-                // Checks again after Next so that reaching the end stops playback instead of
-                // replaying.
+                // A looping playlist starts again from its first track after the last one.
+                if (_playList.IsDone && _loopPlayList) {
+                    _playList.Reset();
+                }
+                // Checks again after Next so that reaching the end of a playlist that does not
+                // loop stops playback instead of replaying.
                 if (!_playList.IsDone) {
-                    Play(_playList);
+                    Play(_playList, _loopPlayList);
                 }
             }
         }

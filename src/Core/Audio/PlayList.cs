@@ -25,6 +25,11 @@ namespace Core.Audio
             get { return _index >= _tracks.Count; }
         }
 
+        public void Reset()
+        {
+            _index = 0;
+        }
+
         public void Next()
         {
             if (!IsDone)

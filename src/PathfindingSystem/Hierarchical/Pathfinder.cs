@@ -77,9 +77,9 @@ namespace PathfindingSystem.Hierarchical
                 iterations++;
                 var count = currentNodeChildrenConnections.Count();
 
-                // A node with no connections ends the whole search as a failure rather than
-                // backtracking.
-                if (count == 0)
+                // A start with no connections ends the whole search as a failure. Any other dead
+                // end is closed below, and the search goes on with the open nodes.
+                if (count == 0 && currentRecord.ParentNode == null)
                 {
                     Debug.LogError($"currentNodeChildrenConnections is empty");
                     currentRecord = null;
